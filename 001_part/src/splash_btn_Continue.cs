@@ -140,8 +140,8 @@ public class splash_btn_Continue : MonoBehaviour
             yield return new WaitForSeconds(0.04f);
         }
         print(RuntimeServices.op_Addition("trackNum=", trackNum));
-        print(RuntimeServices.op_Addition("Preload.offsetLevelNum=", Preload.offsetLevelNum));
-        print(RuntimeServices.op_Addition("LOADING:", (object)(trackNum + Preload.offsetLevelNum)));
+        print(RuntimeServices.op_Addition("Game.offsetLevelNum=", Game.offsetLevelNum));
+        print(RuntimeServices.op_Addition("LOADING:", (object)(trackNum + Game.offsetLevelNum)));
 
         // A nonzero gotoSceneNum set in the inspector overrides the saved track.
         if (gotoSceneNum != 0)
@@ -153,10 +153,10 @@ public class splash_btn_Continue : MonoBehaviour
         else
         {
 
-            // Track scenes follow Preload.offsetLevelNum in the build order, e.g. track 3 with an
+            // Track scenes follow Game.offsetLevelNum in the build order, e.g. track 3 with an
             // offset of 2 loads scene 5.
             trackNum = PlayerPrefs.GetInt("trackNum");
-            Application.LoadLevel(trackNum + Preload.offsetLevelNum);
+            Application.LoadLevel(trackNum + Game.offsetLevelNum);
 
         }
     }

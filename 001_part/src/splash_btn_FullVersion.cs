@@ -28,9 +28,9 @@ public class splash_btn_FullVersion : MonoBehaviour
         }
         // A sponsor set in Preload replaces the default site; the button is then unclickable on
         // scene 0 and removed on any track scene.
-        if (RuntimeServices.ToBool(Preload.sponsor))
+        if (RuntimeServices.ToBool(Game.sponsor))
         {
-            object sponsor = Preload.sponsor;
+            object sponsor = Game.sponsor;
             if (!(sponsor is String))
             {
                 sponsor = RuntimeServices.Coerce(sponsor, typeof(String));
@@ -40,7 +40,7 @@ public class splash_btn_FullVersion : MonoBehaviour
             {
                 gameObject.collider.enabled = false;
             }
-            else if (Application.loadedLevel > Preload.offsetLevelNum)
+            else if (Application.loadedLevel > Game.offsetLevelNum)
             {
                 Destroy(gameObject);
             }
@@ -99,7 +99,7 @@ public class splash_btn_FullVersion : MonoBehaviour
         {
             Application.OpenURL(RuntimeServices.op_Addition("http://", parentSiteURL));
         }
-        else if (RuntimeServices.EqualityOperator(Preload.sponsor, "agame.com"))
+        else if (RuntimeServices.EqualityOperator(Game.sponsor, "agame.com"))
         {
             Application.ExternalEval(RuntimeServices.op_Addition(RuntimeServices.op_Addition("window.open('http://", parentSiteURL), "', '_blank');"));
         }

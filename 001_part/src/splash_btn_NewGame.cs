@@ -69,7 +69,7 @@ public class splash_btn_NewGame : MonoBehaviour
         }
         // Loads the scene at offsetLevelNum itself, which is the scene Continue computes for track
         // 0, not track 1.
-        Application.LoadLevel(Preload.offsetLevelNum);
+        Application.LoadLevel(Game.offsetLevelNum);
     }
 
     public virtual void Main()

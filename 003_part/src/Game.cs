@@ -330,7 +330,7 @@ public class Game : MonoBehaviour {
 		car.transform.parent = drivingCar.transform;
 		car.rb = drivingCar.rb;
 		
-		((FPSMouseLook)car.GetComponent(typeof(FPSMouseLook))).enabled = false;
+		((MouseLook)car.GetComponent(typeof(MouseLook))).enabled = false;
 		((CharacterController)car.GetComponent(typeof(CharacterController))).enabled = false;
 		((FPScontroller)car.GetComponent(typeof(FPScontroller))).enabled = false;
 		((FPSinput)car.GetComponent(typeof(FPSinput))).enabled = false;
@@ -369,7 +369,7 @@ public class Game : MonoBehaviour {
 		rot.z = 0;
 		car.transform.rotation = rot;
 		
-		((FPSMouseLook)car.GetComponent(typeof(FPSMouseLook))).enabled = true;
+		((MouseLook)car.GetComponent(typeof(MouseLook))).enabled = true;
 		((CharacterController)car.GetComponent(typeof(CharacterController))).enabled = true;
 		((FPScontroller)car.GetComponent(typeof(FPScontroller))).enabled = true;
 		((FPSinput)car.GetComponent(typeof(FPSinput))).enabled = true;

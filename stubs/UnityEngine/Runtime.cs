@@ -1,0 +1,88 @@
+// Stand-in for the UnityScript and Boo runtimes (Boo.Lang, Boo.Lang.Runtime, UnityScript.Lang) that
+// UnityScript compiled to C# calls: dynamic truth, equality and "+", the dynamic Array, and helpers.
+using System;
+using System.Collections;
+using System.Globalization;
+
+namespace Boo.Lang {
+	public class Placeholder {}
+}
+
+namespace Boo.Lang.Runtime {
+	public static class RuntimeServices {
+		/// <summary>UnityScript's truth: null, false, 0, "" and a destroyed object are false.</summary>
+		public static bool ToBool(object o) {
+			if (o == null) return false;
+			if (o is bool) return (bool)o;
+			if (o is string) return ((string)o).Length > 0;
+			if (o is UnityEngine.Object) return (UnityEngine.Object)o;
+			if (o is IConvertible && !(o is char)) { try { return Convert.ToDouble(o, CultureInfo.InvariantCulture) != 0; } catch (FormatException) { return true; } }
+			return true;
+		}
+		public static bool EqualityOperator(object a, object b) {
+			if (a is UnityEngine.Object || b is UnityEngine.Object) return (a as UnityEngine.Object) == (b as UnityEngine.Object);
+			if (a == null || b == null) return a == null && b == null;
+			if (IsNumber(a) && IsNumber(b)) return Convert.ToDouble(a) == Convert.ToDouble(b);
+			return a.Equals(b);
+		}
+		static bool IsNumber(object o) { return o is int || o is float || o is double || o is long || o is short || o is byte; }
+		/// <summary>"+": a string on either side concatenates, numbers add.</summary>
+		public static object op_Addition(object a, object b) {
+			if (a is string || b is string || a == null || b == null) return Convert.ToString(a, CultureInfo.InvariantCulture) + Convert.ToString(b, CultureInfo.InvariantCulture);
+			if (a is int && b is int) return (int)a + (int)b;
+			return Convert.ToDouble(a) + Convert.ToDouble(b);
+		}
+		public static string op_Addition(string a, object b) { return a + Convert.ToString(b, CultureInfo.InvariantCulture); }
+		public static string op_Addition(object a, string b) { return Convert.ToString(a, CultureInfo.InvariantCulture) + b; }
+		public static string op_Addition(string a, string b) { return a + b; }
+		public static object Coerce(object value, Type toType) {
+			if (value == null || toType.IsInstanceOfType(value)) return value;
+			if (toType == typeof(string)) return value.ToString();
+			return Convert.ChangeType(value, toType, CultureInfo.InvariantCulture);
+		}
+	}
+}
+
+namespace UnityScript.Lang {
+	/// <summary>UnityScript's dynamic Array.</summary>
+	public class Array : IEnumerable {
+		readonly ArrayList items = new ArrayList();
+		public Array() {}
+		public Array(params object[] values) { items.AddRange(values); }
+		public Array(IEnumerable values) { foreach (object v in values) items.Add(v); }
+		public int length { get { return items.Count; } set { while (items.Count > value) items.RemoveAt(items.Count - 1); while (items.Count < value) items.Add(null); } }
+		public object this[int i] { get { return items[i]; } set { items[i] = value; } }
+		public int push(object v) { items.Add(v); return items.Count; }
+		public int Push(object v) { return push(v); }
+		public object pop() { object v = items[items.Count - 1]; items.RemoveAt(items.Count - 1); return v; }
+		public object Pop() { return pop(); }
+		public void Add(object v) { items.Add(v); }
+		public void RemoveAt(int i) { items.RemoveAt(i); }
+		public void Clear() { items.Clear(); }
+		public System.Array ToBuiltin(Type type) { return items.ToArray(type); }
+		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
+		public override string ToString() { return string.Join(",", items.ToArray()); }
+	}
+
+	public static class Extensions {
+		public static int get_length(System.Array a) { return a.Length; }
+		public static int get_length(string s) { return s.Length; }
+	}
+
+	public static class UnityRuntimeServices {
+		public static IEnumerator GetEnumerator(object o) {
+			if (o == null) return new object[0].GetEnumerator();
+			return ((IEnumerable)o).GetEnumerator();
+		}
+		/// <summary>Writes back a loop item that the loop body replaced (only needed for value types; a no-op here).</summary>
+		public static void Update(IEnumerator e, object newValue) {}
+	}
+
+	public static class UnityBuiltins {
+		public static int parseInt(float f) { return (int)Math.Floor(f); }
+		public static int parseInt(double f) { return (int)Math.Floor(f); }
+		public static int parseInt(int i) { return i; }
+		public static int parseInt(string s) { int v; return int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0; }
+		public static float parseFloat(string s) { float v; return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : float.NaN; }
+	}
+}
