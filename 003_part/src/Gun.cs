@@ -53,7 +53,7 @@ public partial class Gun : MonoBehaviour {
         // Tagging the car's own colliders makes the aim raycasts skip them, so the player never
         // aims at their own vehicle.
         for (int i = 0; i < cols.Length; i++) cols[i].tag = "ignoreAim";
-        if (!System.Convert.ToBoolean(g.multiplayerMode) && !car.isPlayer)    // enemy
+        if (!Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode) && !car.isPlayer)    // enemy
         {
             firePower *= 0.7f;
             // Computer opponents fire slower at low unlock levels: level 0 gives t = 23, so 32 *
@@ -171,7 +171,7 @@ public partial class Gun : MonoBehaviour {
             } else {
                 aimPos = ray.GetPoint(10000.0f);
             }
-        } else if (!System.Convert.ToBoolean(g.multiplayerMode))   // enemy
+        } else if (!Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode))   // enemy
           {
             if (car.enemyIsFinished) return;
             // Opponents shoot only when 2 to 9 path points away from the player, never when level
@@ -238,7 +238,7 @@ public partial class Gun : MonoBehaviour {
             cShootLock = fireRate;
             // In multiplayer only the local player's shots are sent to others, and this counts as
             // activity.
-            if (System.Convert.ToBoolean(g.multiplayerMode) && car.isPlayer) {
+            if (Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode) && car.isPlayer) {
                 var players = new ArrayList();
                 players.Add(g.car);
                 g.car.SendMessage("showFire", players);

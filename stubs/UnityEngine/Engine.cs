@@ -54,10 +54,11 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void MakeAsset(GameObject go) {
+		/// <summary>Takes the object (and its children) out of the scene: a prefab asset.</summary>
+		public static void Prefab(GameObject go) {
 			go.isAsset = true;
 			scene.Remove(go);
-			foreach (Transform c in go.transform) MakeAsset(c.gameObject);
+			foreach (Transform c in go.transform) Prefab(c.gameObject);
 		}
 
 		// ---------------- Instantiate: a deep copy of the hierarchy ----------------
@@ -227,7 +228,7 @@ namespace UnityEngine {
 		static IEnumerable<MonoBehaviour> Behaviours() {
 			return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled && !b.destroyed).ToList();
 		}
-		static void Each(string message) { foreach (MonoBehaviour b in Behaviours()) if (b.enabled && !b.destroyed && b.go.activeInHierarchy) Call(b, message); }
+		static void Each(string message) { foreach (MonoBehaviour b in Behaviours()) if (b.started && b.enabled && !b.destroyed && b.go.activeInHierarchy) Call(b, message); }
 
 		/// <summary>Runs one frame of FrameStep seconds of game time (scaled by Time.timeScale).</summary>
 		public static void Frame() {

@@ -149,7 +149,7 @@ namespace UnityEngine {
 		/// <summary>The host's assets: a GameObject put here leaves the scene and becomes a prefab.</summary>
 		public static void Add(string name, Object asset) {
 			asset.name = name;
-			if (asset is GameObject) Engine.MakeAsset((GameObject)asset);
+			if (asset is GameObject) Engine.Prefab((GameObject)asset);
 			assets[name] = asset;
 		}
 		public static Object Load(string path) { Object o; return assets.TryGetValue(path, out o) ? o : null; }

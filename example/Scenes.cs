@@ -1,0 +1,235 @@
+// The example host's scenes: what the Unity player would load from the build. Scenes are not
+// written as files; each one holds only the objects the scripts look up, with blank art.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Example {
+	public static class Scenes {
+		static bool IsRaceTitle { get { return Game.title == "offroadrage" || Game.title == "RoadSquad"; } }
+
+		/// <summary>Scene names in build order: 0 the loader, 1 Splash, 2 Garage or the level select, then the maps.</summary>
+		public static List<string> Names() {
+			List<string> names = new List<string> { "Loader", "Splash" };
+			if (Game.offsetLevelNum >= 2) names.Add(IsRaceTitle ? "LevelSelect" : "Garage");
+			if (Game.levelNames != null) foreach (string map in Game.levelNames) names.Add(map);
+			return names;
+		}
+
+		public static void Build(int index) {
+			Application.levelNames = Names();
+			string name = Application.levelNames[index];
+			if (name == "Loader") return;
+			GameObject cam = Camera(name);
+			new GameObject("Game").AddComponent<Game>();
+			if (name == "Splash" && IsRaceTitle) RaceSplash(cam);
+			else if (name == "LevelSelect") LevelSelect(cam);
+			else if (name == "Garage") Garage();
+			else if (name != "Splash") Map(name, cam);
+			if (!IsRaceTitle) Photon(name != "Splash" && name != "Garage");
+		}
+
+		static GameObject Obj(string name, Transform parent, Vector3 localPosition, params Type[] components) {
+			GameObject go = new GameObject(name);
+			if (parent != null) go.transform.parent = parent;
+			go.transform.localPosition = localPosition;
+			foreach (Type t in components) go.AddComponent(t);
+			return go;
+		}
+		static GameObject Obj(string name, Transform parent, params Type[] components) { return Obj(name, parent, Vector3.zero, components); }
+		static TextMesh Text(string name, Transform parent) { return Obj(name, parent, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>(); }
+		static Texture Tex(string name) { return new Texture2D { name = name }; }
+		static AudioClip Clip(string name) { return new AudioClip { name = name }; }
+		public static GameObject Prefab(GameObject go) { Engine.Prefab(go); return go; }
+
+		static GameObject Camera(string scene) {
+			GameObject cam = Obj("Main Camera", null, new Vector3(0, 5, -10), typeof(Camera), typeof(CarCam), typeof(Preload));
+			cam.tag = "MainCamera";
+			Obj("LoadingImg", cam.transform, new Vector3(-2, 0, 0.8f), typeof(MeshRenderer)).GetComponent<Renderer>().enabled = false;
+			GameObject prog = Obj("progText", cam.transform, typeof(GUIText));
+			// The arena menu switches the text on, the race menus the object.
+			if (IsRaceTitle) prog.active = false; else prog.GetComponent<GUIText>().enabled = false;
+			cam.GetComponent<Preload>().progText = prog.GetComponent<GUIText>();
+			Obj("screen_inst", cam.transform, typeof(MeshRenderer)).GetComponent<Renderer>().enabled = false;
+			return cam;
+		}
+
+		static void Photon(bool inMap) {
+			GameObject photon = Obj("Photon", null, typeof(PhotonView), typeof(MainMenu), typeof(phpLogin), typeof(ChatVik));
+			photon.GetComponent<PhotonView>().viewID = 1;
+			if (!inMap) return;
+			GameManager manager = photon.AddComponent<GameManager>();
+			manager.bgResults = Tex("bgResults");
+			manager.playerPrefabs = new Transform[5];
+			for (int n = 1; n <= 5; n++) manager.playerPrefabs[n - 1] = ((GameObject)Resources.Load("car" + n)).transform;
+			manager.playerPrefab = (GameObject)Resources.Load("car1");
+		}
+
+		// ---------------- arena title: garage ----------------
+		static void Garage() {
+			for (int n = 1; n <= 5; n++) {
+				Obj("carpos" + n, null, new Vector3(n * 10, 0, 0));
+				Obj("ground" + n, null, new Vector3(n * 10, -1, 0), typeof(BoxCollider));
+			}
+			Obj("garage_bg", null, typeof(MeshRenderer));
+			Obj("screen_title", null, typeof(MeshRenderer)).GetComponent<Renderer>().enabled = false;
+			GameObject[] models = new GameObject[5];
+			Texture[] stats = new Texture[5];
+			for (int n = 1; n <= 5; n++) {
+				models[n - 1] = Prefab(Obj("garageCar" + n, null, typeof(MeshRenderer)));
+				stats[n - 1] = Tex("stats" + n);
+			}
+			Renderer statsRenderer = Obj("stats", null, typeof(MeshRenderer)).GetComponent<Renderer>();
+			foreach (int dir in new[] { 1, -1 }) {
+				btn_garage_Arrow arrow = Obj(dir > 0 ? "btn_garage_ArrowRight" : "btn_garage_ArrowLeft", null, typeof(MeshRenderer), typeof(BoxCollider), typeof(btn_garage_Arrow)).GetComponent<btn_garage_Arrow>();
+				arrow.arrowDir = dir;
+				arrow.cars = models;
+				arrow.statsTextures = stats;
+				arrow.statsRenderer = statsRenderer;
+				arrow.btnTexture = Tex("arrow"); arrow.btnTextureOV = Tex("arrowOV");
+			}
+			btn_garage_Go go = Obj("btn_garage_Go", null, typeof(MeshRenderer), typeof(BoxCollider), typeof(btn_garage_Go)).GetComponent<btn_garage_Go>();
+			go.btnTexture = Tex("go"); go.btnTextureOV = Tex("goOV"); go.btnTextureLocked = Tex("goLocked");
+		}
+
+		// ---------------- race titles: splash menu and level select ----------------
+		static void RaceSplash(GameObject cam) {
+			Transform menu = Obj("menu", cam.transform, new Vector3(0, 0, 2)).transform;
+			Obj("splash_btn_NewGame", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_NewGame));
+			Obj("splash_btn_Continue", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_Continue));
+			Obj("splash_btn_FullVersion", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_FullVersion));
+			Obj("splash_btn_mute", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_mute));
+			Obj("btn_fullscreen", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(btn_fullscreen));
+		}
+
+		static void LevelSelect(GameObject cam) {
+			Transform menu = Obj("menu", cam.transform, new Vector3(0, 0, 2)).transform;
+			for (int n = 1; n <= Game.totalTracks; n++) {
+				GameObject btn = Obj("level_btn" + n, menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(level_btn));
+				btn.GetComponent<level_btn>().btnLevelNum = n;
+				Obj("lock", btn.transform, typeof(MeshRenderer));
+			}
+			Obj("splash_btn_back", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_back));
+		}
+
+		// ---------------- the maps and tracks ----------------
+		static void Map(string name, GameObject cam) {
+			cam.AddComponent<OptionsMenu>();
+			Transform t = cam.transform;
+			GameObject speedometer = Obj("speedometer", t, new Vector3(0, -2, 5), typeof(MeshRenderer));
+			GameObject turbometer = Obj("Turbometer", speedometer.transform, typeof(MeshRenderer));
+			Obj("TurbometerBubbles", turbometer.transform, typeof(MeshRenderer));
+			foreach (string team in new[] { "StatsRedTeam", "StatsBlueTeam" }) {
+				GameObject stats = Obj(team, t, typeof(MeshRenderer));
+				Text("Kills", stats.transform); Text("Flags", stats.transform);
+			}
+			Text("txt_staticInfo", t);
+			Text("txt_paused", t).gameObject.active = false;
+			Obj("MGlogo", t, typeof(MeshRenderer));
+			Text("infoTxt", t).transform.localPosition = new Vector3(0, 1, 5);
+			Text("clockTxt", t);
+			if (Game.title == "MotorWars" || Game.title == "MartianWars") Arena(name);
+		}
+
+		static void Arena(string name) {
+			Obj("spawnPos_blue", null, new Vector3(0, 1, -40));
+			Obj("spawnPos_red", null, new Vector3(0, 1, 40)).transform.rotation = Quaternion.Euler(0, 180, 0);
+			Obj("respawn1", null, new Vector3(200, 1, 0));
+			Obj("respawn2", null, new Vector3(-200, 1, 0));
+			foreach (string team in new[] { "red", "blue" }) {
+				float z = team == "red" ? 60 : -60;
+				GameObject flag = Obj("flag-" + team, null, new Vector3(0, 1, z), typeof(MeshRenderer), typeof(InteractiveCloth), typeof(BoxCollider), typeof(Flag));
+				flag.collider.isTrigger = true;
+				flag.collider.size = new Vector3(4, 4, 4);
+				flag.GetComponent<Flag>().defaultMaterial = (Material)Resources.Load("flag" + team);
+				flag.GetComponent<Flag>().carriedMaterial = (Material)Resources.Load("flag" + team + "Carried");
+				GameObject teamBase = Obj("BaseTeam-" + team, null, new Vector3(0, 0, z * 1.2f), typeof(MeshRenderer));
+				GameObject trigger = Obj("baseTrig-" + team, teamBase.transform, typeof(BoxCollider));
+				trigger.collider.isTrigger = true;
+				trigger.collider.size = new Vector3(8, 4, 8);
+				FinishBox fireworks = Obj("Fireworks", teamBase.transform, typeof(AudioSource), typeof(FinishBox)).GetComponent<FinishBox>();
+				fireworks.finishSnd = Clip("fireworks");
+				fireworks.ps1 = Obj("ps1", fireworks.transform); fireworks.ps2 = Obj("ps2", fireworks.transform);
+				fireworks.ps3 = Obj("ps3", fireworks.transform); fireworks.ps4 = Obj("ps4", fireworks.transform);
+			}
+		}
+
+		// ---------------- Resources: the prefabs and materials the scripts load ----------------
+		public static void Assets() {
+			Engine.Build(() => {
+				foreach (string team in new[] { "red", "blue" }) {
+					Resources.Add("flag" + team, new Material { color = team == "red" ? Color.red : Color.blue });
+					Resources.Add("flag" + team + "Carried", new Material { color = Color.white });
+					for (int n = 1; n <= 5; n++) Resources.Add("car" + n + team, new Material { color = team == "red" ? Color.red : Color.blue });
+				}
+				Resources.Add("Fire_Rocket", Obj("Fire_Rocket", null));
+				Resources.Add("Fire_Cannon", Obj("Fire_Cannon", null));
+				Resources.Add("Rocket_motorwars", RocketPrefab("Rocket_motorwars"));
+				Resources.Add("Rocket_cannon", RocketPrefab("Rocket_cannon"));
+				for (int n = 1; n <= 5; n++) Resources.Add("car" + n, CarPrefab("car" + n, n, "car", true));
+			});
+		}
+
+		static GameObject Effect(string name) { return Prefab(Obj(name, null, typeof(MeshRenderer), typeof(ParticleEmitter), typeof(AudioSource))); }
+
+		static GameObject RocketPrefab(string name) {
+			GameObject rocket = Obj(name, null, typeof(MeshRenderer), typeof(Rigidbody), typeof(SphereCollider), typeof(Light), typeof(Rocket));
+			Obj("flame", rocket.transform, typeof(MeshRenderer));
+			Rocket r = rocket.GetComponent<Rocket>();
+			r.detonator = r.detonator_red = r.detonator_blue = Effect("detonator");
+			r.smoketrail = Effect("smoketrail");
+			r.smoketrailHot = r.smoketrailHot_red = r.smoketrailHot_blue = Effect("smoketrailHot");
+			r.fx_splash = r.fx_splash2 = Effect("splash");
+			r.snd_Launch = Clip("launch"); r.snd_Splash = Clip("splash");
+			return rocket;
+		}
+
+		/// <summary>A car: NetCar first when networked, so the car knows it is the player before Car.Awake looks for the turbo meter.</summary>
+		public static GameObject CarPrefab(string name, int carTypeNum, string type, bool networked) {
+			GameObject root = networked ? Obj(name, null, typeof(PhotonView), typeof(NetCar)) : Obj(name, null);
+			Car car = root.AddComponent<Car>();
+			root.AddComponent<SoundController>();
+			root.AddComponent<CrashController>();
+			Rigidbody rb = root.AddComponent<Rigidbody>();
+			rb.mass = 1500;
+			BoxCollider box = root.AddComponent<BoxCollider>();
+			box.size = new Vector3(2, 1, 4);
+			car.tf = root.transform;
+			car.carTypeNum = carTypeNum;
+			car.type = type;
+			Renderer body = Obj("Body", root.transform, typeof(MeshRenderer)).GetComponent<Renderer>();
+			car.colorRenderers = new MeshRenderer[] { (MeshRenderer)body };
+			Obj("proxyVis", root.transform, typeof(MeshRenderer));
+			Obj("gun", root.transform, new Vector3(0, 1, 0), typeof(Gun));
+			Obj("Nametag", root.transform, new Vector3(0, 2, 0), typeof(MeshRenderer), typeof(TextMesh), typeof(Nametag));
+			GameObject health = Obj("HealthBar", root.transform, new Vector3(0, 3, 0), typeof(MeshRenderer));
+			Obj("HealthGreen", health.transform, typeof(MeshRenderer));
+			car.TailLightL = Obj("TailLightL", root.transform, new Vector3(-0.8f, 0, -2), typeof(Light)).GetComponent<Light>();
+			car.TailLightR = Obj("TailLightR", root.transform, new Vector3(0.8f, 0, -2), typeof(Light)).GetComponent<Light>();
+			Obj("HeadlightL", root.transform, new Vector3(-0.8f, 0, 2), typeof(Light));
+			Obj("HeadlightR", root.transform, new Vector3(0.8f, 0, 2), typeof(Light));
+			GameObject dust = Obj("TurboDust", root.transform, new Vector3(0, 0, -2));
+			Obj("dust", dust.transform, typeof(MeshRenderer));
+			car.TurboDust = dust;
+			GameObject[] wheels = new GameObject[4];
+			string[] wheelNames = { "WheelFL", "WheelFR", "WheelBL", "WheelBR" };
+			for (int i = 0; i < 4; i++) {
+				wheels[i] = Obj(wheelNames[i], root.transform, new Vector3(i % 2 == 0 ? -1 : 1, -0.2f, i < 2 ? 1.5f : -1.5f));
+				Obj("tire", wheels[i].transform, typeof(MeshRenderer));
+			}
+			car.WheelFL = wheels[0]; car.WheelFR = wheels[1]; car.WheelBL = wheels[2]; car.WheelBR = wheels[3];
+			car.frontWheels = new[] { wheels[0].transform, wheels[1].transform };
+			car.rearWheels = new[] { wheels[2].transform, wheels[3].transform };
+			car.fx_explode = Effect("explosion");
+			car.fx_splash = Effect("carSplash");
+			car.fx_spark = Effect("spark");
+			car.BlastTire = Prefab(Obj("BlastTire", null, typeof(MeshRenderer), typeof(Rigidbody), typeof(BlastTire))).rigidbody;
+			GameObject skid = Obj("Skidmarks", null, typeof(Skidmarks));
+			Obj("skidSmoke", skid.transform, typeof(ParticleEmitter));
+			car.skidmarks_Dirt = car.skidmarks_Street = car.skidmarks_Snow = Prefab(skid).GetComponent<Skidmarks>();
+			car.snd_Explode = Clip("explode"); car.snd_Jump = Clip("jump"); car.snd_Splash = Clip("carSplash");
+			car.snd_Boost = Clip("boost"); car.snd_ThrustPowerdown = Clip("powerdown");
+			return root;
+		}
+	}
+}
