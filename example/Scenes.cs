@@ -143,6 +143,8 @@ namespace Example {
 				flag.collider.size = new Vector3(4, 4, 4);
 				flag.GetComponent<Flag>().defaultMaterial = (Material)Resources.Load("flag" + team);
 				flag.GetComponent<Flag>().carriedMaterial = (Material)Resources.Load("flag" + team + "Carried");
+				// A won flag flies on the pole of the other team's base.
+				flag.GetComponent<Flag>().winTransObj = Obj("flagPole-" + team, null, new Vector3(0, 8, -z * 1.2f));
 				GameObject teamBase = Obj("BaseTeam-" + team, null, new Vector3(0, 0, z * 1.2f), typeof(MeshRenderer));
 				GameObject trigger = Obj("baseTrig-" + team, teamBase.transform, typeof(BoxCollider));
 				trigger.collider.isTrigger = true;
@@ -192,12 +194,12 @@ namespace Example {
 			root.AddComponent<CrashController>();
 			Rigidbody rb = root.AddComponent<Rigidbody>();
 			rb.mass = 1500;
-			BoxCollider box = root.AddComponent<BoxCollider>();
-			box.size = new Vector3(2, 1, 4);
 			car.tf = root.transform;
 			car.carTypeNum = carTypeNum;
 			car.type = type;
-			Renderer body = Obj("Body", root.transform, typeof(MeshRenderer)).GetComponent<Renderer>();
+			// The collider is on the body: Gun tags the car's colliders, and the root keeps its own tag.
+			Renderer body = Obj("Body", root.transform, typeof(MeshRenderer), typeof(BoxCollider)).GetComponent<Renderer>();
+			body.collider.size = new Vector3(2, 1, 4);
 			car.colorRenderers = new MeshRenderer[] { (MeshRenderer)body };
 			Obj("proxyVis", root.transform, typeof(MeshRenderer));
 			Obj("gun", root.transform, new Vector3(0, 1, 0), typeof(Gun));

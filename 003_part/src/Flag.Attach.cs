@@ -7,6 +7,7 @@ public partial class Flag {
         g = (Game)FindObjectOfType(typeof(Game));
         tf = transform;
         startTrans = dupTrans(tf);
+        if (winTransObj) winTrans = winTransObj.transform;
         cloth = (InteractiveCloth)GetComponent(typeof(InteractiveCloth));
         tearFactor = cloth.tearFactor;
     }
@@ -18,12 +19,14 @@ public partial class Flag {
         renderer.material = carriedMaterial;
     }
 
-    // A captured flag is put on the base and stays there until the next round resets it.
+    // A captured flag is put on the base (at its win place, where it has one) and stays there
+    // until the next round resets it.
     public virtual void  attachTo ( GameObject baseObj  ){
         ownerCar = null;
         attachedToBase = true;
-        tf.position = baseObj.transform.position;
-        tf.rotation = baseObj.transform.rotation;
+        Transform at = winTrans ? winTrans : baseObj.transform;
+        tf.position = at.position;
+        tf.rotation = at.rotation;
         renderer.material = defaultMaterial;
     }
 

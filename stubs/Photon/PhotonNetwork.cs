@@ -226,6 +226,16 @@ public static class PhotonServer {
 	/// <summary>Another client calls an RPC on this client.</summary>
 	public static void RPC(PhotonPlayer sender, PhotonView view, string methodName, params object[] args) { PhotonNetwork.Invoke(view, sender, methodName, args); }
 
+	/// <summary>Another client's update of a view it owns, read by the view's OnPhotonSerializeView.</summary>
+	public static void Serialize(PhotonPlayer sender, PhotonView view, params object[] data) {
+		PhotonStream stream = new PhotonStream(false, data);
+		PhotonMessageInfo info = new PhotonMessageInfo { sender = sender, timestamp = PhotonNetwork.time, photonView = view };
+		foreach (Component c in view.GetComponents(typeof(UnityEngine.MonoBehaviour))) {
+			MethodInfo m = c.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m != null) m.Invoke(c, new object[] { stream, info });
+		}
+	}
+
 	internal static void Merge(Hashtable target, Hashtable props) {
 		if (ReferenceEquals(target, props)) return;
 		foreach (DictionaryEntry e in props) { if (e.Value == null) target.Remove(e.Key); else target[e.Key] = e.Value; }
