@@ -140,3 +140,91 @@ public class CombatTests {
 		play.NoErrors();
 	}
 }
+
+public class RoundTests {
+	static Car Player { get { return Play.Game.car; } }
+
+	[Fact]
+	public void AJoinerWhoseLoginIsAlreadyInARoomIsSentBack() {
+		Play play = Play.Lobby(() => {
+			Room room = PhotonServer.AddRoom("Theirs", 10, new Hashtable { { "levelName", "Forest" }, { "roomLogins", "bob," }, { "startTime", 1d }, { "curMode", "battle" } }, new[] { "levelName", "roomLogins" });
+			PhotonServer.AddPlayer(room, "Bob", null);
+		});
+		phpLogin.formLogin = "bob";
+		play.Do("click JOIN", "wait 2.5", "click btn_garage_Go", "wait 2.5");
+		Assert.False(phpLogin.logged);
+		Assert.Null(PhotonNetwork.room);
+		play.Do("wait 2");
+		Assert.Equal("Splash", Application.loadedLevelName);
+		Assert.Contains("Button: Sign In", play.Screen());
+	}
+
+	[Fact]
+	public void TheMenuLeavesTheRoomWithTheHonourPointsAndGoesBackToSplash() {
+		Play play = Play.Battle();
+		Player.killsWon = 2;
+		play.Do("click MENU", "click LEAVE ROOM", "wait 0.1");
+		Assert.Null(PhotonNetwork.room);
+		Assert.Equal(2, phpLogin.honorPoints);
+		play.Do("wait 2");
+		Assert.Equal("Splash", Application.loadedLevelName);
+		Assert.False(Game.optionsMenuVisible);
+	}
+
+	[Fact]
+	public void ResetAndInactivityInBattle() {
+		Play play = Play.Battle().Do("wait 10", "key r");
+		Car car = Player;
+		Assert.Contains("..RESETING..", play.Screen());
+		play.Do("wait 2", "key r");
+		Assert.Matches("\\[You cannot Reset for [0-9] seconds\\]", play.Screen());
+		play.Do("wait 1.2");
+		Assert.False(car.isActive);
+		car.timeOfLastActivity = Time.time - 301;
+		play.Do("wait 0.1");
+		Assert.Contains("[INACTIVE] You will be logged out in:9", play.Screen());
+		play.Do("wait 9.5");
+		Assert.Null(PhotonNetwork.room);
+		play.Do("wait 2");
+		Assert.Equal("Splash", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AtTheRoundsEndTheWinnersGetDoubleXPAndTheNextRoundStarts() {
+		Play play = Play.Battle(() => Game.totalTime = 20);
+		Car car = Player;
+		PhotonPlayer eve = PhotonServer.AddPlayer(PhotonNetwork.room, "Eve", new Hashtable { { "teamName", "red" }, { "killsWon", "4" }, { "flagsWon", "0" }, { "honorPoints", "10" } });
+		car.killsWon = 1; car.flagsWon = 1;
+		Play.Game.teamBlueFlags = 1;
+		GameManager manager = Play.Find<GameManager>("Photon");
+		manager.setMyCustomProp("killsWon", "1");
+		manager.setMyCustomProp("flagsWon", "1");
+		play.Do("wait 21");
+		Assert.Equal("resetBattle", Play.Game.mode);
+		string screen = play.Screen();
+		Assert.Contains("Label: Team BLUE Wins! (x2 XP)", screen);
+		// Sorted by XP earned (doubled for the winners); the total adds the player's honour points.
+		Assert.Matches("Label: #1. Guest [0-9]+:\n  Label: 1\n  Label: 1\n  Label: \\+12\n  Label: 18\n  Label: 0\n  Label: #2. Eve:\n  Label: 0\n  Label: 4\n  Label: \\+4\n  Label: 14\n  Label: 0\n", screen);
+		// The honour points are added as the round ends, before the winner is decided.
+		Assert.Equal(6, phpLogin.honorPoints);
+		Assert.Contains("Label: Next Round In: ", screen);
+		play.Do("wait 10.5");
+		Assert.Equal("battle", Play.Game.mode);
+		Assert.Equal(0, Play.Game.teamBlueFlags);
+		Assert.Equal(0, car.killsWon);
+		Assert.Matches("00:1[0-9]", Play.Find<TextMesh>("clockTxt").text);
+		play.NoErrors();
+	}
+
+	[Theory]
+	[InlineData(0, 0, 2, 3, "BLUE Won most Kills! (x2 XP)")]
+	[InlineData(1, 0, 0, 3, "Team RED Wins! (x2 XP)")]
+	[InlineData(0, 0, 0, 0, "It's a TIE!")]
+	public void TheWinnerIsTheTeamWithMoreFlagsThenMoreKills(int redFlags, int blueFlags, int redKills, int blueKills, string message) {
+		Play play = Play.Battle();
+		Game g = Play.Game;
+		g.teamRedFlags = redFlags; g.teamBlueFlags = blueFlags; g.teamRedKills = redKills; g.teamBlueKills = blueKills;
+		g.resetBattle();
+		Assert.Equal(message, g.resultsMsg);
+	}
+}
