@@ -82,4 +82,30 @@ public class AccountTests : IDisposable {
 		Assert.Contains("Cannot connect at this time.", play.Screen());
 		play.NoErrors();
 	}
+
+	[Fact]
+	public void LeavingARoundSavesTheEarnedXPForALoggedInPlayerOnly() {
+		server.accounts["bob"] = new Account { password = "secret", nickname = "Bobby", xp = 30 };
+		Play play = new Play().Do("type 2 bob", "type 3 secret", "click Sign In", "wait 1.2", "click NEW", "wait 2.5", "click btn_garage_Go", "wait 2.5");
+		Play.Game.car.killsWon = 3;
+		play.Do("click MENU", "click LEAVE ROOM", "wait 0.1");
+		Assert.Contains("..Saving Data..", play.Screen());
+		play.Do("wait 1");
+		// "Data Saved" shows as the scene goes back to Splash: its log line tells it was reached.
+		Assert.Contains(Debug.Lines, line => line.Contains("SAVED TO DB"));
+		Assert.Equal(33, server.accounts["bob"].xp);
+		Assert.Equal(33, phpLogin.initXP);
+		play.Do("wait 2");
+		server.accounts.Clear();
+		play.Do("click NEW", "wait 2.5", "click btn_garage_Go", "wait 2.5");
+		Play.Game.car.killsWon = 1;
+		play.Do("click MENU", "click LEAVE ROOM", "wait 1");
+		Assert.Contains(Debug.Lines, line => line.Contains("savePlayerData DB ERROR::dberror"));
+		play = Play.Battle();
+		Play.Game.car.killsWon = 2;
+		play.Do("click MENU", "click LEAVE ROOM", "wait 1");
+		Assert.Contains(Debug.Lines, line => line.StartsWith("startSavePlayerData"));
+		Assert.DoesNotContain(Debug.Lines, line => line.StartsWith("saving honorPoints"));
+		Assert.Empty(server.accounts);
+	}
 }

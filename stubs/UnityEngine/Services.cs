@@ -180,7 +180,7 @@ namespace UnityEngine {
 		public void AddField(string name, int value) { AddField(name, value.ToString()); }
 	}
 
-	/// <summary>A real HTTP request, made at once. WWW_SERVER (e.g. http://127.0.0.1:8090) replaces the
+	/// <summary>A real HTTP request, made at once and reported done from the next frame on. WWW_SERVER (e.g. http://127.0.0.1:8090) replaces the
 	/// scheme and host of every URL and resolves relative ones, so the code's fixed addresses reach a
 	/// server on this machine.</summary>
 	public class WWW : IDisposable {
@@ -189,8 +189,9 @@ namespace UnityEngine {
 		public string text { get; private set; }
 		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
+		readonly int frameStarted = Time.frameCount;
+		public bool isDone { get { return Time.frameCount > frameStarted; } }
+		public float progress { get { return isDone ? 1 : 0; } }
 
 		public WWW(string url) : this(url, (WWWForm)null) {}
 		public WWW(string url, WWWForm form) {
