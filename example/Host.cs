@@ -20,6 +20,8 @@ namespace Example {
 			Application.levelNames = Scenes.Names();
 			Engine.LoadScene(0);
 			Engine.LoadScene(1);
+			// Game.Awake has named the title's maps: the build's scene list now holds them.
+			Application.levelNames = Scenes.Names();
 			Engine.Frame();
 		}
 

@@ -21,12 +21,18 @@ namespace Example {
 			string name = Application.levelNames[index];
 			if (name == "Loader") return;
 			GameObject cam = Camera(name);
-			new GameObject("Game").AddComponent<Game>();
 			if (name == "Splash" && IsRaceTitle) RaceSplash(cam);
 			else if (name == "LevelSelect") LevelSelect(cam);
 			else if (name == "Garage") Garage();
 			else if (name != "Splash") Map(name, cam);
 			if (!IsRaceTitle) Photon(name != "Splash" && name != "Garage");
+			// Last, so the cars of a track have tagged themselves when Game.Awake looks for them.
+			Game g = new GameObject("Game").AddComponent<Game>();
+			if (IsRaceTitle && name != "Splash" && name != "LevelSelect") {
+				g.screen_title = GameObject.Find("screen_title");
+				g.screen_inst = GameObject.Find("screen_inst");
+				g.snd_music = Clip("music"); g.snd_ambient = Clip("ambient");
+			}
 		}
 
 		static GameObject Obj(string name, Transform parent, Vector3 localPosition, params Type[] components) {
@@ -95,21 +101,21 @@ namespace Example {
 		// ---------------- race titles: splash menu and level select ----------------
 		static void RaceSplash(GameObject cam) {
 			Transform menu = Obj("menu", cam.transform, new Vector3(0, 0, 2)).transform;
-			Obj("splash_btn_NewGame", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_NewGame));
-			Obj("splash_btn_Continue", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_Continue));
-			Obj("splash_btn_FullVersion", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_FullVersion));
-			Obj("splash_btn_mute", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_mute));
+			Obj("splash_btn_NewGame", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_NewGame));
+			Obj("splash_btn_Continue", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_Continue));
+			Obj("splash_btn_FullVersion", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_FullVersion));
+			Obj("splash_btn_mute", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_mute));
 			Obj("btn_fullscreen", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(btn_fullscreen));
 		}
 
 		static void LevelSelect(GameObject cam) {
 			Transform menu = Obj("menu", cam.transform, new Vector3(0, 0, 2)).transform;
 			for (int n = 1; n <= Game.totalTracks; n++) {
-				GameObject btn = Obj("level_btn" + n, menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(level_btn));
+				GameObject btn = Obj("level_btn" + n, menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(level_btn));
 				btn.GetComponent<level_btn>().btnLevelNum = n;
 				Obj("lock", btn.transform, typeof(MeshRenderer));
 			}
-			Obj("splash_btn_back", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(AudioSource), typeof(splash_btn_back));
+			Obj("splash_btn_back", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_back));
 		}
 
 		// ---------------- the maps and tracks ----------------
@@ -128,7 +134,46 @@ namespace Example {
 			Obj("MGlogo", t, typeof(MeshRenderer));
 			Text("infoTxt", t).transform.localPosition = new Vector3(0, 1, 5);
 			Text("clockTxt", t);
-			if (Game.title == "MotorWars" || Game.title == "MartianWars") Arena(name);
+			if (IsRaceTitle) Track(name, cam); else Arena(name);
+		}
+
+		static void Track(string name, GameObject cam) {
+			Transform t = cam.transform;
+			Obj("screen_title", t, new Vector3(0, 0, 3), typeof(MeshRenderer));
+			Obj("screen_bg", t, new Vector3(0, 0, 4), typeof(MeshRenderer));
+			Obj("Menu_Btn2_Continue", t, new Vector3(0, -1, 3), typeof(MeshRenderer), typeof(BoxCollider), typeof(menu_btn_Continue));
+			GameObject finish = Obj("screen_finish", t, new Vector3(0, -1, 3), typeof(MeshRenderer));
+			Text("txt_finish_rank", finish.transform); Text("txt_finish_time", finish.transform);
+			Text("txt_rank", t);
+			for (int n = 1; n <= 3; n++) Obj("CamPan" + n, null, new Vector3(n * 20, 15, -20));
+			Stoplight stoplight = Obj("Stoplight", null, new Vector3(6, 3, 10), typeof(Stoplight)).GetComponent<Stoplight>();
+			stoplight.redLight = Obj("red", stoplight.transform, typeof(Light)).GetComponent<Light>();
+			stoplight.yellowLight = Obj("yellow", stoplight.transform, typeof(Light)).GetComponent<Light>();
+			stoplight.greenLight = Obj("green", stoplight.transform, typeof(Light)).GetComponent<Light>();
+			foreach (Light light in new[] { stoplight.redLight, stoplight.yellowLight, stoplight.greenLight }) light.gameObject.active = false;
+			stoplight.snd_ignition = Clip("ignition"); stoplight.snd_Count = Clip("count"); stoplight.snd_Go = Clip("go"); stoplight.snd_Gunshot = Clip("gunshot");
+			GameObject finishBox = Obj("FinishBox", null, new Vector3(0, 1, 172), typeof(BoxCollider), typeof(AudioSource), typeof(FinishBox));
+			finishBox.collider.isTrigger = true;
+			finishBox.collider.size = new Vector3(30, 6, 2);
+			FinishBox box = finishBox.GetComponent<FinishBox>();
+			box.ps1 = Obj("ps1", finishBox.transform); box.ps2 = Obj("ps2", finishBox.transform);
+			box.ps3 = Obj("ps3", finishBox.transform); box.ps4 = Obj("ps4", finishBox.transform);
+			GameObject ground = Obj("Terrain", null, new Vector3(0, -0.5f, 0), typeof(BoxCollider));
+			ground.collider.size = new Vector3(2000, 1, 2000);
+			// The Beach is a lake: its water stands above the ground.
+			GameObject water = Obj("water", null, new Vector3(0, name == "Beach" ? 2 : -5, 0), typeof(MeshRenderer), typeof(BoxCollider));
+			water.tag = "water";
+			water.layer = 19;
+			water.collider.size = new Vector3(2000, 0.1f, 2000);
+			GameObject player = CarPrefab("playerCar", 1, "car", false);
+			player.GetComponent<Car>().isPlayer = true;
+			player.tag = "Player";
+			player.transform.position = new Vector3(0, 0.7f, 0);
+			for (int n = 1; n <= 3; n++) {
+				GameObject enemy = CarPrefab("enemy" + n, 1, "car", false);
+				enemy.tag = "enemy";
+				enemy.transform.position = new Vector3(n % 2 == 0 ? 4 : -4, 0.7f, -6 * n);
+			}
 		}
 
 		static void Arena(string name) {

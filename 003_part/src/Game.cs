@@ -251,7 +251,7 @@ public class Game : MonoBehaviour {
 			
 		}
 		
-		if (title ==  "MotorWars" && GameObject.FindGameObjectWithTag("Player")) {
+		if (GameObject.FindGameObjectWithTag("Player")) {
 			//for online game, car gameobject is created after load level for multiplayer.  see photonInit.js
 			car = (Car)GameObject.FindGameObjectWithTag("Player").GetComponent(typeof(Car));
 			car.isInCar = true;

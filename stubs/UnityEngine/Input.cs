@@ -32,8 +32,6 @@ namespace UnityEngine {
 			case "down": return KeyCode.DownArrow;
 			case "left": return KeyCode.LeftArrow;
 			case "right": return KeyCode.RightArrow;
-			case "left shift": return KeyCode.LeftShift;
-			case "right shift": return KeyCode.RightShift;
 			case "space": return KeyCode.Space;
 			case "escape": return KeyCode.Escape;
 			case "return": case "enter": return KeyCode.Return;

@@ -70,6 +70,8 @@ namespace UnityEngine {
 		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type) {
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in r.types) if (!GetComponent(t)) AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(type);
 			c.go = this;
 			components.Add(c);
@@ -197,7 +199,11 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute {}
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute {}
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) {} public RequireComponent(Type t, Type u) {} }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute {
+		public readonly Type[] types;
+		public RequireComponent(Type t) { types = new[] { t }; }
+		public RequireComponent(Type t, Type u) { types = new[] { t, u }; }
+	}
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) {} }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute {}
 	// Photon's remote procedure call mark (PUN reads Unity's own RPC attribute).
