@@ -28,6 +28,8 @@ namespace Example {
 			if (!IsRaceTitle) Photon(name != "Splash" && name != "Garage");
 			// Last, so the cars of a track have tagged themselves when Game.Awake looks for them.
 			Game g = new GameObject("Game").AddComponent<Game>();
+			// The camera's script runs after Game's: its pan follows the mode Game.Start sets.
+			cam.AddComponent<CarCam>();
 			if (IsRaceTitle && name != "Splash" && name != "LevelSelect") {
 				g.screen_title = GameObject.Find("screen_title");
 				g.screen_inst = GameObject.Find("screen_inst");
@@ -49,7 +51,7 @@ namespace Example {
 		public static GameObject Prefab(GameObject go) { Engine.Prefab(go); return go; }
 
 		static GameObject Camera(string scene) {
-			GameObject cam = Obj("Main Camera", null, new Vector3(0, 5, -10), typeof(Camera), typeof(CarCam), typeof(Preload));
+			GameObject cam = Obj("Main Camera", null, new Vector3(0, 5, -10), typeof(Camera), typeof(Preload));
 			cam.tag = "MainCamera";
 			Obj("LoadingImg", cam.transform, new Vector3(-2, 0, 0.8f), typeof(MeshRenderer)).GetComponent<Renderer>().enabled = false;
 			GameObject prog = Obj("progText", cam.transform, typeof(GUIText));
@@ -141,7 +143,8 @@ namespace Example {
 			Transform t = cam.transform;
 			Obj("screen_title", t, new Vector3(0, 0, 3), typeof(MeshRenderer));
 			Obj("screen_bg", t, new Vector3(0, 0, 4), typeof(MeshRenderer));
-			Obj("Menu_Btn2_Continue", t, new Vector3(0, -1, 3), typeof(MeshRenderer), typeof(BoxCollider), typeof(menu_btn_Continue));
+			menu_btn_Continue next = Obj("Menu_Btn2_Continue", t, new Vector3(0, -1, 3), typeof(MeshRenderer), typeof(BoxCollider), typeof(menu_btn_Continue)).GetComponent<menu_btn_Continue>();
+			next.snd_Hover = Clip("hover"); next.snd_MouseUp = Clip("click");
 			GameObject finish = Obj("screen_finish", t, new Vector3(0, -1, 3), typeof(MeshRenderer));
 			Text("txt_finish_rank", finish.transform); Text("txt_finish_time", finish.transform);
 			Text("txt_rank", t);

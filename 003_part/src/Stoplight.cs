@@ -126,7 +126,7 @@ public class Stoplight : MonoBehaviour
 					this.snd.audio.PlayOneShot(this.snd_Go);
 					this.snd.audio.PlayOneShot(this.snd_Gunshot);
 					Game game = ((Game)(global::UnityEngine.Object.FindObjectOfType(typeof(Game))));
-					this.StartCoroutine_Auto(game.startRace());
+					game.StartCoroutine(game.startRace());
 				}
 			}
 			if (this.cCount < 4)

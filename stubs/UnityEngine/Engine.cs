@@ -99,6 +99,7 @@ namespace UnityEngine {
 				if (c is Transform || c.destroyed) continue;
 				Component nc = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
 				nc.go = go;
+				nc.order = ++Component.created;
 				if (nc is MonoBehaviour) ((MonoBehaviour)nc).started = false;
 				map[c] = nc;
 				go.components.Add(nc);
@@ -225,8 +226,9 @@ namespace UnityEngine {
 		}
 
 		// ---------------- the frame loop ----------------
+		// In the order the scripts were created, which is the order they woke in.
 		static IEnumerable<MonoBehaviour> Behaviours() {
-			return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled && !b.destroyed).ToList();
+			return SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled && !b.destroyed).OrderBy(b => b.order).ToList();
 		}
 		static void Each(string message) { foreach (MonoBehaviour b in Behaviours()) if (b.started && b.enabled && !b.destroyed && b.go.activeInHierarchy) Call(b, message); }
 

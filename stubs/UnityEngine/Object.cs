@@ -74,6 +74,7 @@ namespace UnityEngine {
 				foreach (Type t in r.types) if (!GetComponent(t)) AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(type);
 			c.go = this;
+			c.order = ++Component.created;
 			components.Add(c);
 			Engine.Created(c);
 			return c;
@@ -130,6 +131,8 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		internal GameObject go;
+		internal long order;
+		internal static long created;
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
