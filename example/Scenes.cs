@@ -163,8 +163,7 @@ namespace Example {
 			box.ps3 = Obj("ps3", finishBox.transform); box.ps4 = Obj("ps4", finishBox.transform);
 			GameObject ground = Obj("Terrain", null, new Vector3(0, -0.5f, 0), typeof(BoxCollider));
 			ground.collider.size = new Vector3(2000, 1, 2000);
-			// The Beach is a lake: its water stands above the ground.
-			GameObject water = Obj("water", null, new Vector3(0, name == "Beach" ? 2 : -5, 0), typeof(MeshRenderer), typeof(BoxCollider));
+			GameObject water = Obj("water", null, new Vector3(0, -5, 0), typeof(MeshRenderer), typeof(BoxCollider));
 			water.tag = "water";
 			water.layer = 19;
 			water.collider.size = new Vector3(2000, 0.1f, 2000);
@@ -270,6 +269,27 @@ namespace Example {
 			car.WheelFL = wheels[0]; car.WheelFR = wheels[1]; car.WheelBL = wheels[2]; car.WheelBR = wheels[3];
 			car.frontWheels = new[] { wheels[0].transform, wheels[1].transform };
 			car.rearWheels = new[] { wheels[2].transform, wheels[3].transform };
+			if (carTypeNum >= 3) {
+				// Cars 3 to 5 carry a turret: the gun turns it and fires from its tip.
+				GameObject turret = Obj("Turret", root.transform, new Vector3(0, 1.2f, 0), typeof(MeshRenderer));
+				GameObject shaft = Obj("Shaft", turret.transform, typeof(MeshRenderer));
+				GameObject tip = Obj("GunTip", shaft.transform, new Vector3(0, 0, 1.5f), typeof(MeshRenderer));
+				Obj("FirePoint", tip.transform, new Vector3(0, 0, 0.5f));
+			}
+			if (type == "tank") {
+				foreach (string side in new[] { "left", "right" })
+					foreach (string n in new[] { "01", "07" }) {
+						Vector3 at = new Vector3(side == "left" ? -1.2f : 1.2f, -0.2f, n == "01" ? 1.5f : -1.5f);
+						Obj("rolwheel_" + side + "_" + n, root.transform, at, typeof(MeshRenderer));
+						Obj("Collider_rolwheel_" + side + "_" + n, root.transform, at, typeof(WheelCollider));
+					}
+			}
+			if (type == "boat") {
+				Obj("proxy", root.transform, typeof(BoxCollider));
+				Obj("wakeSprayL", root.transform, new Vector3(-1, 0, 1), typeof(ParticleEmitter));
+				Obj("wakeSprayR", root.transform, new Vector3(1, 0, 1), typeof(ParticleEmitter));
+				car.wakeSeg = Prefab(Obj("wakeSeg", null, typeof(MeshRenderer), typeof(WakeSeg))).GetComponent<WakeSeg>();
+			}
 			car.fx_explode = Effect("explosion");
 			car.fx_splash = Effect("carSplash");
 			car.fx_spark = Effect("spark");
