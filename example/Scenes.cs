@@ -29,7 +29,7 @@ namespace Example {
 			// Last, so the cars of a track have tagged themselves when Game.Awake looks for them.
 			Game g = new GameObject("Game").AddComponent<Game>();
 			// The camera's script runs after Game's: its pan follows the mode Game.Start sets.
-			cam.AddComponent<CarCam>();
+			cam.AddComponent<CarCam>().speed = 5;
 			if (IsRaceTitle && name != "Splash" && name != "LevelSelect") {
 				g.screen_title = GameObject.Find("screen_title");
 				g.screen_inst = GameObject.Find("screen_inst");
