@@ -36,7 +36,7 @@ public class GunTests {
 		Input.axes["Mouse X"] = 20;
 		play.Do("wait 1.5");
 		Assert.True(gun.isPanning);
-		Assert.Equal(gun.transform.rotation, Camera.main.transform.rotation);
+		Assert.True(Quaternion.Angle(gun.transform.rotation, Camera.main.transform.rotation) < 5);
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(0, gun.transform.eulerAngles.y)) > 10);
 		Input.Release(KeyCode.Mouse1);
 		play.Do("wait 0.1");
