@@ -36,8 +36,8 @@ public class GunTests {
 		Input.axes["Mouse X"] = 20;
 		play.Do("wait 1.5");
 		Assert.True(gun.isPanning);
-		Assert.True(Quaternion.Angle(gun.transform.rotation, Camera.main.transform.rotation) < 5);
-		Assert.True(Mathf.Abs(Mathf.DeltaAngle(0, gun.transform.eulerAngles.y)) > 10);
+		Assert.True(Vector3.Angle(gun.transform.forward, Camera.main.transform.forward) < 5);
+		Assert.True(Vector3.Angle(gun.transform.forward, Play.Game.car.transform.forward) > 10);
 		Input.Release(KeyCode.Mouse1);
 		play.Do("wait 0.1");
 		Assert.False(gun.isPanning);
