@@ -179,6 +179,9 @@ namespace Example {
 		}
 
 		static void Arena(string name) {
+			// The level's own geometry, which its streamed bundle replaces.
+			Obj(name, null, typeof(MeshRenderer));
+			Obj("StreamBundle", null, typeof(StreamBundle));
 			Obj("spawnPos_blue", null, new Vector3(0, 1, -40));
 			Obj("spawnPos_red", null, new Vector3(0, 1, 40)).transform.rotation = Quaternion.Euler(0, 180, 0);
 			Obj("respawn1", null, new Vector3(200, 1, 0));
@@ -216,6 +219,13 @@ namespace Example {
 				Resources.Add("Rocket_motorwars", RocketPrefab("Rocket_motorwars"));
 				Resources.Add("Rocket_cannon", RocketPrefab("Rocket_cannon"));
 				for (int n = 1; n <= 5; n++) Resources.Add("car" + n, CarPrefab("car" + n, n, "car", true));
+				// What the levels' streamed bundles hold: the level's model and its music.
+				foreach (string map in new[] { "Forest", "City", "Suburbs", "Halloween", "Mars" }) {
+					GameObject model = Obj(map, null);
+					for (int n = 0; n < 3; n++) Obj("block" + n, model.transform, new Vector3(n * 100, 0, 50), typeof(MeshRenderer));
+					Resources.Add(map, model);
+					Resources.Add("music_" + map, Clip("music_" + map));
+				}
 			});
 		}
 

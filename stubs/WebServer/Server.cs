@@ -1,6 +1,6 @@
-// Stand-in for the game's PHP web backend (account sign-in, leaders, saving XP, news): a small
-// HTTP server on 127.0.0.1 with the accounts in memory. The engine stand-in's WWW reaches it
-// through the WWW_SERVER setting.
+// Stand-in for the game's PHP web backend (account sign-in, leaders, saving XP, news) and its
+// bundle files: a small HTTP server on 127.0.0.1 with the accounts in memory. The engine
+// stand-in's WWW reaches it through the WWW_SERVER setting.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,6 +20,7 @@ namespace WebServer {
 		readonly HttpListener listener = new HttpListener();
 		public readonly int port;
 		public string newsFile = Path.Combine(AppContext.BaseDirectory, "news.txt");
+		public string bundlesFolder = Path.Combine(AppContext.BaseDirectory, "bundles");
 
 		public Server(int port) {
 			this.port = port;
@@ -65,7 +66,9 @@ namespace WebServer {
 			case "callback.php":
 				return field("callback") == "getNews" ? File.ReadAllText(newsFile) : "dberror";
 			}
-			return null;
+			// The asset bundles the game streams: files of that name in the bundles folder.
+			string bundle = Path.Combine(bundlesFolder, page);
+			return page.Length > 0 && File.Exists(bundle) ? File.ReadAllText(bundle) : null;
 		}
 
 		string Login(string hash, string login, string password, string email, string guiMode) {
