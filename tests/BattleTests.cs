@@ -68,7 +68,7 @@ public class CombatTests {
 		return go.GetComponent<Car>();
 	}
 
-	static void Move(Car car, Vector3 position) {
+	internal static void Move(Car car, Vector3 position) {
 		PhotonView view = car.GetComponent<PhotonView>();
 		PhotonServer.Serialize(view.owner, view, position, Quaternion.identity, Vector3.zero, 0f, 0f, position + Vector3.forward, false);
 		car.transform.position = position;

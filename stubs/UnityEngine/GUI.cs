@@ -66,7 +66,7 @@ namespace UnityEngine {
 		}
 		internal static void EndPass() { LastPass = pass; }
 
-		internal static void Record(string kind, string text) { pass.Add(kind + ": " + text); }
+		internal static void Record(string kind, string text) { pass.Add(kind + ": " + text + (color == Color.white ? "" : " " + color)); }
 		internal static bool Pressed(string text) {
 			Record("Button", text);
 			int n; buttonsSeen.TryGetValue(text, out n); buttonsSeen[text] = ++n;

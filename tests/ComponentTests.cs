@@ -1,0 +1,140 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ComponentTests {
+	static GameObject Thing(string name, Vector3 at, params System.Type[] components) {
+		GameObject go = null;
+		Engine.Build(() => {
+			go = new GameObject(name);
+			go.transform.position = at;
+			foreach (System.Type t in components) go.AddComponent(t);
+		});
+		return go;
+	}
+
+	[Fact]
+	public void InformStacksMessagesThenFadesThemAndLapsAreAnnounced() {
+		Play play = Play.Battle();
+		Game g = Play.Game;
+		Transform template = g.infoTxt.transform;
+		g.inform("first", 1);
+		TextMesh first = GameObject.FindGameObjectsWithTag("informTxt").Single().GetComponent<TextMesh>();
+		Assert.Equal("first", first.text);
+		Assert.Equal(template.position.y - 0.3f, first.transform.position.y, 3);
+		play.Do("wait 0.1");
+		float firstY = first.transform.localPosition.y;
+		g.inform("second", 1);
+		Assert.Equal(firstY + 0.3f, first.transform.localPosition.y, 3);
+		play.Do("wait 0.1");
+		play.Do("wait 1.7");
+		Assert.Equal(0.8f, first.transform.localScale.x, 3);
+		play.Do("wait 0.3");
+		Assert.True(first.transform.localScale.x < 0.8f);
+		Assert.True(first.renderer.material.color.a < 1);
+		play.Do("wait 2");
+		Assert.False(first);
+		g.totalLaps = 3;
+		g.setLap(2);
+		g.setLap(3);
+		g.setLap(4);
+		play.Do("wait 0.1");
+		string[] texts = GameObject.FindGameObjectsWithTag("informTxt").Select(o => o.GetComponent<TextMesh>()).Where(t => t).Select(t => t.text).ToArray();
+		Assert.Equal(new[] { "Lap 2 of 3", "Final Lap!" }, texts);
+	}
+
+	[Fact]
+	public void ExperienceLevels() {
+		Assert.Equal(1, Game.calcLevel(99));
+		Assert.Equal(2, Game.calcLevel(100));
+		Assert.Equal(100, Game.calcXPNeededForNextLevel(30));
+		Play play = Play.Battle();
+		phpLogin.honorPoints = 120;
+		phpLogin.updateXPstats();
+		Assert.Equal(2, phpLogin.curLevel);
+		Assert.Equal(225, phpLogin.xpNeeded);
+		Assert.Equal(2, Game.curPlayerLevel);
+		Assert.Equal(2, Play.Game.car.curLevel);
+		Play.Game.car.assignLevel(400);
+		Assert.Equal(4, Play.Game.car.curLevel);
+	}
+
+	[Fact]
+	public void LODHidesFarModelsInPlayAndLODcityTheCitysFarBlocks() {
+		Play play = Play.Battle();
+		Vector3 cam = Camera.main.transform.position;
+		GameObject model = Thing("model", cam + new Vector3(0, 0, 400), typeof(MeshRenderer));
+		Thing("part", Vector3.zero, typeof(MeshRenderer)).transform.parent = model.transform;
+		model.transform.Find("part").localPosition = Vector3.zero;
+		LOD lod = model.AddComponent<LOD>();
+		play.Do("wait 0.1");
+		lod.forceUpdate = true;
+		play.Do("wait 0.3");
+		Assert.False(model.renderer.enabled);
+		Assert.False(model.transform.Find("part").renderer.enabled);
+		model.transform.position = cam + new Vector3(0, 0, 250);
+		lod.forceUpdate = true;
+		play.Do("wait 0.3");
+		Assert.True(model.transform.Find("part").renderer.enabled);
+		GameObject city = Thing("city", Vector3.zero);
+		city.tag = "city";
+		GameObject near = Thing("near", cam + new Vector3(0, 0, 100), typeof(MeshRenderer));
+		GameObject far = Thing("far", cam + new Vector3(0, 0, 500), typeof(MeshRenderer));
+		near.transform.parent = city.transform; far.transform.parent = city.transform;
+		LODcity lodCity = Thing("lodcity", Vector3.zero, typeof(LODcity)).GetComponent<LODcity>();
+		play.Do("wait 0.1");
+		lodCity.forceUpdate = true;
+		play.Do("wait 0.3");
+		Assert.False(far.activeSelf);
+		Assert.True(near.activeSelf);
+	}
+
+	[Fact]
+	public void PathRecordMarksEveryTwelveUnitsAndPrintsThePaths() {
+		Play play = Play.Battle();
+		GameObject recorder = Thing("recorder", Vector3.zero, typeof(PathRecord));
+		play.Do("wait 0.1");
+		recorder.transform.position = new Vector3(0, 0, 13);
+		play.Do("wait 0.1");
+		recorder.transform.position = new Vector3(0, 0, 20);
+		play.Do("wait 0.1");
+		recorder.transform.position = new Vector3(0, 0, 26);
+		play.Do("wait 0.1", "key p");
+		Assert.Equal(2, recorder.GetComponent<PathRecord>().points.Count);
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(SphereCollider)).Count(c => c.name == "Sphere"));
+		Assert.Contains(Debug.Lines, line => line.StartsWith("points.Push(new Point( Vector3(0.0, 0.0, 13.0), Quaternion(0.0, 0.0, 0.0, 1.0)));\npoints.Push(new Point( Vector3(0.0, 0.0, 26.0), "));
+	}
+
+	[Fact]
+	public void NametagsFaceTheCameraAndGrowBaseAndFlagIconsShowFarOffAndOutlinesAfterARepaint() {
+		Play play = Play.Battle();
+		Car enemy = CombatTests.Enemy("Eve", Play.Game.car.transform.position + new Vector3(0, 0, 100));
+		play.Do("wait 0.1");
+		Transform tag = enemy.transform.Find("Nametag");
+		Assert.Equal(new Color(1.0f, 0.3f, 0.3f, 0.8f), tag.renderer.material.color);
+		float sc = 1.2f + enemy.distToCam * 0.06f;
+		Assert.Equal(-sc, tag.localScale.x, 1);
+		Assert.True(Vector3.Angle(tag.forward, Camera.main.transform.position - tag.position) < 2);
+		CombatTests.Move(enemy, Play.Game.car.transform.position + new Vector3(0, 0, 1000));
+		play.Do("wait 0.1");
+		Assert.False(tag.renderer.enabled);
+		Basetag baseTag = Thing("basetag", Vector3.zero, typeof(Basetag)).GetComponent<Basetag>();
+		baseTag.icon = new Texture2D { name = "baseIcon" };
+		baseTag.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 400;
+		Flagtag flagTag = Thing("flagtag", Camera.main.transform.position + Camera.main.transform.forward * 10, typeof(Flagtag)).GetComponent<Flagtag>();
+		flagTag.icon = new Texture2D { name = "flagIcon" };
+		play.Do("wait 0.02");
+		Assert.Contains("Image: baseIcon", GUI.LastPass);
+		Assert.DoesNotContain("Image: flagIcon", GUI.LastPass);
+		flagTag.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 30;
+		play.Do("wait 0.02");
+		Assert.Contains("Image: flagIcon", GUI.LastPass);
+		Thing("outline", Vector3.zero, typeof(OutlineText));
+		play.Do("wait 0.02");
+		Assert.Equal(1, GUI.LastPass.Count(l => l.StartsWith("Label: hi")));
+		play.Do("wait 0.02");
+		Assert.Equal(5, GUI.LastPass.Count(l => l.StartsWith("Label: hi")));
+		Assert.Equal(4, GUI.LastPass.Count(l => l == "Label: hi " + Color.red));
+	}
+}
