@@ -8,11 +8,12 @@ namespace Example {
 	public static class Scenes {
 		static bool IsRaceTitle { get { return Game.title == "offroadrage" || Game.title == "RoadSquad"; } }
 
-		/// <summary>Scene names in build order: 0 the loader, 1 Splash, 2 Garage or the level select, then the maps.</summary>
+		/// <summary>Scene names in build order: 0 the loader, 1 Splash, 2 Garage or the level select, the maps, then the additive city.</summary>
 		public static List<string> Names() {
 			List<string> names = new List<string> { "Loader", "Splash" };
 			if (Game.offsetLevelNum >= 2) names.Add(IsRaceTitle ? "LevelSelect" : "Garage");
 			if (Game.levelNames != null) foreach (string map in Game.levelNames) names.Add(map);
+			names.Add("aCity");
 			return names;
 		}
 
@@ -20,6 +21,8 @@ namespace Example {
 			Application.levelNames = Names();
 			string name = Application.levelNames[index];
 			if (name == "Loader") return;
+			// The city streamed into a map (StreamAdditiveScene).
+			if (name == "aCity") { Obj("aCity", null, typeof(MeshRenderer)); return; }
 			GameObject cam = Camera(name);
 			if (name == "Splash" && IsRaceTitle) RaceSplash(cam);
 			else if (name == "LevelSelect") LevelSelect(cam);

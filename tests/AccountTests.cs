@@ -6,10 +6,11 @@ using UnityEngine;
 using WebServer;
 using Xunit;
 
-public class AccountTests : IDisposable {
-	readonly Server server;
+/// <summary>A test with the web stand-in on a free port of this machine, reached through WWW_SERVER.</summary>
+public class WithWebServer : IDisposable {
+	protected readonly Server server;
 
-	public AccountTests() {
+	public WithWebServer() {
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -19,8 +20,9 @@ public class AccountTests : IDisposable {
 	}
 
 	public void Dispose() { server.Dispose(); Environment.SetEnvironmentVariable("WWW_SERVER", null); }
+}
 
-
+public class AccountTests : WithWebServer {
 	[Fact]
 	public void NewAccountWelcomesAndLogsInUnderTheLogin() {
 		server.accounts["taken"] = new Account { password = "secret", nickname = "taken" };

@@ -138,3 +138,102 @@ public class ComponentTests {
 		Assert.Equal(4, GUI.LastPass.Count(l => l == "Label: hi " + Color.red));
 	}
 }
+
+public class PhysicsComponentTests {
+	static GameObject Thing(string name, Vector3 at, params System.Type[] components) {
+		GameObject go = null;
+		Engine.Build(() => {
+			go = new GameObject(name);
+			go.transform.position = at;
+			foreach (System.Type t in components) go.AddComponent(t);
+		});
+		return go;
+	}
+
+	[Fact]
+	public void FloatSinySleepAndTheSelfDestructingObjects() {
+		Play play = Play.Battle();
+		GameObject water = Thing("lake", new Vector3(500, 5, 0), typeof(BoxCollider));
+		water.layer = 19;
+		water.collider.size = new Vector3(50, 0.1f, 50);
+		GameObject floater = Thing("floater", new Vector3(500, 7, 0), typeof(Rigidbody), typeof(Float));
+		floater.rigidbody.useGravity = false;
+		play.Do("wait 0.02");
+		// Ten times the height above the water's surface (the top of its collider).
+		Assert.Equal((7 - 5.05f) * 10 * Engine.FrameStep, floater.rigidbody.velocity.y, 3);
+		GameObject bobber = Thing("bobber", new Vector3(600, 7, 0), typeof(Rigidbody), typeof(siny));
+		bobber.rigidbody.useGravity = false;
+		bobber.rigidbody.mass = 2;
+		play.Do("wait 0.02");
+		Assert.Equal((2 * 5 + Mathf.Sin(10) * 10) / 2 * Engine.FrameStep, bobber.rigidbody.velocity.y, 3);
+		GameObject sleeper = Thing("sleeper", new Vector3(700, 7, 0), typeof(Rigidbody), typeof(SleepRB));
+		play.Do("wait 0.5");
+		Assert.True(sleeper.rigidbody.IsSleeping());
+		Assert.Equal(7, sleeper.transform.position.y);
+		GameObject shortLived = Thing("shortLived", Vector3.zero, typeof(SelfDestruct));
+		shortLived.GetComponent<SelfDestruct>().lifespan = 1;
+		GameObject tire = Thing("tire", new Vector3(800, 1, 0), typeof(BlastTire));
+		play.Do("wait 0.9");
+		Assert.True(shortLived);
+		play.Do("wait 0.2");
+		Assert.False(shortLived);
+		play.Do("wait 4.8");
+		Assert.True(tire);
+		play.Do("wait 0.2");
+		Assert.False(tire);
+	}
+
+	[Fact]
+	public void CrashesSparkOnWallsButNotOnTheFloorAndTheGrinderTakesItsHits() {
+		Play play = Play.Battle();
+		Car car = Play.Game.car;
+		AudioSource[] sources = car.GetComponents(typeof(AudioSource)).Cast<AudioSource>().ToArray();
+		GameObject floor = Thing("floor", car.transform.position + new Vector3(0, -1.5f, 0), typeof(BoxCollider));
+		floor.collider.size = new Vector3(10, 1, 10);
+		play.Do("wait 0.1");
+		Assert.Empty(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
+		GameObject wall = Thing("wall", car.transform.position + new Vector3(2, 0, 0), typeof(BoxCollider));
+		car.rigidbody.velocity = new Vector3(30, 0, 0);
+		play.Do("wait 0.02");
+		Assert.Single(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
+		Assert.Contains(car.GetComponents(typeof(AudioSource)).Cast<AudioSource>(), a => a.played.Count > 0);
+		play.Do("wait 1.1");
+		Assert.Empty(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
+		GameObject grinder = Thing("grinder", car.transform.position + new Vector3(0, 0, 3), typeof(BoxCollider), typeof(Grinder));
+		play.Do("wait 0.1");
+		Assert.DoesNotContain(Debug.Lines, line => line.StartsWith("grinder"));
+		play.NoErrors();
+	}
+
+	[Fact]
+	public void WaterSwapGlassTimerAndFindingObjectsByLayer() {
+		Play play = Play.Battle();
+		Car car = Play.Game.car;
+		GameObject near = Thing("nearWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
+		GameObject far = Thing("farWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
+		GameObject zone = null;
+		Engine.Build(() => {
+			zone = new GameObject("waterZone");
+			zone.transform.position = new Vector3(300, 1, 0);
+			zone.AddComponent<BoxCollider>().isTrigger = true;
+			zone.collider.size = new Vector3(10, 10, 10);
+			ShowOnlyOneWaterObject swap = zone.AddComponent<ShowOnlyOneWaterObject>();
+			swap.nearWaterObject = near; swap.farWaterObject = far;
+		});
+		Assert.False(near.renderer.enabled);
+		Assert.True(far.renderer.enabled);
+		car.transform.position = zone.transform.position;
+		play.Do("wait 0.05");
+		Assert.True(near.renderer.enabled);
+		Assert.False(far.renderer.enabled);
+		car.transform.position = new Vector3(0, 1, 0);
+		play.Do("wait 0.05");
+		Assert.False(near.renderer.enabled);
+		Thing("glass", Vector3.zero, typeof(GlassManager));
+		play.Do("wait 1");
+		Assert.Equal(-1, GlassManager.timeToPlayAudio, 2);
+		Assert.Null(Game.FindGameObjectsWithLayer(23));
+		zone.layer = 23;
+		Assert.Equal(new[] { zone }, Game.FindGameObjectsWithLayer(23));
+	}
+}
