@@ -237,3 +237,52 @@ public class PhysicsComponentTests {
 		Assert.Equal(new[] { zone }, Game.FindGameObjectsWithLayer(23));
 	}
 }
+
+public class VehicleEntryTests {
+	[Fact]
+	public void ThePlayerOnFootGetsIntoACarAndOutBesideIt() {
+		Play play = RaceTests.Racing();
+		Game g = Play.Game;
+		Car vehicle = g.car;
+		g.exitCar();
+		Assert.Contains(Debug.Lines, line => line == "WARNING: trying to exit a null drivingCar!");
+		GameObject person = null;
+		Engine.Build(() => {
+			new GameObject("LookObject");
+			person = new GameObject("person", typeof(Rigidbody), typeof(CharacterController), typeof(MouseLook), typeof(FPScontroller), typeof(FPSinput), typeof(LadderPlayer));
+			person.rigidbody.isKinematic = true;
+			// On foot the player's Car script only carries the state; it does not drive.
+			Car walker = person.AddComponent<Car>();
+			walker.carTypeNum = 0;
+			walker.enabled = false;
+		});
+		Car onFoot = person.GetComponent<Car>();
+		g.car = onFoot;
+		Renderer speedometer = GameObject.Find("speedometer").renderer;
+		g.enterCar(vehicle);
+		Assert.True(vehicle.isPlayer);
+		Assert.True(onFoot.isInCar);
+		Assert.True(WeaponPickUp.isInCar);
+		Assert.Equal(vehicle.rigidbody, g.cam.target);
+		Assert.Equal(vehicle.gun, onFoot.gun);
+		Assert.Equal(vehicle.transform, person.transform.parent);
+		Assert.False(person.GetComponent<MouseLook>().enabled);
+		Assert.False(person.GetComponent<CharacterController>().enabled);
+		Assert.False(person.GetComponent<LadderPlayer>().enabled);
+		Assert.False(GameObject.Find("LookObject"));
+		Assert.True(speedometer.enabled);
+		vehicle.transform.rotation = Quaternion.Euler(10, 30, 5);
+		play.Do("wait 0.02");
+		g.exitCar();
+		Assert.False(vehicle.isPlayer);
+		Assert.Null(person.transform.parent);
+		Assert.Equal(vehicle.transform.position - vehicle.transform.right * 4 + Vector3.up, person.transform.position);
+		Assert.Equal(0, person.transform.rotation.x);
+		Assert.Equal(0, person.transform.rotation.z);
+		Assert.True(person.GetComponent<MouseLook>().enabled);
+		Assert.True(person.GetComponent<FPSinput>().enabled);
+		Assert.True(GameObject.Find("LookObject"));
+		Assert.False(speedometer.enabled);
+		Assert.True(Screen.lockCursor);
+	}
+}
