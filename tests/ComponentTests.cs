@@ -187,7 +187,6 @@ public class PhysicsComponentTests {
 	public void CrashesSparkOnWallsButNotOnTheFloorAndTheGrinderTakesItsHits() {
 		Play play = Play.Battle();
 		Car car = Play.Game.car;
-		AudioSource[] sources = car.GetComponents(typeof(AudioSource)).Cast<AudioSource>().ToArray();
 		GameObject floor = Thing("floor", car.transform.position + new Vector3(0, -1.5f, 0), typeof(BoxCollider));
 		floor.collider.size = new Vector3(10, 1, 10);
 		play.Do("wait 0.1");

@@ -52,7 +52,6 @@ public class PhotonStream {
 	public List<object> data = new List<object>();
 	public int currentItem;
 	public PhotonStream(bool write, object[] incoming) { isWriting = write; if (incoming != null) data.AddRange(incoming); }
-	public bool isReading { get { return !isWriting; } }
 	public void SendNext(object o) { data.Add(o); }
 	public object ReceiveNext() { return data[currentItem++]; }
 }

@@ -189,13 +189,6 @@ namespace UnityEngine {
 			if (!co.done) coroutines.Add(co);
 			return co;
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, string name) {
-			foreach (Coroutine co in coroutines.Where(c => c.owner == owner && (name == null || c.stack.Last().GetType().Name.Contains("<" + name + ">"))).ToList()) { co.done = true; coroutines.Remove(co); }
-		}
-		internal static IEnumerator InvokeLater(MonoBehaviour owner, string name, float time) {
-			yield return new WaitForSeconds(time);
-			Call(owner, name);
-		}
 
 		static bool Ready(Coroutine co) {
 			if (co.waitingOn is Coroutine) return ((Coroutine)co.waitingOn).done;

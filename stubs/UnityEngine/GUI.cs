@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum ImageScaling { ScaleToFit, ScaleAndCrop, StretchToFill }
 
 	public class GUIStyleState { public Texture2D background; public Color textColor = Color.white; }
 	public class GUIStyle {
@@ -14,10 +13,8 @@ namespace UnityEngine {
 		public TextAnchor alignment;
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
 		public float fixedWidth, fixedHeight;
-		public int fontSize;
-		public bool wordWrap;
 		public GUIStyle() {}
-		public GUIStyle(GUIStyle other) { name = other.name; alignment = other.alignment; normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor }; hover = new GUIStyleState { background = other.hover.background, textColor = other.hover.textColor }; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight; fontSize = other.fontSize; }
+		public GUIStyle(GUIStyle other) { name = other.name; alignment = other.alignment; normal = new GUIStyleState { background = other.normal.background, textColor = other.normal.textColor }; hover = new GUIStyleState { background = other.hover.background, textColor = other.hover.textColor }; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight; }
 	}
 	public class GUISkin : Object {
 		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), textArea = new GUIStyle(), textField = new GUIStyle(), box = new GUIStyle(), verticalScrollbar = new GUIStyle();
@@ -50,8 +47,7 @@ namespace UnityEngine {
 		public static bool TypePending { get { return typeText != null; } }
 		public static bool changed;
 		public static string tooltip = "";
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
-		public static int depth;
+		public static Color color = Color.white;
 		public static GUISkin skin { get { return current; } set { current = value ?? defaultSkin; } }
 
 		/// <summary>The host clicks the Nth (from 1) button of that text in the next pass.</summary>
@@ -93,10 +89,6 @@ namespace UnityEngine {
 		public static void Label(Rect r, GUIContent content) { Record("Label", content.Caption()); }
 		public static void Label(Rect r, GUIContent content, GUIStyle style) { Record("Label", content.Caption()); }
 		public static void DrawTexture(Rect r, Texture image) { Record("Image", image ? image.name : ""); }
-		public static void DrawTexture(Rect r, Texture image, ImageScaling scale) { DrawTexture(r, image); }
-		public static void Box(Rect r, string text) { Record("Box", text); }
-		public static string TextArea(Rect r, string text) { return Field(text, -1); }
-		public static string TextField(Rect r, string text) { return Field(text, -1); }
 	}
 
 	public static class GUILayoutUtility {
@@ -119,8 +111,6 @@ namespace UnityEngine {
 		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] o) { GUI.Record("Image", image ? image.name : ""); }
 		public static string TextArea(string text, params GUILayoutOption[] o) { return GUI.Field(text, -1); }
 		public static string TextArea(string text, int maxLength, params GUILayoutOption[] o) { return GUI.Field(text, maxLength); }
-		public static string TextField(string text, params GUILayoutOption[] o) { return GUI.Field(text, -1); }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] o) { return GUI.Field(text, maxLength); }
 		public static void Space(float pixels) {}
 		public static void FlexibleSpace() {}
 		public static void BeginArea(Rect r) {}

@@ -27,7 +27,6 @@ namespace UnityEngine {
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Instantiate(original, position, rotation, true); }
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { if (obj) Engine.Destroy(obj, t); }
-		public static void DontDestroyOnLoad(Object obj) { GameObject go = obj as GameObject ?? (obj as Component)?.gameObject; if (go) go.transform.root.gameObject.keepOnLoad = true; }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type) {
@@ -67,7 +66,6 @@ namespace UnityEngine {
 		public bool active { get { return activeInHierarchy; } set { SetActiveRecursively(value); } }
 		public void SetActive(bool value) { activeSelfFlag = value; }
 		public void SetActiveRecursively(bool value) { activeSelfFlag = value; foreach (Transform c in transform) c.gameObject.SetActiveRecursively(value); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type) {
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -100,10 +98,6 @@ namespace UnityEngine {
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform c in transform) c.gameObject.BroadcastMessage(methodName, value, options);
-		}
 
 		public static GameObject Find(string name) {
 			if (name.Contains("/")) {
@@ -114,7 +108,6 @@ namespace UnityEngine {
 			}
 			return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 
@@ -145,11 +138,9 @@ namespace UnityEngine {
 		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null) { go.BroadcastMessage(methodName, value); }
 		public Renderer renderer { get { return go.renderer; } }
 		public Collider collider { get { return go.collider; } }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
@@ -170,7 +161,6 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		internal bool started;
-		public bool useGUILayout = true;
 		public static void print(object message) { Debug.Log(message); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
@@ -179,10 +169,6 @@ namespace UnityEngine {
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value != null);
 			return StartCoroutine((IEnumerator)m.Invoke(this, value != null ? new[] { value } : null));
 		}
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time)); }
-		public void CancelInvoke() { Engine.StopCoroutines(this, "InvokeLater"); }
 	}
 
 	public class YieldInstruction {}
@@ -190,8 +176,6 @@ namespace UnityEngine {
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForFixedUpdate : YieldInstruction {}
-	public sealed class WaitForEndOfFrame : YieldInstruction {}
 	public sealed class Coroutine : YieldInstruction {
 		internal bool done;
 		internal MonoBehaviour owner;
@@ -201,14 +185,12 @@ namespace UnityEngine {
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute {}
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute {}
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute {
 		public readonly Type[] types;
 		public RequireComponent(Type t) { types = new[] { t }; }
 		public RequireComponent(Type t, Type u) { types = new[] { t, u }; }
 	}
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) {} }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute {}
 	// Photon's remote procedure call mark (PUN reads Unity's own RPC attribute).
 	[AttributeUsage(AttributeTargets.Method)] public class RPC : Attribute {}
 }

@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;
@@ -16,7 +15,6 @@ namespace UnityEngine {
 		public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
 		public Vector3 centerOfMass;
 		public CollisionDetectionMode collisionDetectionMode;
-		public RigidbodyInterpolation interpolation;
 		internal Vector3 force, torque;
 		bool sleeping;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
@@ -34,24 +32,14 @@ namespace UnityEngine {
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode) { force += Scaled(f, mode); sleeping = false; }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
-		public void AddRelativeForce(Vector3 f, ForceMode mode) { AddForce(transform.TransformDirection(f), mode); }
 		public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
 		public void AddTorque(Vector3 t, ForceMode mode) { torque += Scaled(t, mode); sleeping = false; }
 		public void AddRelativeTorque(Vector3 t) { AddTorque(transform.TransformDirection(t)); }
-		public void AddRelativeTorque(Vector3 t, ForceMode mode) { AddTorque(transform.TransformDirection(t), mode); }
-		public void AddForceAtPosition(Vector3 f, Vector3 p) { AddForce(f); AddTorque(Vector3.Cross(p - worldCenterOfMass, f)); }
-		public void AddExplosionForce(float f, Vector3 at, float radius) {
-			Vector3 d = transform.position - at;
-			if (d.magnitude < radius) AddForce(d.normalized * f * (1 - d.magnitude / radius), ForceMode.Impulse);
-		}
+
 		public Vector3 GetPointVelocity(Vector3 p) { return velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass); }
 		public void SetMaxAngularVelocity(float v) { maxAngularVelocity = v; }
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
 		public bool IsSleeping() { return sleeping; }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion q) { transform.rotation = q; }
 
 		internal void Integrate(float dt) {
 			if (isKinematic || sleeping) { force = torque = Vector3.zero; return; }
@@ -77,7 +65,6 @@ namespace UnityEngine {
 
 	public class Collider : Component {
 		public bool enabled = true, isTrigger;
-		public PhysicMaterial material, sharedMaterial;
 		public Vector3 center;
 		/// <summary>The box the stand-in tests, in the object's own space (a unit cube unless set).</summary>
 		public Vector3 size = Vector3.one;
@@ -94,16 +81,11 @@ namespace UnityEngine {
 		}
 	}
 	public class BoxCollider : Collider {}
-	public class MeshCollider : Collider { public bool convex; }
 	public class SphereCollider : Collider {
 		public float radius = 0.5f;
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), transform.lossyScale * radius * 2); } }
 	}
-	public class CapsuleCollider : Collider { public float radius = 0.5f, height = 2; }
 	public class CharacterController : Collider {
-		public bool isGrounded { get { return transform.position.y <= 0.05f; } }
-		public Vector3 velocity;
-		public void Move(Vector3 motion) { transform.position += motion; }
 	}
 
 	public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
@@ -114,9 +96,9 @@ namespace UnityEngine {
 		public Collider collider;
 	}
 	public class WheelCollider : Collider {
-		public float radius = 0.5f, suspensionDistance = 0.3f, mass = 1, motorTorque, brakeTorque, steerAngle, rpm;
+		public float radius = 0.5f, suspensionDistance = 0.3f, mass = 1;
 		public JointSpring suspensionSpring;
-		public WheelFrictionCurve forwardFriction, sidewaysFriction;
+		public WheelFrictionCurve sidewaysFriction;
 		Vector3 Bottom() { return transform.TransformPoint(center) - transform.up * (suspensionDistance + radius); }
 		public bool isGrounded { get { return enabled && Bottom().y <= 0.05f; } }
 		internal override float Lowest() { return transform.TransformPoint(center).y - radius; }
@@ -232,11 +214,6 @@ namespace UnityEngine {
 				if (c.Raycast(ray, out h, distance) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
 			}
 			return found;
-		}
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) {
-			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Collider c in Colliders()) { RaycastHit h; if (!c.isTrigger && c.Raycast(ray, out h, distance)) hits.Add(h); }
-			return hits.ToArray();
 		}
 	}
 }

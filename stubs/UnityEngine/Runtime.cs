@@ -5,7 +5,8 @@ using System.Collections;
 using System.Globalization;
 
 namespace Boo.Lang {
-	public class Placeholder {}
+	// The scripts import this namespace; nothing in it is called.
+	internal class Namespace {}
 }
 
 namespace Boo.Lang.Runtime {
@@ -54,11 +55,6 @@ namespace UnityScript.Lang {
 		public object this[int i] { get { return items[i]; } set { items[i] = value; } }
 		public int push(object v) { items.Add(v); return items.Count; }
 		public int Push(object v) { return push(v); }
-		public object pop() { object v = items[items.Count - 1]; items.RemoveAt(items.Count - 1); return v; }
-		public object Pop() { return pop(); }
-		public void Add(object v) { items.Add(v); }
-		public void RemoveAt(int i) { items.RemoveAt(i); }
-		public void Clear() { items.Clear(); }
 		public System.Array ToBuiltin(Type type) { return items.ToArray(type); }
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 		public override string ToString() { return string.Join(",", items.ToArray()); }
@@ -83,6 +79,5 @@ namespace UnityScript.Lang {
 		public static int parseInt(double f) { return (int)Math.Floor(f); }
 		public static int parseInt(int i) { return i; }
 		public static int parseInt(string s) { int v; return int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0; }
-		public static float parseFloat(string s) { float v; return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : float.NaN; }
 	}
 }

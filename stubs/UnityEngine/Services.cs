@@ -10,8 +10,6 @@ namespace UnityEngine {
 		public static float time, deltaTime = Engine.FrameStep, timeScale = 1;
 		public static int frameCount;
 		public static float fixedDeltaTime { get { return Engine.FrameStep; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		internal static void Reset() { time = 0; deltaTime = Engine.FrameStep; timeScale = 1; frameCount = 0; }
 	}
 
@@ -21,8 +19,6 @@ namespace UnityEngine {
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		public static Vector3 onUnitSphere { get { return new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)).normalized; } }
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * value; } }
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 		internal static void Reset() { rng = new System.Random(1); }
 	}
 
@@ -34,16 +30,14 @@ namespace UnityEngine {
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
 		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) {}
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) {}
 	}
 
 	public static class Screen {
 		public static int width = 1024, height = 768;
-		public static bool fullScreen, lockCursor, showCursor = true;
+		public static bool fullScreen, lockCursor;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-		internal static void Reset() { width = 1024; height = 768; fullScreen = false; lockCursor = false; showCursor = true; }
+		internal static void Reset() { width = 1024; height = 768; fullScreen = false; lockCursor = false; }
 	}
 
 	public struct Resolution { public int width, height; }
@@ -57,11 +51,6 @@ namespace UnityEngine {
 		public static Dictionary<string, float> streamProgress = new Dictionary<string, float>();
 		public static readonly List<string> openedURLs = new List<string>();
 		public static readonly List<string> externalCalls = new List<string>();
-		public static bool isWebPlayer, isEditor;
-		public static string absoluteURL = "http://localhost/";
-		public static string srcValue = "";
-		public static int levelCount { get { return levelNames.Count; } }
-		public static bool isLoadingLevel { get { return Engine.pendingLevel != null; } }
 		public static void LoadLevel(int index) { Engine.pendingLevel = index; }
 		public static void LoadLevelAdditive(string name) {
 			int index = levelNames.IndexOf(name);
@@ -79,37 +68,23 @@ namespace UnityEngine {
 		public static bool CanStreamedLevelBeLoaded(string name) { return levelNames.Contains(name) && GetStreamProgressForLevel(name) >= 1; }
 		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("[OpenURL] " + url); }
 		public static void ExternalEval(string script) { externalCalls.Add(script); Debug.Log("[ExternalEval] " + script); }
-		public static void ExternalCall(string function, params object[] args) { externalCalls.Add(function); }
-		public static void Quit() {}
 		internal static void Reset() { streamProgress.Clear(); openedURLs.Clear(); externalCalls.Clear(); loadedLevel = 0; loadedLevelName = ""; }
 	}
 
 	public static class PlayerPrefs {
 		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
 		public static void SetInt(string key, int value) { prefs[key] = value; }
-		public static void SetFloat(string key, float value) { prefs[key] = value; }
 		public static void SetString(string key, string value) { prefs[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { object v; return prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
-		public static void Save() {}
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public class Camera : Behaviour {
 		static Camera mainCam;
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth, orthographicSize = 5;
-		public bool orthographic;
-		public int cullingMask = -1;
-		public Color backgroundColor;
-		public CameraClearFlags clearFlags;
-		public Rect rect = new Rect(0, 0, 1, 1);
+		public float fieldOfView = 60, farClipPlane = 1000;
 		/// <summary>The enabled camera tagged "MainCamera".</summary>
 		public static Camera main {
 			get {
@@ -119,7 +94,6 @@ namespace UnityEngine {
 			}
 		}
 		internal static void ResetMain() { mainCam = null; }
-		public static Camera[] allCameras { get { return UnityEngine.Object.FindObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray(); } }
 		float Focal() { return Screen.height * 0.5f / (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 		/// <summary>Perspective projection: screen pixels from the bottom left, z the distance in front.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 p) {
@@ -133,15 +107,11 @@ namespace UnityEngine {
 			Vector3 dir = new Vector3(s.x - Screen.width * 0.5f, s.y - Screen.height * 0.5f, f);
 			return new Ray(transform.position, transform.TransformDirection(dir));
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ScreenPointToRay(s).GetPoint(s.z); }
 	}
 
-	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 	public static class RenderSettings {
-		public static bool fog;
-		public static Color fogColor, ambientLight;
-		public static float fogDensity, fogStartDistance, fogEndDistance;
-		public static FogMode fogMode;
+		public static Color fogColor;
+		public static float fogEndDistance;
 	}
 
 	public static class Resources {
@@ -154,7 +124,6 @@ namespace UnityEngine {
 		}
 		public static Object Load(string path) { Object o; return assets.TryGetValue(path, out o) ? o : null; }
 		public static Object Load(string path, Type type) { Object o = Load(path); return type.IsInstanceOfType(o) ? o : null; }
-		public static void UnloadUnusedAssets() {}
 		internal static void Clear() { assets.Clear(); }
 	}
 
@@ -170,7 +139,6 @@ namespace UnityEngine {
 		public Object Load(string name) { return Resources.Load(name); }
 		public Object Load(string name, Type type) { return Resources.Load(name, type); }
 		public AssetBundleRequest LoadAsync(string name, Type type) { return new AssetBundleRequest { asset = Resources.Load(name, type) }; }
-		public bool Contains(string name) { return Resources.Load(name) != null; }
 		public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
 	}
 
@@ -218,8 +186,6 @@ namespace UnityEngine {
 			return server.TrimEnd('/') + path;
 		}
 		public AssetBundle assetBundle { get { return error == null ? new AssetBundle { file = url, name = url } : null; } }
-		public AudioClip audioClip { get { return error == null ? (Resources.Load(System.IO.Path.GetFileNameWithoutExtension(url)) as AudioClip ?? new AudioClip { name = url }) : null; } }
-		public Texture2D texture { get { return new Texture2D(); } }
 		public void Dispose() {}
 	}
 }
