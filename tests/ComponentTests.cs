@@ -4,16 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class ComponentTests {
-	static GameObject Thing(string name, Vector3 at, params System.Type[] components) {
-		GameObject go = null;
-		Engine.Build(() => {
-			go = new GameObject(name);
-			go.transform.position = at;
-			foreach (System.Type t in components) go.AddComponent(t);
-		});
-		return go;
-	}
-
 	[Fact]
 	public void InformStacksMessagesThenFadesThemAndLapsAreAnnounced() {
 		Play play = Play.Battle();
@@ -64,8 +54,8 @@ public class ComponentTests {
 	public void LODHidesFarModelsInPlayAndLODcityTheCitysFarBlocks() {
 		Play play = Play.Battle();
 		Vector3 cam = Camera.main.transform.position;
-		GameObject model = Thing("model", cam + new Vector3(0, 0, 400), typeof(MeshRenderer));
-		Thing("part", Vector3.zero, typeof(MeshRenderer)).transform.parent = model.transform;
+		GameObject model = Play.Thing("model", cam + new Vector3(0, 0, 400), typeof(MeshRenderer));
+		Play.Thing("part", Vector3.zero, typeof(MeshRenderer)).transform.parent = model.transform;
 		model.transform.Find("part").localPosition = Vector3.zero;
 		LOD lod = model.AddComponent<LOD>();
 		play.Do("wait 0.1");
@@ -77,12 +67,12 @@ public class ComponentTests {
 		lod.forceUpdate = true;
 		play.Do("wait 0.3");
 		Assert.True(model.transform.Find("part").renderer.enabled);
-		GameObject city = Thing("city", Vector3.zero);
+		GameObject city = Play.Thing("city", Vector3.zero);
 		city.tag = "city";
-		GameObject near = Thing("near", cam + new Vector3(0, 0, 100), typeof(MeshRenderer));
-		GameObject far = Thing("far", cam + new Vector3(0, 0, 500), typeof(MeshRenderer));
+		GameObject near = Play.Thing("near", cam + new Vector3(0, 0, 100), typeof(MeshRenderer));
+		GameObject far = Play.Thing("far", cam + new Vector3(0, 0, 500), typeof(MeshRenderer));
 		near.transform.parent = city.transform; far.transform.parent = city.transform;
-		LODcity lodCity = Thing("lodcity", Vector3.zero, typeof(LODcity)).GetComponent<LODcity>();
+		LODcity lodCity = Play.Thing("lodcity", Vector3.zero, typeof(LODcity)).GetComponent<LODcity>();
 		play.Do("wait 0.1");
 		lodCity.forceUpdate = true;
 		play.Do("wait 0.3");
@@ -93,7 +83,7 @@ public class ComponentTests {
 	[Fact]
 	public void PathRecordMarksEveryTwelveUnitsAndPrintsThePaths() {
 		Play play = Play.Battle();
-		GameObject recorder = Thing("recorder", Vector3.zero, typeof(PathRecord));
+		GameObject recorder = Play.Thing("recorder", Vector3.zero, typeof(PathRecord));
 		play.Do("wait 0.1");
 		recorder.transform.position = new Vector3(0, 0, 13);
 		play.Do("wait 0.1");
@@ -119,10 +109,10 @@ public class ComponentTests {
 		CombatTests.Move(enemy, Play.Game.car.transform.position + new Vector3(0, 0, 1000));
 		play.Do("wait 0.1");
 		Assert.False(tag.renderer.enabled);
-		Basetag baseTag = Thing("basetag", Vector3.zero, typeof(Basetag)).GetComponent<Basetag>();
+		Basetag baseTag = Play.Thing("basetag", Vector3.zero, typeof(Basetag)).GetComponent<Basetag>();
 		baseTag.icon = new Texture2D { name = "baseIcon" };
 		baseTag.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 400;
-		Flagtag flagTag = Thing("flagtag", Camera.main.transform.position + Camera.main.transform.forward * 10, typeof(Flagtag)).GetComponent<Flagtag>();
+		Flagtag flagTag = Play.Thing("flagtag", Camera.main.transform.position + Camera.main.transform.forward * 10, typeof(Flagtag)).GetComponent<Flagtag>();
 		flagTag.icon = new Texture2D { name = "flagIcon" };
 		play.Do("wait 0.02");
 		Assert.Contains("Image: baseIcon", GUI.LastPass);
@@ -130,7 +120,7 @@ public class ComponentTests {
 		flagTag.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 30;
 		play.Do("wait 0.02");
 		Assert.Contains("Image: flagIcon", GUI.LastPass);
-		Thing("outline", Vector3.zero, typeof(OutlineText));
+		Play.Thing("outline", Vector3.zero, typeof(OutlineText));
 		play.Do("wait 0.02");
 		Assert.Equal(1, GUI.LastPass.Count(l => l.StartsWith("Label: hi")));
 		play.Do("wait 0.02");
@@ -140,39 +130,29 @@ public class ComponentTests {
 }
 
 public class PhysicsComponentTests {
-	static GameObject Thing(string name, Vector3 at, params System.Type[] components) {
-		GameObject go = null;
-		Engine.Build(() => {
-			go = new GameObject(name);
-			go.transform.position = at;
-			foreach (System.Type t in components) go.AddComponent(t);
-		});
-		return go;
-	}
-
 	[Fact]
 	public void FloatSinySleepAndTheSelfDestructingObjects() {
 		Play play = Play.Battle();
-		GameObject water = Thing("lake", new Vector3(500, 5, 0), typeof(BoxCollider));
+		GameObject water = Play.Thing("lake", new Vector3(500, 5, 0), typeof(BoxCollider));
 		water.layer = 19;
 		water.collider.size = new Vector3(50, 0.1f, 50);
-		GameObject floater = Thing("floater", new Vector3(500, 7, 0), typeof(Rigidbody), typeof(Float));
+		GameObject floater = Play.Thing("floater", new Vector3(500, 7, 0), typeof(Rigidbody), typeof(Float));
 		floater.rigidbody.useGravity = false;
 		play.Do("wait 0.02");
 		// Ten times the height above the water's surface (the top of its collider).
 		Assert.Equal((7 - 5.05f) * 10 * Engine.FrameStep, floater.rigidbody.velocity.y, 3);
-		GameObject bobber = Thing("bobber", new Vector3(600, 7, 0), typeof(Rigidbody), typeof(siny));
+		GameObject bobber = Play.Thing("bobber", new Vector3(600, 7, 0), typeof(Rigidbody), typeof(siny));
 		bobber.rigidbody.useGravity = false;
 		bobber.rigidbody.mass = 2;
 		play.Do("wait 0.02");
 		Assert.Equal((2 * 5 + Mathf.Sin(10) * 10) / 2 * Engine.FrameStep, bobber.rigidbody.velocity.y, 3);
-		GameObject sleeper = Thing("sleeper", new Vector3(700, 7, 0), typeof(Rigidbody), typeof(SleepRB));
+		GameObject sleeper = Play.Thing("sleeper", new Vector3(700, 7, 0), typeof(Rigidbody), typeof(SleepRB));
 		play.Do("wait 0.5");
 		Assert.True(sleeper.rigidbody.IsSleeping());
 		Assert.Equal(7, sleeper.transform.position.y);
-		GameObject shortLived = Thing("shortLived", Vector3.zero, typeof(SelfDestruct));
+		GameObject shortLived = Play.Thing("shortLived", Vector3.zero, typeof(SelfDestruct));
 		shortLived.GetComponent<SelfDestruct>().lifespan = 1;
-		GameObject tire = Thing("tire", new Vector3(800, 1, 0), typeof(BlastTire));
+		GameObject tire = Play.Thing("tire", new Vector3(800, 1, 0), typeof(BlastTire));
 		play.Do("wait 0.9");
 		Assert.True(shortLived);
 		play.Do("wait 0.2");
@@ -187,18 +167,18 @@ public class PhysicsComponentTests {
 	public void CrashesSparkOnWallsButNotOnTheFloorAndTheGrinderTakesItsHits() {
 		Play play = Play.Battle();
 		Car car = Play.Game.car;
-		GameObject floor = Thing("floor", car.transform.position + new Vector3(0, -1.5f, 0), typeof(BoxCollider));
+		GameObject floor = Play.Thing("floor", car.transform.position + new Vector3(0, -1.5f, 0), typeof(BoxCollider));
 		floor.collider.size = new Vector3(10, 1, 10);
 		play.Do("wait 0.1");
 		Assert.Empty(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
-		GameObject wall = Thing("wall", car.transform.position + new Vector3(2, 0, 0), typeof(BoxCollider));
+		GameObject wall = Play.Thing("wall", car.transform.position + new Vector3(2, 0, 0), typeof(BoxCollider));
 		car.rigidbody.velocity = new Vector3(30, 0, 0);
 		play.Do("wait 0.02");
 		Assert.Single(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
 		Assert.Contains(car.GetComponents(typeof(AudioSource)).Cast<AudioSource>(), a => a.played.Count > 0);
 		play.Do("wait 1.1");
 		Assert.Empty(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == "spark(Clone)"));
-		GameObject grinder = Thing("grinder", car.transform.position + new Vector3(0, 0, 3), typeof(BoxCollider), typeof(Grinder));
+		GameObject grinder = Play.Thing("grinder", car.transform.position + new Vector3(0, 0, 3), typeof(BoxCollider), typeof(Grinder));
 		play.Do("wait 0.1");
 		Assert.DoesNotContain(Debug.Lines, line => line.StartsWith("grinder"));
 		play.NoErrors();
@@ -208,8 +188,8 @@ public class PhysicsComponentTests {
 	public void WaterSwapGlassTimerAndFindingObjectsByLayer() {
 		Play play = Play.Battle();
 		Car car = Play.Game.car;
-		GameObject near = Thing("nearWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
-		GameObject far = Thing("farWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
+		GameObject near = Play.Thing("nearWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
+		GameObject far = Play.Thing("farWater", new Vector3(0, -20, 0), typeof(MeshRenderer));
 		GameObject zone = null;
 		Engine.Build(() => {
 			zone = new GameObject("waterZone");
@@ -228,7 +208,7 @@ public class PhysicsComponentTests {
 		car.transform.position = new Vector3(0, 1, 0);
 		play.Do("wait 0.05");
 		Assert.False(near.renderer.enabled);
-		Thing("glass", Vector3.zero, typeof(GlassManager));
+		Play.Thing("glass", Vector3.zero, typeof(GlassManager));
 		play.Do("wait 1");
 		Assert.Equal(-1, GlassManager.timeToPlayAudio, 2);
 		Assert.Null(Game.FindGameObjectsWithLayer(23));

@@ -37,6 +37,17 @@ public class Play {
 	/// <summary>What the screen command prints now.</summary>
 	public string Screen() { output.GetStringBuilder().Clear(); host.Screen(); return output.ToString(); }
 
+	/// <summary>An object of the scene with those components, woken once it has them all.</summary>
+	public static GameObject Thing(string name, Vector3 at, params Type[] components) {
+		GameObject go = null;
+		Engine.Build(() => {
+			go = new GameObject(name);
+			go.transform.position = at;
+			foreach (Type t in components) go.AddComponent(t);
+		});
+		return go;
+	}
+
 	public static T Find<T>(string name) where T : Component { GameObject go = GameObject.Find(name); return go ? go.GetComponent<T>() : null; }
 	public static Game Game { get { return (Game)UnityEngine.Object.FindObjectOfType(typeof(Game)); } }
 
