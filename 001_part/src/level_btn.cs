@@ -94,7 +94,7 @@ public virtual IEnumerator OnMouseUp()
     trackNum = btnLevelNum;
     PlayerPrefs.SetInt("trackNum", trackNum);
     print("trackNum=" + trackNum);
-    print("Game.offsetLevelNum=" + Game.offsetLevelNum);
+    print("Preload.offsetLevelNum=" + Game.offsetLevelNum);
     print("LOADING:" + (trackNum + Game.offsetLevelNum));
     // The scene index is the track plus an offset. Track 2 with offset 3 loads scene 5.
     Application.LoadLevel(trackNum + Game.offsetLevelNum);

@@ -140,7 +140,7 @@ public class splash_btn_Continue : MonoBehaviour
             yield return new WaitForSeconds(0.04f);
         }
         print(RuntimeServices.op_Addition("trackNum=", trackNum));
-        print(RuntimeServices.op_Addition("Game.offsetLevelNum=", Game.offsetLevelNum));
+        print(RuntimeServices.op_Addition("Preload.offsetLevelNum=", Game.offsetLevelNum));
         print(RuntimeServices.op_Addition("LOADING:", (object)(trackNum + Game.offsetLevelNum)));
 
         // A nonzero gotoSceneNum set in the inspector overrides the saved track.
