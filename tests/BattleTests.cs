@@ -10,7 +10,9 @@ public class BattleTests {
 	public void TheHostCreatesTheMapsRoomAndSpawnsTheChosenCarOnTheSmallerTeam() {
 		Play play = Play.Battle();
 		Room room = PhotonNetwork.room;
+		Assert.Equal(MainMenu.pRoomName, room.name);
 		Assert.Equal(10, room.maxPlayers);
+		Assert.Equal(new[] { "levelName", "levelReq", "roomLogins", "roomNicknames" }, PhotonNetwork.GetRoomList()[0].customProperties.Keys.Cast<string>().OrderBy(k => k));
 		Assert.Equal("Forest", room.customProperties["levelName"]);
 		Assert.Equal(0, room.customProperties["levelReq"]);
 		Assert.Equal("blue", PhotonNetwork.player.customProperties["teamName"]);

@@ -29,7 +29,8 @@ public class LobbyTests {
 	public void CreatingARoomReadsTheLevelRequirementAndCountsTheLoadingToTheGarage() {
 		Play play = Play.Lobby();
 		phpLogin.curLevel = 7;
-		play.Do("type 3 007", "wait 0.1");
+		play.Do("type 2 My Room!", "type 3 007", "wait 0.1");
+		Assert.Equal("My Room", MainMenu.pRoomName);
 		Assert.Equal(7, MainMenu.pLevelReq);
 		Assert.Contains("TextArea: 7\n", play.Screen());
 		phpLogin.curLevel = 3;
