@@ -13,10 +13,9 @@ public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffer
 public class PhotonPlayer {
 	public int ID = -1;
 	public string name = "";
-	public readonly bool isLocal;
 	internal int lastViewNumber;
 	public Hashtable customProperties = new Hashtable();
-	public PhotonPlayer(bool isLocal, int id, string name) { this.isLocal = isLocal; ID = id; this.name = name; }
+	public PhotonPlayer(int id, string name) { ID = id; this.name = name; }
 	public bool isMasterClient { get { Room r = PhotonServer.RoomOf(this); return r != null && r.players.FirstOrDefault() == this; } }
 	public void SetCustomProperties(Hashtable props) { PhotonServer.Merge(customProperties, props); }
 	public override string ToString() { return "#" + ID.ToString("00") + " '" + name + "'"; }
@@ -65,7 +64,7 @@ public static class PhotonHashtableExtensions {
 public static class PhotonNetwork {
 	public static bool connected { get; private set; }
 	public static Room room { get; private set; }
-	public static PhotonPlayer player = new PhotonPlayer(true, -1, "");
+	public static PhotonPlayer player = new PhotonPlayer(-1, "");
 	public static string playerName { get { return player.name; } set { player.name = value; } }
 	public static string gameVersion;
 	public static double time { get { return Time.time; } }
@@ -180,7 +179,7 @@ public static class PhotonServer {
 		rooms.Clear(); sentToOthers.Clear(); offline = false;
 		typeof(PhotonNetwork).GetProperty("connected").SetValue(null, false);
 		typeof(PhotonNetwork).GetProperty("room").SetValue(null, null);
-		PhotonNetwork.player = new PhotonPlayer(true, -1, "");
+		PhotonNetwork.player = new PhotonPlayer(-1, "");
 	}
 
 	public static Room AddRoom(string name, int maxPlayers, Hashtable props, string[] propsListedInLobby) {
@@ -192,7 +191,7 @@ public static class PhotonServer {
 
 	/// <summary>Another client joins the room with these player properties.</summary>
 	public static PhotonPlayer AddPlayer(Room room, string name, Hashtable props) {
-		PhotonPlayer p = new PhotonPlayer(false, ++room.lastActor, name ?? "Player" + (++otherPlayerNames));
+		PhotonPlayer p = new PhotonPlayer(++room.lastActor, name ?? "Player" + (++otherPlayerNames));
 		if (props != null) Merge(p.customProperties, props);
 		room.players.Add(p);
 		if (room == PhotonNetwork.room) PhotonNetwork.Callback("OnPhotonPlayerConnected", p);

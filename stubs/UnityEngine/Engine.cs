@@ -36,7 +36,7 @@ namespace UnityEngine {
 
 		/// <summary>Clears the scene, runs the host's builder for that scene, then wakes its objects.</summary>
 		public static void LoadScene(int index) {
-			foreach (GameObject go in scene.ToList()) if (!go.transform.root.gameObject.keepOnLoad) DestroyNow(go);
+			foreach (GameObject go in scene.ToList()) DestroyNow(go);
 			scene.RemoveAll(g => g.destroyed);
 			Application.loadedLevel = index;
 			Application.loadedLevelName = Application.levelNames[index];

@@ -44,7 +44,7 @@ namespace UnityEngine {
 
 	public class GameObject : Object {
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelfFlag = true, keepOnLoad, isAsset;
+		internal bool activeSelfFlag = true, isAsset;
 		public int layer;
 		string tagName = "Untagged";
 		public string tag { get { return tagName; } set { tagName = value; } }
