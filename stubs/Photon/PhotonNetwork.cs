@@ -141,8 +141,6 @@ public static class PhotonNetwork {
 		return PhotonServer.InstantiateFor(player, prefabName, position, rotation);
 	}
 
-	public static void Destroy(GameObject go) { UnityEngine.Object.Destroy(go); }
-
 	/// <summary>Runs an [RPC] method of that name on the view's object, with the sender's info where it takes one.</summary>
 	internal static void Invoke(PhotonView view, PhotonPlayer sender, string methodName, object[] args) {
 		foreach (Component c in view.GetComponents(typeof(UnityEngine.MonoBehaviour))) {
