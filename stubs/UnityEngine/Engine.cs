@@ -261,7 +261,7 @@ namespace UnityEngine {
 		public static void Reset() {
 			scene.Clear(); pendingAwake.Clear(); coroutines.Clear(); delayedDestroys.Clear(); Errors.Clear();
 			pendingLevel = null; deferAwake = 0;
-			Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); Resources.Clear(); GUI.Reset(); Physics.Reset();
+			Time.Reset(); Random.Reset(); Input.Reset(); PlayerPrefs.DeleteAll(); Resources.Clear(); GUI.Reset(); Physics.Reset();
 			Application.Reset(); AudioListener.pause = false; AudioListener.volume = 1; Screen.Reset(); Camera.ResetMain();
 		}
 

@@ -92,6 +92,7 @@ namespace UnityEngine {
 	}
 
 	public static class GUILayoutUtility {
+		// Nothing is laid out here (no rendering): every element has one label's size.
 		public static Rect GetLastRect() { return new Rect(0, 0, 100, 20); }
 	}
 
