@@ -57,6 +57,19 @@ public class BattleTests {
 		Assert.True(GameObject.Find("StatsRedTeam/Kills").renderer.enabled);
 		play.NoErrors();
 	}
+
+	[Fact]
+	public void TheNetworkedRaceTitleJoinsItsRoomWithTheCarOnTheTracksPath() {
+		Play play = new Play("OffroadRage2").Do("click Play as Guest", "wait 0.5", "click NEW", "wait 2.5", "click btn_garage_Go", "wait 2.5");
+		Assert.Equal("Medieval", Application.loadedLevelName);
+		Assert.Equal(PhotonNetwork.player, Player.GetComponent<PhotonView>().owner);
+		// initPos takes the first point; resetToTrack then sets the player on point 1, the lowest it goes.
+		Assert.True(Vector3.Distance(((Point)Game.paths.points[1]).position, Player.transform.position) < 1);
+		string clock = Play.Find<TextMesh>("clockTxt").text;
+		play.Do("wait 2");
+		Assert.NotEqual(clock, Play.Find<TextMesh>("clockTxt").text);
+		play.NoErrors();
+	}
 }
 
 public class CombatTests {

@@ -107,19 +107,32 @@ public static class PhotonNetwork {
 	}
 
 	public static void CreateRoom(string roomName, bool isVisible, bool isOpen, int maxPlayers, Hashtable customRoomProperties, string[] propsToListInLobby) {
-		if (!connected || room != null || PhotonServer.rooms.Any(r => r.name == roomName)) { Callback("OnPhotonCreateRoomFailed"); return; }
-		Room r = PhotonServer.AddRoom(roomName, maxPlayers, customRoomProperties, propsToListInLobby);
-		r.visible = isVisible; r.open = isOpen;
-		Enter(r);
-		Callback("OnCreatedRoom");
-		Callback("OnJoinedRoom");
+		Answer(() => {
+			if (!connected || room != null || PhotonServer.rooms.Any(r => r.name == roomName)) { Callback("OnPhotonCreateRoomFailed"); return; }
+			Room created = PhotonServer.AddRoom(roomName, maxPlayers, customRoomProperties, propsToListInLobby);
+			created.visible = isVisible; created.open = isOpen;
+			Enter(created);
+			Callback("OnCreatedRoom");
+			Callback("OnJoinedRoom");
+		});
 	}
 
 	public static void JoinRoom(string roomName) {
-		Room r = PhotonServer.rooms.FirstOrDefault(x => x.name == roomName);
-		if (!connected || room != null || r == null || !r.open || r.players.Count >= r.maxPlayers) { Callback("OnPhotonJoinRoomFailed"); return; }
-		Enter(r);
-		Callback("OnJoinedRoom");
+		Answer(() => {
+			Room r = PhotonServer.rooms.FirstOrDefault(x => x.name == roomName);
+			if (!connected || room != null || r == null || !r.open || r.players.Count >= r.maxPlayers) { Callback("OnPhotonJoinRoomFailed"); return; }
+			Enter(r);
+			Callback("OnJoinedRoom");
+		});
+	}
+
+	/// <summary>The server's answer to a request, dispatched by the handler object on a later frame, as PUN's is.</summary>
+	static void Answer(Action answer) {
+		PhotonServer.incoming.Enqueue(answer);
+		if (!UnityEngine.Object.FindObjectOfType(typeof(PhotonHandler))) new GameObject("PhotonMono").AddComponent<PhotonHandler>();
+	}
+	class PhotonHandler : UnityEngine.MonoBehaviour {
+		void Update() { while (PhotonServer.incoming.Count > 0) PhotonServer.incoming.Dequeue()(); }
 	}
 
 	static void Enter(Room r) {
@@ -166,6 +179,7 @@ public static class PhotonNetwork {
 /// <summary>The server's side: what other clients do, for the host and tests.</summary>
 public static class PhotonServer {
 	internal static readonly List<Room> rooms = new List<Room>();
+	internal static readonly Queue<Action> incoming = new Queue<Action>();
 	/// <summary>The RPCs this client sent to other clients: view ID, method, arguments.</summary>
 	public static readonly List<KeyValuePair<string, object[]>> sentToOthers = new List<KeyValuePair<string, object[]>>();
 	/// <summary>The server cannot be reached (connecting fails).</summary>
@@ -174,7 +188,7 @@ public static class PhotonServer {
 
 	public static void Reset() {
 		if (PhotonNetwork.room != null) PhotonNetwork.room.players.Remove(PhotonNetwork.player);
-		rooms.Clear(); sentToOthers.Clear(); offline = false;
+		rooms.Clear(); incoming.Clear(); sentToOthers.Clear(); offline = false;
 		typeof(PhotonNetwork).GetProperty("connected").SetValue(null, false);
 		typeof(PhotonNetwork).GetProperty("room").SetValue(null, null);
 		PhotonNetwork.player = new PhotonPlayer(-1, "");
