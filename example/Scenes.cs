@@ -28,7 +28,7 @@ namespace Example {
 			else if (name == "LevelSelect") LevelSelect(cam);
 			else if (name == "Garage") Garage();
 			else if (name != "Splash") Map(name, cam);
-			if (!IsRaceTitle) Photon(name != "Splash" && name != "Garage");
+			if (!IsRaceTitle) Photon(name != "Garage");
 			// Last, so the cars of a track have tagged themselves when Game.Awake looks for them.
 			Game g = new GameObject("Game").AddComponent<Game>();
 			// The camera's script runs after Game's: its pan follows the mode Game.Start sets.
@@ -65,10 +65,10 @@ namespace Example {
 			return cam;
 		}
 
-		static void Photon(bool inMap) {
+		static void Photon(bool withManager) {
 			GameObject photon = Obj("Photon", null, typeof(PhotonView), typeof(MainMenu), typeof(phpLogin), typeof(ChatVik));
 			photon.GetComponent<PhotonView>().viewID = 1;
-			if (!inMap) return;
+			if (!withManager) return;
 			GameManager manager = photon.AddComponent<GameManager>();
 			manager.bgResults = Tex("bgResults");
 			manager.playerPrefabs = new Transform[5];

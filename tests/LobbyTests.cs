@@ -98,7 +98,7 @@ public class LobbyTests {
 	}
 
 	[Fact]
-	public void FindTabListsPlayersByTheStartOfTheirNameAndLogoutDisconnects() {
+	public void FindTabListsPlayersByTheStartOfTheirNameAndLogoutBringsTheLoginBack() {
 		Play play = Play.Lobby(() => {
 			OtherRoom("Bobs", "Suburbs", 0, 2, 10, "Bob,Alice,");
 			OtherRoom("Full", "Forest", 0, 9, 10, "bobby,");
@@ -112,9 +112,12 @@ public class LobbyTests {
 		Assert.Equal("Garage", Application.loadedLevelName);
 		Assert.Equal("Suburbs", MainMenu.chosenMapName);
 		play.Do("click LOBBY", "wait 0.1", "click LOGOUT", "wait 0.1");
-		Assert.False(PhotonNetwork.connected);
 		Assert.False(phpLogin.logged);
-		Assert.Contains("TextArea: ...Connecting...", play.Screen());
+		play.Do("wait 2");
+		Assert.Contains("Please Login or Create a New Account", play.Screen());
+		play.Do("click Play as Guest", "wait 0.5");
+		Assert.True(PhotonNetwork.connected);
+		Assert.Contains("Button: NEW", play.Screen());
 		play.NoErrors();
 	}
 }
