@@ -210,22 +210,23 @@ public class RoundTests {
 		Car car = Player;
 		PhotonPlayer eve = PhotonServer.AddPlayer(PhotonNetwork.room, "Eve", new Hashtable { { "teamName", "red" }, { "killsWon", "4" }, { "flagsWon", "0" }, { "honorPoints", "10" } });
 		car.killsWon = 1; car.flagsWon = 1;
-		Play.Game.teamBlueFlags = 1;
+		Play.Game.teamBlueKills = 5; Play.Game.teamRedKills = 4;
 		GameManager manager = Play.Find<GameManager>("Photon");
 		manager.setMyCustomProp("killsWon", "1");
 		manager.setMyCustomProp("flagsWon", "1");
 		play.Do("wait 21");
 		Assert.Equal("resetBattle", Play.Game.mode);
 		string screen = play.Screen();
-		Assert.Contains("Label: Team BLUE Wins! (x2 XP)", screen);
+		Assert.Contains("Label: BLUE Won most Kills! (x2 XP)", screen);
 		// Sorted by XP earned (doubled for the winners); the total adds the player's honour points.
-		Assert.Matches("Label: #1. Guest [0-9]+:\n  Label: 1\n  Label: 1\n  Label: \\+12\n  Label: 18\n  Label: 0\n  Label: #2. Eve:\n  Label: 0\n  Label: 4\n  Label: \\+4\n  Label: 14\n  Label: 0\n", screen);
-		// The honour points are added as the round ends, before the winner is decided.
-		Assert.Equal(6, phpLogin.honorPoints);
+		Assert.Matches("Label: #1. Guest [0-9]+:\n  Label: 1\n  Label: 1\n  Label: \\+12\n  Label: 24\n  Label: 0\n  Label: #2. Eve:\n  Label: 0\n  Label: 4\n  Label: \\+4\n  Label: 14\n  Label: 0\n", screen);
+		// Won on kills alone: the winners' points are doubled too, and put in the player's properties to save.
+		Assert.Equal(12, phpLogin.honorPoints);
+		Assert.Equal("12", PhotonNetwork.player.customProperties["honorPoints"]);
 		Assert.Contains("Label: Next Round In: ", screen);
 		play.Do("wait 10.5");
 		Assert.Equal("battle", Play.Game.mode);
-		Assert.Equal(0, Play.Game.teamBlueFlags);
+		Assert.Equal(0, Play.Game.teamBlueKills);
 		Assert.Equal(0, car.killsWon);
 		Assert.Matches("00:1[0-9]", Play.Find<TextMesh>("clockTxt").text);
 		play.NoErrors();

@@ -938,9 +938,6 @@ public class Game : MonoBehaviour {
 				
 					dropAllFlags();
 				
-				car.gameObject.SendMessage("addMyHonorPoints");
-				print("-- ADDED HONOR POINTS --");
-				
 				if ((Transform) Camera.main.transform.FindChild("MGlogo"))
 					((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=true;
 				
@@ -978,6 +975,9 @@ public class Game : MonoBehaviour {
 				}
 				
 				resultsMsg = teamText;
+				
+				car.gameObject.SendMessage("addMyHonorPoints");
+				print("-- ADDED HONOR POINTS --");
 				
 				car.startFreezeMode();
 				
