@@ -223,7 +223,7 @@ namespace Example {
 				Resources.Add("Rocket_cannon", RocketPrefab("Rocket_cannon"));
 				for (int n = 1; n <= 5; n++) Resources.Add("car" + n, CarPrefab("car" + n, n, "car", true));
 				// What the levels' streamed bundles hold: the level's model and its music.
-				foreach (string map in new[] { "Forest", "City", "Suburbs", "Halloween", "Mars" }) {
+				foreach (string map in new[] { "Forest", "City", "Suburbs", "Halloween", "Mars", "Medieval" }) {
 					GameObject model = Obj(map, null);
 					for (int n = 0; n < 3; n++) Obj("block" + n, model.transform, new Vector3(n * 100, 0, 50), typeof(MeshRenderer));
 					Resources.Add(map, model);
