@@ -107,7 +107,8 @@ namespace Example {
 		static void RaceSplash(GameObject cam) {
 			Transform menu = Obj("menu", cam.transform, new Vector3(0, 0, 2)).transform;
 			Obj("splash_btn_NewGame", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_NewGame));
-			Obj("splash_btn_Continue", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_Continue));
+			// Continue opens the level select, with the tracks unlocked so far.
+			Obj("splash_btn_Continue", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_Continue)).GetComponent<splash_btn_Continue>().gotoSceneNum = Names().IndexOf("LevelSelect");
 			Obj("splash_btn_FullVersion", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_FullVersion));
 			Obj("splash_btn_mute", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(splash_btn_mute));
 			Obj("btn_fullscreen", menu, typeof(MeshRenderer), typeof(BoxCollider), typeof(btn_fullscreen));

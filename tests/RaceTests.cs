@@ -29,16 +29,17 @@ public class RaceTests {
 	}
 
 	[Fact]
-	public void ContinueIsGreyedOutUntilATrackIsUnlockedThenLoadsTheSavedTrack() {
+	public void ContinueIsGreyedOutUntilATrackIsUnlockedThenOpensTheLevelSelectOrTheSavedTrack() {
 		Play play = new Play(Title).Do("click splash_btn_Continue", "wait 1");
 		Assert.Equal(Color.grey, GameObject.Find("splash_btn_Continue").renderer.material.color);
 		Assert.Equal("Splash", Application.loadedLevelName);
-		play = new Play(Title, () => { PlayerPrefs.SetInt("unlockLevel", 1); PlayerPrefs.SetInt("trackNum", 1); }).Do("click splash_btn_Continue", "wait 1.5");
-		Assert.Equal("Lakeside", Application.loadedLevelName);
-		play = new Play(Title, () => PlayerPrefs.SetInt("unlockLevel", 1));
-		Play.Find<splash_btn_Continue>("splash_btn_Continue").gotoSceneNum = 2;
-		play.Do("click splash_btn_Continue", "wait 1.5");
+		play = new Play(Title, () => PlayerPrefs.SetInt("unlockLevel", 2)).Do("click splash_btn_Continue", "wait 1.5");
 		Assert.Equal("LevelSelect", Application.loadedLevelName);
+		Assert.False(GameObject.Find("level_btn2").transform.Find("lock").gameObject.activeSelf);
+		play = new Play(Title, () => { PlayerPrefs.SetInt("unlockLevel", 1); PlayerPrefs.SetInt("trackNum", 1); });
+		Play.Find<splash_btn_Continue>("splash_btn_Continue").gotoSceneNum = 0;
+		play.Do("click splash_btn_Continue", "wait 1.5");
+		Assert.Equal("Lakeside", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -132,7 +133,7 @@ public class TrackTests {
 	}
 
 	[Fact]
-	public void CrossingTheFinishEndsTheRaceAndLapsCountWhenThereAreMore() {
+	public void CrossingTheFinishEndsTheRaceShowsRankAndTimeAndUnlocksTheNextTrack() {
 		Play play = RaceTests.Racing();
 		Car car = Player;
 		Play.Game.totalLaps = 2;
@@ -150,6 +151,10 @@ public class TrackTests {
 		play.Do("wait 0.2");
 		Assert.Equal("finish", Play.Game.mode);
 		Assert.True(finishScreen.localPosition.y > y);
+		string screen = play.Screen();
+		Assert.Contains("TextMesh txt_finish_rank: " + Play.Find<TextMesh>("txt_rank").text, screen);
+		Assert.Contains("TextMesh txt_finish_time: " + Play.Find<TextMesh>("clockTxt").text, screen);
+		Assert.Equal(2, PlayerPrefs.GetInt("unlockLevel"));
 		play.NoErrors();
 	}
 

@@ -1015,6 +1015,12 @@ public class Game : MonoBehaviour {
 					if(Boo.Lang.Runtime.RuntimeServices.ToBool(multiplayerMode)) {					
 							print("TODO:  show results!");
 							if(finishBox) finishBox.finish();
+					} else {
+						showChildren(screen_finish, true);
+						if(txt_finish_rank && txt_rank) txt_finish_rank.text = txt_rank.text;
+						if(txt_finish_time && clockTxt) txt_finish_time.text = clockTxt.text;
+						if(trackNum < totalTracks && unlockLevel <= trackNum) unlockLevel = trackNum+1;
+						PlayerPrefs.SetInt("unlockLevel", unlockLevel);
 					}
 				}
 				break;
