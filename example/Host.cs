@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Example {
@@ -46,6 +47,7 @@ namespace Example {
 				GUI.Type(n, rest.Substring(words[1].Length).TrimStart());
 				Engine.Frame();
 				if (GUI.TypePending) { output.WriteLine("no text field " + n); GUI.Type(0, null); }
+				else Engine.Frame(); // the pass that shows the text taken
 				break;
 			}
 			case "key": Hold(Input.Parse(words[1]), Seconds(words, 2, 0)); break;
@@ -82,10 +84,21 @@ namespace Example {
 			GUI.Click(text, n);
 			for (int i = 0; i < 3 && GUI.ClickPending; i++) Engine.Frame();
 			if (GUI.ClickPending) { output.WriteLine("no button or object: " + text); GUI.Click(null); }
+			else Engine.Frame(); // the pass that shows the click's result
+		}
+
+		static readonly string[] mouseMessages = { "OnMouseEnter", "OnMouseDown", "OnMouseUp", "OnMouseExit", "OnMouseOver" };
+		static bool Clickable(GameObject go) {
+			return go.activeInHierarchy && go.renderer && go.renderer.enabled && go.collider && go.collider.enabled
+				&& go.GetComponents(typeof(MonoBehaviour)).Any(b => mouseMessages.Any(m => b.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null));
 		}
 
 		public void Screen() {
 			output.WriteLine("== scene " + Application.loadedLevel + " " + Application.loadedLevelName);
+			string[] clickable = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(Clickable).Select(g => g.name).ToArray();
+			if (clickable.Length > 0) output.WriteLine("  Objects to click: " + string.Join(", ", clickable));
+			Game game = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
+			if (game && game.car) output.WriteLine("  Car: at " + game.car.transform.position + ", speed " + game.car.rigidbody.velocity.magnitude.ToString("F1", CultureInfo.InvariantCulture) + " m/s");
 			foreach (string item in GUI.LastPass) output.WriteLine("  " + item.Replace("\n", "\\n"));
 			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>())
 				if (t.renderer && t.renderer.enabled && t.text.Length > 0) output.WriteLine("  TextMesh " + t.name + ": " + t.text.Replace("\n", "\\n"));

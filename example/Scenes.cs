@@ -136,7 +136,9 @@ namespace Example {
 				Text("Kills", stats.transform); Text("Flags", stats.transform);
 			}
 			Text("txt_staticInfo", t);
-			Text("txt_paused", t).gameObject.active = false;
+			TextMesh paused = Text("txt_paused", t);
+			paused.text = "PAUSED";
+			paused.gameObject.active = false;
 			Obj("MGlogo", t, typeof(MeshRenderer));
 			Text("infoTxt", t).transform.localPosition = new Vector3(0, 1, 5);
 			Text("clockTxt", t);
