@@ -10,6 +10,8 @@ using UnityEngine;
 namespace Example {
 	public class Host {
 		readonly TextWriter output;
+		/// <summary>What a click on a scene object sends, in order.</summary>
+		static readonly string[] mouseMessages = { "OnMouseEnter", "OnMouseDown", "OnMouseUp", "OnMouseExit" };
 
 		public Host(TextWriter output) { this.output = output; }
 
@@ -75,7 +77,7 @@ namespace Example {
 			if (!GUI.LastPass.Contains("Button: " + text)) {
 				GameObject target = GameObject.Find(text);
 				if (target) {
-					foreach (string message in new[] { "OnMouseEnter", "OnMouseDown", "OnMouseUp", "OnMouseExit" })
+					foreach (string message in mouseMessages)
 						target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
 					Engine.Frame();
 					return;
@@ -87,7 +89,6 @@ namespace Example {
 			else Engine.Frame(); // the pass that shows the click's result
 		}
 
-		static readonly string[] mouseMessages = { "OnMouseEnter", "OnMouseDown", "OnMouseUp", "OnMouseExit", "OnMouseOver" };
 		static bool Clickable(GameObject go) {
 			return go.activeInHierarchy && go.renderer && go.renderer.enabled && go.collider && go.collider.enabled
 				&& go.GetComponents(typeof(MonoBehaviour)).Any(b => mouseMessages.Any(m => b.GetType().GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null));
