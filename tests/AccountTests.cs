@@ -17,9 +17,10 @@ public class WithWebServer : IDisposable {
 		probe.Stop();
 		server = new Server(port);
 		Environment.SetEnvironmentVariable("WWW_SERVER", "http://127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("SHARED_SECRET", Server.SharedSecret);
 	}
 
-	public void Dispose() { server.Dispose(); Environment.SetEnvironmentVariable("WWW_SERVER", null); }
+	public void Dispose() { server.Dispose(); Environment.SetEnvironmentVariable("WWW_SERVER", null); Environment.SetEnvironmentVariable("SHARED_SECRET", null); }
 }
 
 public class AccountTests : WithWebServer {
@@ -54,6 +55,11 @@ public class AccountTests : WithWebServer {
 		play.Do("wait 1.1");
 		Assert.Contains("Label: Level: 2     XP: 120    (need: 105)", play.Screen());
 		Assert.Equal(2, Game.curPlayerLevel);
+		// The secret is the setting's, not the code's: another one is refused.
+		Environment.SetEnvironmentVariable("SHARED_SECRET", "another");
+		play = new Play().Do("type 2 bob", "type 3 secret", "click Sign In", "wait 0.1");
+		Assert.Contains("Servers are offline for maintenance!", play.Screen());
+		Environment.SetEnvironmentVariable("SHARED_SECRET", Server.SharedSecret);
 		server.Dispose();
 		play = new Play().Do("type 2 bob", "type 3 secret", "click Sign In", "wait 0.1");
 		Assert.Contains("Servers are offline for maintenance!", play.Screen());

@@ -76,8 +76,9 @@ public class ComponentTests {
 		play.Do("wait 0.1");
 		lodCity.forceUpdate = true;
 		play.Do("wait 0.3");
-		Assert.False(far.activeSelf);
-		Assert.True(near.activeSelf);
+		Assert.False(far.renderer.enabled);
+		Assert.True(far.activeSelf);
+		Assert.True(near.renderer.enabled);
 	}
 
 	[Fact]
@@ -136,11 +137,11 @@ public class PhysicsComponentTests {
 		GameObject water = Play.Thing("lake", new Vector3(500, 5, 0), typeof(BoxCollider));
 		water.layer = 19;
 		water.collider.size = new Vector3(50, 0.1f, 50);
-		GameObject floater = Play.Thing("floater", new Vector3(500, 7, 0), typeof(Rigidbody), typeof(Float));
+		GameObject floater = Play.Thing("floater", new Vector3(500, 4, 0), typeof(Rigidbody), typeof(Float));
 		floater.rigidbody.useGravity = false;
 		play.Do("wait 0.02");
-		// Ten times the height above the water's surface (the top of its collider).
-		Assert.Equal((7 - 5.05f) * 10 * Engine.FrameStep, floater.rigidbody.velocity.y, 3);
+		// Ten times the depth below the water's surface (the top of its collider), upward.
+		Assert.Equal((5.05f - 4) * 10 * Engine.FrameStep, floater.rigidbody.velocity.y, 3);
 		GameObject bobber = Play.Thing("bobber", new Vector3(600, 7, 0), typeof(Rigidbody), typeof(siny));
 		bobber.rigidbody.useGravity = false;
 		bobber.rigidbody.mass = 2;

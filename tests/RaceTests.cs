@@ -168,9 +168,9 @@ public class TrackTests {
 		Assert.False(Play.Game.paused);
 		Assert.Equal(1, Time.timeScale);
 		play.Do("key m");
-		Assert.Equal(1, AudioListener.volume);
-		play.Do("key m");
 		Assert.True(AudioListener.pause);
+		play.Do("key m");
+		Assert.Equal(1, AudioListener.volume);
 		play.Do("key escape", "wait 0.1");
 		Assert.Equal("Splash", Application.loadedLevelName);
 	}

@@ -105,6 +105,7 @@ public class GameManager : Photon.MonoBehaviour
             {
                 print("Load Splash!");
                 Application.LoadLevel("Splash");
+                return;
             }
         }
 

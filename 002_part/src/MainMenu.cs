@@ -541,9 +541,8 @@ public class MainMenu : MonoBehaviour {
 			string webdata = www.text;
 			// The server reply is split on '~' into one entry per player.
 			leaders = webdata.Split("~"[0]);
-			
-			www.Dispose();
 		}
+		www.Dispose();
 	}
 	
 	
@@ -563,8 +562,8 @@ public class MainMenu : MonoBehaviour {
 			newsText = www.error + "\n(Sorry)\n Cannot connect at this time.\nPlease try again later.";
 		} else {
 			newsText = www.text;
-			www.Dispose();
 		}
+		www.Dispose();
 	}
 	
 	IEnumerator waitForConnect() {

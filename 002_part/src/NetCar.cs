@@ -194,10 +194,11 @@ public class NetCar : Photon.MonoBehaviour {
 			if (tdiff < 15) {
 				return; 
 			} 
-			tlfw=Time.time;
 		}
+		tlfw=Time.time;
 		
 		Car winningCar = g.getCarNamed(winningCarName);
+		if (!winningCar) return;
 		if (winningCar == g.car) {
 			print ("WARNING: receiving RPCflagWon, but i am the winner!  ABORTing");
 			return;
@@ -220,7 +221,7 @@ public class NetCar : Photon.MonoBehaviour {
 	}
 	[RPC] void RPCshowFire(string carFiring_Name) {
 		Car carFiring = g.getCarNamed(carFiring_Name);
-		if (carFiring != g.car) { // we already triggered showFire on our own game when doDamage is called.
+		if (carFiring && carFiring != g.car) { // we already triggered showFire on our own game when doDamage is called.
 			carFiring.gun.showFire(null, null); // fire on real/remote car
 		}
 	}
@@ -240,6 +241,7 @@ public class NetCar : Photon.MonoBehaviour {
 		}
 	}
 	[RPC] void RPCselfDestruct(string carName, string msg) {
+		if (!g.getCarNamed(carName)) return;
 		msg = g.getCarNamed(carName).nickname+" "+msg;
 		if(string.Equals(g.mode, "battle")) {
 			g.inform(msg, 1);

@@ -32,7 +32,7 @@ public class phpLogin : MonoBehaviour
 	public static string phpPath = "https://games.example/games/"+Game.title+"/php/";
 	public static string URL_playerUpdate = phpPath + "playerUpdate.php";
 	public static string URL_getLeaders = phpPath + "getLeaders.php";
-	public static string hash = "YOUR_SHARED_SECRET";	// this is a password used for communication, change it here, and in the php files
+	public static string hash { get { return System.Environment.GetEnvironmentVariable("SHARED_SECRET"); } }	// the password used for communication: the SHARED_SECRET setting, the same as in the php files
 	
 	
 	string guiMode = "login"; // this variable carries info about which form is shown
@@ -65,6 +65,7 @@ public class phpLogin : MonoBehaviour
 	private void showWelcome()
 	{
 		savedLogin = PlayerPrefs.GetString("savedLogin");
+		formText = string.Empty;
 		if (savedLogin !=null && savedLogin.Length>0)
 		{
 			formText = "Welcome back, "+savedLogin+"!"; 
@@ -129,7 +130,7 @@ public class phpLogin : MonoBehaviour
 				GUILayout.Label("Login ID:", GUILayout.Width(width/2));
 				formLogin = GUILayout.TextArea(formLogin,24);
 				formLogin = System.Text.RegularExpressions.Regex.Replace(formLogin,"[^a-zA-Z0-9 ]","");	// allow only alfanumeric characters
-				if (formLogin == "" && savedLogin !=null) formLogin = savedLogin;
+				if (formLogin == "" && savedLogin !=null) { formLogin = savedLogin; savedLogin = null; }
 				GUILayout.EndHorizontal();
 					
 				GUILayout.BeginHorizontal();
@@ -268,6 +269,7 @@ public class phpLogin : MonoBehaviour
 					yield return new WaitForSeconds(1);
 					logged = true;	//log in was successful
 					isGuest = false;
+					www.Dispose();
 					yield return true;
 					yield break;
 				}
@@ -312,9 +314,8 @@ public class phpLogin : MonoBehaviour
 			if (www.text == "accountAlreadyExists")	{ 
 				formText = "PROBLEM!\nThat Login ID already exists!\n(Please choose another)"; } 
 			// --------------------------------------------------------------
-			
-			www.Dispose(); 
 		}
+		www.Dispose(); 
 				
 		formPassword = string.Empty;
 	}

@@ -25,19 +25,22 @@ public class AudioStream : MonoBehaviour
 		yield return www;
 		this.req = www.assetBundle.LoadAsync(this.filename, typeof(AudioClip));
 		yield return this.req;
-		// Polls every 0.2 seconds in case the request or its asset is not ready after the yield.
+		// Polls every 0.2 seconds in case the request is not ready after the yield; a finished
+		// request without the clip ends here.
 		while (!this.req.isDone)
 		{
 			print(this.req.progress);
 			yield return new WaitForSeconds(0.2f);
 		}
-		while (!this.req.asset)
+		if (!this.req.asset)
 		{
 			print(this.req.asset);
-			yield return new WaitForSeconds(0.2f);
+			yield break;
 		}
 		print(this.src_audio + ":" + this.req + ":" + this.req.asset);
 		this.src_audio.clip = ((AudioClip)(this.req.asset));
+		// The clip stays loaded; the bundle is let go, so the level can load it again.
+		www.assetBundle.Unload(false);
 		this.src_audio.volume = 0.4f;
 		this.src_audio.loop = true;
 		print(this.src_audio.isPlaying + ":" + this.src_audio.clip);

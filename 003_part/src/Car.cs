@@ -922,9 +922,8 @@ public class Car : MonoBehaviour {
 					}
 					RaycastHit hitInfo = default(RaycastHit);
 					if (Physics.Raycast((Game.paths.points[pCurPathNum] as Point).position + new Vector3(0f, 10f, 0f), -Vector3.up, out hitInfo, float.PositiveInfinity)) {
-						// This reads g.water without a null check, so a car track with path points
-						// needs a water object.
-						if (hitInfo.point.y > g.water.transform.position.y + 1f) {
+						// With no water object every point is dry.
+						if (!g.water || hitInfo.point.y > g.water.transform.position.y + 1f) {
 							dryCount++;
 							if (dryCount > 10) {
 								break;
@@ -1325,6 +1324,7 @@ public class Car : MonoBehaviour {
 		}
 		switch (type) {
 		case "car":
+		case "tank":
 			// Idle cars with more than two wheels down and under 10 m/s are damped hard and
 			// stopped below 2 m/s. This keeps them from creeping on slopes.
 			if (throttle == 0f && steer == 0f && wheelsOnGround > 2 && !(rb.velocity.magnitude >= 10f)) {

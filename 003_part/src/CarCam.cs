@@ -94,7 +94,7 @@ public partial class CarCam : MonoBehaviour
       if (isUnderwater && tf.position.y > g.water.transform.position.y)
       {
         Quaternion waterRot = g.water.transform.rotation;
-        waterRot.z = 0;
+        waterRot.eulerAngles = new Vector3(waterRot.eulerAngles.x, waterRot.eulerAngles.y, 0);
         g.water.transform.rotation = waterRot;
         isUnderwater = false;
         RenderSettings.fogEndDistance = fogFar;

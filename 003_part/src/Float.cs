@@ -21,8 +21,8 @@ public class Float : MonoBehaviour {
                             -Vector3.up, out hit, 20, layerMask)){
 
             float distToPoint = hit.point.y;
-            // Force is ten times the height above the hit point, e.g. 0.5 above gives 5 upward.
-            float power = (tf.position.y - distToPoint ) * 10;
+            // Force is ten times the depth below the hit point, e.g. 0.5 below gives 5 upward.
+            float power = (distToPoint - tf.position.y ) * 10;
 
             rb.AddForce( new Vector3 ( 0, power, 0 ));
             print(power);

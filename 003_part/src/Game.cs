@@ -479,13 +479,11 @@ public class Game : MonoBehaviour {
 					
 					var y = UnityEngine.Random.Range(0,360);
 					var xtraRot = xtraObj.transform.rotation;
-					// These lines write raw quaternion components, not Euler degrees. 0..360 and
-					// 90 are not angles here.
-					xtraRot.y = y;
+					var xtraEuler = xtraRot.eulerAngles; xtraEuler.y = y; xtraRot.eulerAngles = xtraEuler;
 					xtraObj.transform.rotation = xtraRot;
 					var z = 90;
 					xtraRot = xtraObj.transform.rotation;
-					xtraRot.z = z;
+					xtraEuler = xtraRot.eulerAngles; xtraEuler.z = z; xtraRot.eulerAngles = xtraEuler;
 					xtraObj.transform.rotation = xtraRot;
 				}
 			}
@@ -1073,8 +1071,8 @@ public class Game : MonoBehaviour {
 		}
 
 		if(Input.GetKeyDown(KeyCode.M)) {
-			// muteLevel 1 means sound on and 0 means muted. The first M press sets the listener to
-			// full volume even though audio started audible.
+			// muteLevel 1 means sound on and 0 means muted; between presses it follows the listener, which
+			// the splash's mute button also sets.
 			if(muteLevel == 0) {
 				muteLevel = 1;
 				AudioListener.pause = false;
@@ -1084,6 +1082,8 @@ public class Game : MonoBehaviour {
 				AudioListener.pause = true;
 				AudioListener.volume = 0;
 			}
+		} else {
+			muteLevel = AudioListener.pause ? 0 : 1;
 		}
 		
 		if ( mode ==  "finish") {
@@ -1192,7 +1192,7 @@ public class Game : MonoBehaviour {
 			if(informTxt.transform.localScale.magnitude > 0.1f){
 				informTxt.transform.localScale = (informTxt.transform.localScale*0.9f);
 			}else{
-					Destroy(informTxt);
+					Destroy(informTxt.gameObject);
 					break;
 				}
 			yield return new WaitForSeconds(0.02f);

@@ -53,7 +53,7 @@ public partial class Gun : MonoBehaviour {
         // Tagging the car's own colliders makes the aim raycasts skip them, so the player never
         // aims at their own vehicle.
         for (int i = 0; i < cols.Length; i++) cols[i].tag = "ignoreAim";
-        if (!Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode) && !car.isPlayer)    // enemy
+        if (g != null && !Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode) && !car.isPlayer)    // enemy
         {
             firePower *= 0.7f;
             // Computer opponents fire slower at low unlock levels: level 0 gives t = 23, so 32 *
@@ -226,7 +226,7 @@ public partial class Gun : MonoBehaviour {
                 gravity = true;
                 // Cannon recoil moves the tip back to z = 0; the turret block below eases it back
                 // 10% of the gap per step to the z read in Start.
-                var ff = gunTip.transform.localPosition; ff.z = 0; gunTip.transform.localPosition = ff;
+                if (turret) { var ff = gunTip.transform.localPosition; ff.z = 0; gunTip.transform.localPosition = ff; }
             }
             rig = Instantiate(((GameObject)Resources.Load(missileP)).rigidbody, v, targetRot) as Rigidbody;
             var isFire = Instantiate(Resources.Load(gunP), transform.position + ray.direction * 4, targetRot) as GameObject;

@@ -39,10 +39,10 @@ public class LODcity : MonoBehaviour
 									// Bigger objects hide farther away: bounds extents of
 									// magnitude 10 hide beyond 400 + 80 = 480 units.
 									if (Vector3.Distance(m.position, camTf.position) > minDist+m.renderer.bounds.extents.magnitude * 8) {
-											((m.renderer)).active = false;
+											((m.renderer)).enabled = false;
 											UnityRuntimeServices.Update(modelIter, m);
 									}	else {
-											((m.renderer)).active = true;
+											((m.renderer)).enabled = true;
 											UnityRuntimeServices.Update(modelIter, m);
 									}
 							}

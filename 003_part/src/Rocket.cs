@@ -166,6 +166,7 @@ public class Rocket : MonoBehaviour {
             dist = (int) Vector3.Distance(tf.position , closestEnemy.tf.position);
             if(dist > prevDist)
                 StartCoroutine_Auto(explode());
+            prevDist = dist;
         }
         else {
             if(!g.car) return;
@@ -237,6 +238,7 @@ public class Rocket : MonoBehaviour {
                     // Single-player damage is negative and larger up close: at dist 2 with
                     // threshold 6 and coef 4 it is -5 - 16 = -21.
                     float dmg = -5 - ((explodeDistThresh-dist) * dmgCoef); 
+                    if(dmg > 0) dmg = 0;
                     if(Boo.Lang.Runtime.RuntimeServices.ToBool(g.multiplayerMode)){
                         // Multiplayer damage drops by one per unit of distance and is clamped so
                         // it never heals; teammates take none.

@@ -14,7 +14,7 @@ namespace WebServer {
 	public class Account { public string password, nickname, email; public int xp; }
 
 	public class Server : IDisposable {
-		/// <summary>The secret the game sends as "hash" (phpLogin.hash; "change it here, and in the php files").</summary>
+		/// <summary>The secret the game sends as "hash" (phpLogin.hash, from the game's SHARED_SECRET setting).</summary>
 		public const string SharedSecret = "YOUR_SHARED_SECRET";
 		public readonly ConcurrentDictionary<string, Account> accounts = new ConcurrentDictionary<string, Account>();
 		readonly HttpListener listener = new HttpListener();
