@@ -33,6 +33,8 @@ public class CameraTests {
 		play.Do("wait 0.5");
 		Assert.False(Play.Game.cam.isUnderwater);
 		Assert.Equal(far, RenderSettings.fogEndDistance);
+		// The water flipped below the surface is turned back.
+		Assert.Equal(1, Mathf.Abs(Play.Game.water.transform.rotation.w), 3);
 	}
 
 	[Fact]

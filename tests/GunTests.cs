@@ -56,6 +56,12 @@ public class GunTests {
 		play.Do("wait 1");
 		Assert.True(tip.localPosition.z > 1.4f);
 		play.NoErrors();
+		// A car without a turret fires shells too.
+		play = BattleIn(1);
+		Play.Game.car.gun.setType("cannon");
+		play.Do("mouse 0");
+		Assert.True(((Rocket)Object.FindObjectOfType(typeof(Rocket))).rigidbody.useGravity);
+		play.NoErrors();
 	}
 
 	[Fact]

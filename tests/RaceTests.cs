@@ -203,6 +203,9 @@ public class TrackTests {
 		Assert.True(enemy.isActive);
 		Point point = Game.paths.points[enemy.pCurPathNum] as Point;
 		Assert.True(Vector3.Distance(enemy.transform.position, point.position + new Vector3(0, 2, 0)) < 3);
+		// A track without water: every point is dry.
+		Play.Game.water = null;
+		car.pCurPathNum = 20;
 		car.transform.position = new Vector3(30, 0.7f, 60);
 		play.Do("key r");
 		Assert.True(Mathf.Abs(car.transform.position.x) < 1);
@@ -214,6 +217,37 @@ public class TrackTests {
 		Assert.Equal(20, car.transform.position.x);
 		play.Do("key up 0.8");
 		Assert.True(Mathf.Abs(car.transform.position.x) < 1);
+		play.NoErrors();
+	}
+
+	/// <summary>A rocket of the player's at that place, flying with that velocity, no gravity.</summary>
+	static Rocket PlayersRocket(Vector3 at, Vector3 velocity) {
+		Rigidbody rocket = (Rigidbody)Object.Instantiate(((GameObject)Resources.Load("Rocket_motorwars")).rigidbody, at, Quaternion.identity);
+		rocket.useGravity = false;
+		rocket.velocity = velocity;
+		Player.StartCoroutine(rocket.GetComponent<Rocket>().fire(Player));
+		return rocket.GetComponent<Rocket>();
+	}
+
+	[Fact]
+	public void ABlastFarOffDoesNoHarmAndALockedRocketBurstsAsItPassesItsTarget() {
+		Play play = RaceTests.Racing();
+		Car enemy = Play.Game.getEnemies().Cast<Car>().First();
+		enemy.rigidbody.isKinematic = true;
+		enemy.enabled = false;
+		enemy.transform.position = Player.transform.position + new Vector3(200, 0, 0);
+		// Outside the trigger radius but inside the damage area: no damage, and no healing either.
+		Rocket rocket = PlayersRocket(enemy.transform.position + new Vector3(0, 1, 20), Vector3.zero);
+		play.Do("wait 0.1");
+		enemy.health = 50;
+		rocket.StartCoroutine(rocket.explode());
+		play.Do("wait 0.02");
+		Assert.InRange(enemy.health, 40, 51);
+		// Flying by: it locks on inside the radius and bursts once it starts to move away.
+		rocket = PlayersRocket(enemy.transform.position + new Vector3(-20, 1, 4), new Vector3(40, 0, 0));
+		for (int i = 0; i < 100 && rocket.rigidbody.velocity != Vector3.zero; i++) play.Do("wait 0.02");
+		Assert.Equal(Vector3.zero, rocket.rigidbody.velocity);
+		Assert.True(Vector3.Distance(rocket.transform.position, enemy.transform.position) < 8);
 		play.NoErrors();
 	}
 }

@@ -71,6 +71,9 @@ public class VehicleTests {
 		play.Do("key right 1");
 		Assert.True(Mathf.DeltaAngle(0, tank.transform.eulerAngles.y) > 20);
 		Assert.True(Vector3.Distance(at, tank.transform.position) < 2);
+		at = tank.transform.position;
+		play.Do("key up 1");
+		Assert.True(Vector3.Distance(at, tank.transform.position) > 3);
 		Car jet = Vehicle("jet", new Vector3(-20, 20, 50));
 		Input.mousePosition = new Vector3(Screen.width, Screen.height / 2, 0);
 		play.Do("wait 1");
