@@ -11,7 +11,7 @@ public class Basetag : MonoBehaviour
 
 	public virtual void Awake () 
 	{
-			g = ((Game)(FindObjectOfType(typeof(Game))));
+			g = (Game)FindObjectOfType(typeof(Game));
 			tf = transform;
 			// Snaps to the parent's origin, then rises 10 units so the icon sits above the base.
 			tf.localPosition = new Vector3(0.0f,0.0f,0.0f);

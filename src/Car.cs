@@ -347,15 +347,15 @@ public class Car : MonoBehaviour {
 		}
 		sound = (SoundController)transform.GetComponent(typeof(SoundController));
 		if (!sound) {
-			MonoBehaviour.print("Car WARNING: No SoundController attached!");
+			print("Car WARNING: No SoundController attached!");
 		}
 		if (sound && isInCar) {
 			sound.init();
-			MonoBehaviour.print("Sound inited!");
+			print("Sound inited!");
 		} else {
-			MonoBehaviour.print("Sound ignored!");
+			print("Sound ignored!");
 		}
-		MonoBehaviour.print("-------------------------------");
+		print("-------------------------------");
 		if (tf.FindChild("gun")) {
 			gun = (Gun)tf.FindChild("gun").GetComponent(typeof(Gun));
 		}
@@ -364,7 +364,7 @@ public class Car : MonoBehaviour {
 		carVis = tf.FindChild("Body");
 		showChildren(carVis, true);
 		if (!carVis) {
-			MonoBehaviour.print("WARNING:  Car lacks a 'Body' - (no LOD swapping)");
+			print("WARNING:  Car lacks a 'Body' - (no LOD swapping)");
 		}
 		if (g) {
 			string groundType = g.groundType;
@@ -387,7 +387,7 @@ public class Car : MonoBehaviour {
 		}
 		if (isPlayer || isPickUp) {
 			if (!turboMeter && carCam.transform.FindChild("speedometer")) {
-				turboMeter = ((Transform)carCam.transform.FindChild("speedometer").transform.FindChild("Turbometer").transform.FindChild("TurbometerBubbles")).gameObject;
+				turboMeter = carCam.transform.FindChild("speedometer").transform.FindChild("Turbometer").transform.FindChild("TurbometerBubbles").gameObject;
 			}
 			if (type == "boat") {
 				Vector3 gravity = Physics.gravity;
@@ -398,11 +398,11 @@ public class Car : MonoBehaviour {
 			}
 		}
 		if (tf.FindChild("wakeSprayL")) {
-			wakeSprayL = ((Transform)tf.FindChild("wakeSprayL")).gameObject;
-			wakeSprayR = ((Transform)tf.FindChild("wakeSprayR")).gameObject;
+			wakeSprayL = tf.FindChild("wakeSprayL").gameObject;
+			wakeSprayR = tf.FindChild("wakeSprayR").gameObject;
 		}
 		if (tf.FindChild("HealthBar") != null) {
-			healthBar = ((Transform)tf.FindChild("HealthBar")).gameObject;
+			healthBar = tf.FindChild("HealthBar").gameObject;
 			healthBarGreenTF = healthBar.transform.FindChild("HealthGreen");
 		}
 	}
@@ -410,7 +410,7 @@ public class Car : MonoBehaviour {
 	public virtual void Start() {
 		snd = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
 		sndBoost = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
-		if ((bool)g && (bool)g.water) {
+		if (g && g.water) {
 			waterY = g.water.transform.position.y;
 			if (type == "boat") {
 				waterY += 0.4f;
@@ -428,7 +428,7 @@ public class Car : MonoBehaviour {
 		if (Application.loadedLevelName == "Halloween") {
 			((Light)tf.FindChild("HeadlightL").light).enabled = true;
 			((Light)tf.FindChild("HeadlightR").light).enabled = true;
-		} else if ((bool)tf.FindChild("HeadlightL")) {
+		} else if (tf.FindChild("HeadlightL")) {
 			((Light)tf.FindChild("HeadlightL").light).enabled = false;
 			((Light)tf.FindChild("HeadlightR").light).enabled = false;
 		}
@@ -447,20 +447,20 @@ public class Car : MonoBehaviour {
 			// The tank fills the four slots that Main sized from the front and rear lists. All
 			// tireGraphic fields point to wheel 0's graphic.
 			wheels[0] = new Wheel();
-			wheels[0].collider = (WheelCollider)((Transform)tf.FindChild("Collider_rolwheel_left_01")).GetComponent(typeof(WheelCollider));
-			wheels[0].wheelGraphic = (Transform)tf.FindChild("rolwheel_left_01");
+			wheels[0].collider = (WheelCollider)tf.FindChild("Collider_rolwheel_left_01").GetComponent(typeof(WheelCollider));
+			wheels[0].wheelGraphic = tf.FindChild("rolwheel_left_01");
 			wheels[0].tireGraphic = wheels[0].wheelGraphic;
 			wheels[1] = new Wheel();
-			wheels[1].collider = (WheelCollider)((Transform)tf.FindChild("Collider_rolwheel_right_01")).GetComponent(typeof(WheelCollider));
-			wheels[1].wheelGraphic = (Transform)tf.FindChild("rolwheel_right_01");
+			wheels[1].collider = (WheelCollider)tf.FindChild("Collider_rolwheel_right_01").GetComponent(typeof(WheelCollider));
+			wheels[1].wheelGraphic = tf.FindChild("rolwheel_right_01");
 			wheels[1].tireGraphic = wheels[0].wheelGraphic;
 			wheels[2] = new Wheel();
-			wheels[2].collider = (WheelCollider)((Transform)tf.FindChild("Collider_rolwheel_left_07")).GetComponent(typeof(WheelCollider));
-			wheels[2].wheelGraphic = (Transform)tf.FindChild("rolwheel_left_07");
+			wheels[2].collider = (WheelCollider)tf.FindChild("Collider_rolwheel_left_07").GetComponent(typeof(WheelCollider));
+			wheels[2].wheelGraphic = tf.FindChild("rolwheel_left_07");
 			wheels[2].tireGraphic = wheels[0].wheelGraphic;
 			wheels[3] = new Wheel();
-			wheels[3].collider = (WheelCollider)((Transform)tf.FindChild("Collider_rolwheel_right_07")).GetComponent(typeof(WheelCollider));
-			wheels[3].wheelGraphic = (Transform)tf.FindChild("rolwheel_right_07");
+			wheels[3].collider = (WheelCollider)tf.FindChild("Collider_rolwheel_right_07").GetComponent(typeof(WheelCollider));
+			wheels[3].wheelGraphic = tf.FindChild("rolwheel_right_07");
 			wheels[3].tireGraphic = wheels[0].wheelGraphic;
 			SetUpSkidmarks();
 			break;
@@ -525,25 +525,25 @@ public class Car : MonoBehaviour {
 		isPlayer = true;
 		optimized = false;
 		sound.init();
-		MonoBehaviour.print("TODO: play ignition sound!");
+		print("TODO: play ignition sound!");
 		stopFreezeMode();
 	}
 
 	public virtual void ejectPlayer() {
 		isPlayer = false;
-		MonoBehaviour.print("ejectPlayer:  TODO: play engine power-down sound!");
+		print("ejectPlayer:  TODO: play engine power-down sound!");
 		startFreezeMode();
 	}
 
 	public virtual void showChildren(GameObject obj, bool @bool) {
 		for (int i = 0; i < obj.transform.GetChildCount(); i++) {
 			Transform child = obj.transform.GetChild(i);
-			if ((bool)child.renderer) {
+			if (child.renderer) {
 				child.renderer.enabled = @bool;
 			}
 			for (int j = 0; j < child.transform.GetChildCount(); j++) {
 				Transform child2 = child.transform.GetChild(j);
-				if ((bool)child2.renderer) {
+				if (child2.renderer) {
 					child2.renderer.enabled = @bool;
 				}
 			}
@@ -554,17 +554,17 @@ public class Car : MonoBehaviour {
 		if (obj == null) {
 			return;
 		}
-		if ((bool)obj.renderer) {
+		if (obj.renderer) {
 			obj.renderer.enabled = @bool;
 		}
 		for (int i = 0; i < obj.transform.GetChildCount(); i++) {
 			Transform child = obj.transform.GetChild(i);
-			if ((bool)child.renderer) {
+			if (child.renderer) {
 				child.renderer.enabled = @bool;
 			}
 			for (int j = 0; j < child.transform.GetChildCount(); j++) {
 				Transform child2 = child.transform.GetChild(j);
-				if ((bool)child2.renderer) {
+				if (child2.renderer) {
 					child2.renderer.enabled = @bool;
 				}
 			}
@@ -602,17 +602,17 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void initPos() {
-		MonoBehaviour.print("initPos");
+		print("initPos");
 		// This local shadows the component's transform. In arena mode it is replaced by the spawn
 		// object's own transform.
 		Transform transform = new GameObject().transform;
-		if ((bool)GameObject.Find("dbcarpos")) {
+		if (GameObject.Find("dbcarpos")) {
 			dbMode = true;
 			transform.transform.position = GameObject.Find("dbcarpos").transform.position;
 			transform.transform.rotation = GameObject.Find("dbcarpos").transform.rotation;
 		} else if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena")) {
 			if (!GameObject.Find("spawnPos_" + teamName)) {
-				MonoBehaviour.print("initPos:WARNING:  no spawnPos_" + teamName + " found!  (ABORT)");
+				print("initPos:WARNING:  no spawnPos_" + teamName + " found!  (ABORT)");
 				return;
 			}
 			transform = GameObject.Find("spawnPos_" + teamName).transform;
@@ -671,7 +671,7 @@ public class Car : MonoBehaviour {
 		if (Extensions.get_length(wheelTransform.GetComponentsInChildren(typeof(Transform))) > 1) {
 			wheel.tireGraphic = wheelTransform.GetComponentsInChildren(typeof(Transform))[1].transform;
 		}
-		if (type != "car" && (bool)wheel.tireGraphic) {
+		if (type != "car" && wheel.tireGraphic) {
 			wheel.tireGraphic.renderer.enabled = false;
 		}
 		if (carTypeNum == 2 || carTypeNum == 5) {
@@ -732,8 +732,8 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void SetUpSkidmarks() {
-		if ((bool)skidmarks) {
-			skidmarks = (Skidmarks)UnityEngine.Object.Instantiate((UnityEngine.Object)skidmarks, new Vector3(0f, 0f, 0f), Quaternion.identity);
+		if (skidmarks) {
+			skidmarks = (Skidmarks)Instantiate(skidmarks, new Vector3(0f, 0f, 0f), Quaternion.identity);
 			skidSmoke = (ParticleEmitter)skidmarks.GetComponentInChildren(typeof(ParticleEmitter));
 			skidmarkTime = new float[4];
 			for (int i = 0; i < skidmarkTime.Length; i++) {
@@ -793,36 +793,36 @@ public class Car : MonoBehaviour {
 			rb.velocity = Vector3.zero;
 			rb.angularVelocity = Vector3.zero;
 		}
-		if ((bool)snd) {
+		if (snd) {
 			snd.PlayOneShot(snd_Explode);
 		} else {
-			MonoBehaviour.print("WARNING: no snd!");
+			print("WARNING: no snd!");
 		}
 		isActive = false;
 		// The respawn delay is in frames at 60 per second. Net enemies in multiplayer respawn on
 		// the next countdown step and stay hidden for 120 instead.
 		cGotoCheckpoint = (int)(60f * g.respawnDelay);
-		if ((bool)RuntimeServices.ToBool(g.multiplayerMode) && !isPlayer) {
+		if (RuntimeServices.ToBool(g.multiplayerMode) && !isPlayer) {
 			cGotoCheckpoint = 1;
 			cHideMe = 120;
 		}
 		if (type == "boat") {
 			cGotoCheckpoint = 110;
 		}
-		UnityEngine.Object.Instantiate(fx_explode, tf.position, Quaternion.identity);
+		Instantiate(fx_explode, tf.position, Quaternion.identity);
 		// Wheels is built as GameObject[] in Start, so the cast is valid after Start. No tires fly
 		// off when the car is underwater.
 		if (!RuntimeServices.EqualityOperator(Wheels, null) && Wheels.Length != 0 && carTypeNum > 0 && isUnderWater == 0) {
 			GameObject[] wheelObjects = (GameObject[])Wheels;
 			for (int i = 0; i < wheelObjects.Length; i++) {
-				Rigidbody tire = (Rigidbody)UnityEngine.Object.Instantiate(BlastTire, wheelObjects[i].transform.position + new Vector3(0f, 1f, 0f), Quaternion.identity);
+				Rigidbody tire = (Rigidbody)Instantiate(BlastTire, wheelObjects[i].transform.position + new Vector3(0f, 1f, 0f), Quaternion.identity);
 				tire.AddForce((tire.transform.position - transform.position) * 900f);
 				tire.AddForce(UnityEngine.Random.onUnitSphere * 1000f);
 				tire.velocity += rb.velocity;
 			}
 		}
 		setVisible(false);
-		if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena") && (bool)flagAttached) {
+		if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena") && flagAttached) {
 			flagAttached.drop();
 			flagAttached = null;
 		}
@@ -861,14 +861,14 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void gotoCheckpoint() {
-		MonoBehaviour.print("gotoCheckpoint");
+		print("gotoCheckpoint");
 		cGotoCheckpoint = 0;
 		if (carTypeNum == 0) {
 			return;
 		}
 		rb.velocity = Vector3.zero;
 		rb.angularVelocity = Vector3.zero;
-		if ((bool)GameObject.Find("respawn1")) {
+		if (GameObject.Find("respawn1")) {
 			for (int i = 1; i < 999; i++) {
 				GameObject respawn = GameObject.Find("respawn" + i);
 				if (!respawn) {
@@ -900,7 +900,7 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void resetToTrack() {
-		if ((bool)rb) {
+		if (rb) {
 			rb.velocity = Vector3.zero;
 			rb.angularVelocity = Vector3.zero;
 		}
@@ -1154,7 +1154,7 @@ public class Car : MonoBehaviour {
 					if (throttle != 0f && !(rb.velocity.magnitude >= 3f)) {
 						cStuckframes++;
 						if (cStuckframes > 30) {
-							MonoBehaviour.print("STUCK");
+							print("STUCK");
 							cStuckframes = 0;
 							resetToTrack();
 						}
@@ -1189,7 +1189,7 @@ public class Car : MonoBehaviour {
 					isUnderWater++;
 					if (isUnderWater == 1) {
 						snd.PlayOneShot(snd_Splash);
-						UnityEngine.Object.Instantiate(fx_splash, tf.position, Quaternion.identity);
+						Instantiate(fx_splash, tf.position, Quaternion.identity);
 					}
 					if ((type == "car" || type == "jet") && !isNetEnemy) {
 						addHealth(0f - waterDmg * Time.deltaTime);
@@ -1206,7 +1206,7 @@ public class Car : MonoBehaviour {
 		// -100 always takes health to 0 or below, so an active car explodes. The netSelfDestruct
 		// message is sent only for a networked player.
 		addHealth(-100f);
-		if (isPlayer && (bool)RuntimeServices.ToBool(g.multiplayerMode) && carTypeNum > 0 && (bool)GetComponent("NetCar")) {
+		if (isPlayer && RuntimeServices.ToBool(g.multiplayerMode) && carTypeNum > 0 && GetComponent("NetCar")) {
 			gameObject.SendMessage("netSelfDestruct", msg);
 		}
 	}
@@ -1217,12 +1217,12 @@ public class Car : MonoBehaviour {
 		}
 		// isInFront and distToCam are computed for every car. The AI cars use them to switch
 		// between the proxy and the full body.
-		if (UnityEngine.Camera.main.transform.InverseTransformPoint(tf.position).z > 0f) {
+		if (Camera.main.transform.InverseTransformPoint(tf.position).z > 0f) {
 			isInFront = true;
 		} else {
 			isInFront = false;
 		}
-		distToCam = Vector3.Distance(tf.position, UnityEngine.Camera.main.transform.position);
+		distToCam = Vector3.Distance(tf.position, Camera.main.transform.position);
 		if (carTypeNum == 0) {
 			return;
 		}
@@ -1276,7 +1276,7 @@ public class Car : MonoBehaviour {
 			// than 16 m/s.
 			if (isOnWater == 1 && !(rb.velocity.y >= -16f)) {
 				snd.PlayOneShot(snd_Splash);
-				UnityEngine.Object.Instantiate(fx_splash, tf.position, Quaternion.identity);
+				Instantiate(fx_splash, tf.position, Quaternion.identity);
 			}
 			Vector3 angularVelocity = rb.angularVelocity;
 			angularVelocity.y = steer * 2.5f;
@@ -1367,7 +1367,7 @@ public class Car : MonoBehaviour {
 				mousePosition.x = Mathf.Clamp(mousePosition.x, 0f, 728f);
 				mousePosition.y = Mathf.Clamp(mousePosition.y, 0f, 500f);
 				float turnSpeed = 2f;
-				Vector3 target = UnityEngine.Camera.main.ScreenPointToRay(mousePosition).GetPoint(1000f) + new Vector3(0f, 80f, 0f);
+				Vector3 target = Camera.main.ScreenPointToRay(mousePosition).GetPoint(1000f) + new Vector3(0f, 80f, 0f);
 				Quaternion q = Quaternion.LookRotation(target - tf.position);
 				Vector3 euler = q.eulerAngles;
 				euler.z = (0f - (mousePosition.x - (float)(Screen.width / 2))) * 0.2f;
@@ -1448,7 +1448,7 @@ public class Car : MonoBehaviour {
 				}
 				wfc.stiffness = 0.5f;
 				if (!Input.GetKey("x")) {
-					if ((bool)rb) {
+					if (rb) {
 						rb.velocity = rb.velocity * 0.98f;
 					}
 				}
@@ -1521,7 +1521,7 @@ public class Car : MonoBehaviour {
 				}
 				wheel.wheelVelo = rb.GetPointVelocity(hit.point);
 				wheel.groundSpeed = wheel.wheelGraphic.InverseTransformDirection(wheel.wheelVelo);
-				if ((bool)skidmarks && !(distToCam >= 300f)) {
+				if (skidmarks && !(distToCam >= 300f)) {
 					// The skid path runs at most about every 0.02 s per wheel while a mark is in
 					// progress. skidmarkTime collects the time between runs, and skidTimeStep uses
 					// it to lead the next mark along the velocity.
@@ -1583,7 +1583,7 @@ public class Car : MonoBehaviour {
 					// throttle it drops to 0, because 0.9 × (1 - 1) = 0.
 					wheel.wheelVelo = wheel.wheelVelo * (0.9f * (1f - throttle));
 				}
-				if ((bool)skidmarks) {
+				if (skidmarks) {
 					wheel.lastSkidmark = -1;
 				}
 			}
@@ -1868,12 +1868,12 @@ public class Car : MonoBehaviour {
 		// A flag touched before battle mode waits and polls every 0.2 s. The grab applies once
 		// battle starts, even if the car has left the trigger by then.
 		while (g.mode != "battle") {
-			MonoBehaviour.print("IGNORING grabFlag() until mode==battle");
+			print("IGNORING grabFlag() until mode==battle");
 			yield return new WaitForSeconds(0.2f);
 		}
 		if (!flag.attachedToBase) {
 			if (!flagAttached) {
-				MonoBehaviour.print("i have no flag attached, therefore i am grabbing " + enemyTeamName);
+				print("i have no flag attached, therefore i am grabbing " + enemyTeamName);
 				// The flag is attached to g.car, not this, so it assumes this is the local
 				// player's car. The trigger code above allows only the player.
 				flag.attachTo(g.car);
@@ -1889,8 +1889,8 @@ public class Car : MonoBehaviour {
 			// Captures wait for battle mode, the same way grabs do.
 			yield return new WaitForSeconds(0.2f);
 		}
-		if ((bool)flagAttached) {
-			MonoBehaviour.print(teamName + " i do have a flag attached, therefore i am claiming " + enemyTeamName);
+		if (flagAttached) {
+			print(teamName + " i do have a flag attached, therefore i am claiming " + enemyTeamName);
 			flagAttached.attachTo(@base);
 			flagAttached = null;
 			SendMessage("flagWon");
@@ -1901,7 +1901,7 @@ public class Car : MonoBehaviour {
 		pCurLap++;
 		pcPathsMetCurLap = 0;
 		pCurPathNum = 0;
-		MonoBehaviour.print(gameObject + ": newLap: " + pCurLap);
+		print(gameObject + ": newLap: " + pCurLap);
 		if (isPlayer) {
 			if (pCurLap > g.totalLaps) {
 				finishLine();
@@ -1912,7 +1912,7 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void finishLine() {
-		MonoBehaviour.print("finishLine()");
+		print("finishLine()");
 		cFreezeMode = 999999;
 		StartCoroutine(g.setMode("finish"));
 	}

@@ -11,7 +11,7 @@ public class Flagtag : MonoBehaviour
 
 	public virtual void Awake () 
 	{
-			g = ((Game)(FindObjectOfType(typeof(Game))));
+			g = (Game)FindObjectOfType(typeof(Game));
 			tf = transform;
 	}
 

@@ -228,7 +228,7 @@ public class Game : MonoBehaviour {
 		// track 1. On menu scenes it can be zero or negative.
 		trackNum = Application.loadedLevel-offsetLevelNum;
 		
-		cam = (CarCam)((Camera)Camera.main).GetComponent(typeof(CarCam));
+		cam = (CarCam)Camera.main.GetComponent(typeof(CarCam));
 		
 		if ( GameObject.Find("infoTxt"))
 			infoTxt = (TextMesh)GameObject.Find("infoTxt").GetComponent(typeof(TextMesh));
@@ -236,18 +236,18 @@ public class Game : MonoBehaviour {
 			clockTxt = (TextMesh)GameObject.Find("clockTxt").GetComponent(typeof(TextMesh));
 		
 		if(sponsor == null){
-			if ((Transform)cam.transform.FindChild("AgameLogo_plain")){
-			((Transform)cam.transform.FindChild("AgameLogo_plain")).gameObject.active = false;			
+			if (cam.transform.FindChild("AgameLogo_plain")){
+			cam.transform.FindChild("AgameLogo_plain").gameObject.active = false;			
 			}
 		}
 		
 		
-		if ((Transform)cam.transform.FindChild("Menu_Btn2_Continue")){
-			screen_Continue = ((Transform)cam.transform.FindChild("Menu_Btn2_Continue")).gameObject;
+		if (cam.transform.FindChild("Menu_Btn2_Continue")){
+			screen_Continue = cam.transform.FindChild("Menu_Btn2_Continue").gameObject;
 			
 		}
-		if ((Transform)cam.transform.FindChild("screen_bg")){
-			screen_bg = ((Transform)cam.transform.FindChild("screen_bg")).gameObject;
+		if (cam.transform.FindChild("screen_bg")){
+			screen_bg = cam.transform.FindChild("screen_bg").gameObject;
 			
 		}
 		
@@ -258,39 +258,39 @@ public class Game : MonoBehaviour {
 			print("1 car.isInCar="+car.isInCar);
 		}
 		
-		if ((Transform)Camera.main.transform.FindChild("screen_finish")){
-			screen_finish = ((Transform)Camera.main.transform.FindChild("screen_finish")).gameObject;
+		if (Camera.main.transform.FindChild("screen_finish")){
+			screen_finish = Camera.main.transform.FindChild("screen_finish").gameObject;
 		}
 		
-		if ((Transform)Camera.main.transform.FindChild("screen_finish_completed")){
-			screen_finish_completed = ((Transform)Camera.main.transform.FindChild("screen_finish_completed")).gameObject;
+		if (Camera.main.transform.FindChild("screen_finish_completed")){
+			screen_finish_completed = Camera.main.transform.FindChild("screen_finish_completed").gameObject;
 		}
 		
 		if(screen_finish){
-			if ((Transform)screen_finish.transform.FindChild("txt_finish_rank"))
-				txt_finish_rank = (TextMesh)((Transform)screen_finish.transform.FindChild("txt_finish_rank")).gameObject.GetComponent(typeof(TextMesh));
-			if ((Transform)screen_finish.transform.FindChild("txt_finish_time"))
-				txt_finish_time = (TextMesh)((Transform)screen_finish.transform.FindChild("txt_finish_time")).gameObject.GetComponent(typeof(TextMesh));
+			if (screen_finish.transform.FindChild("txt_finish_rank"))
+				txt_finish_rank = (TextMesh)screen_finish.transform.FindChild("txt_finish_rank").gameObject.GetComponent(typeof(TextMesh));
+			if (screen_finish.transform.FindChild("txt_finish_time"))
+				txt_finish_time = (TextMesh)screen_finish.transform.FindChild("txt_finish_time").gameObject.GetComponent(typeof(TextMesh));
 		}
 		
-		if ((Transform)Camera.main.transform.FindChild("txt_staticInfo"))
-			txt_staticInfo = (TextMesh)((Transform)Camera.main.transform.FindChild("txt_staticInfo")).gameObject.GetComponent(typeof(TextMesh));
+		if (Camera.main.transform.FindChild("txt_staticInfo"))
+			txt_staticInfo = (TextMesh)Camera.main.transform.FindChild("txt_staticInfo").gameObject.GetComponent(typeof(TextMesh));
 		
-		if ((Transform)Camera.main.transform.FindChild("txt_rank"))
-			txt_rank = (TextMesh)((Transform)Camera.main.transform.FindChild("txt_rank")).gameObject.GetComponent(typeof(TextMesh));
+		if (Camera.main.transform.FindChild("txt_rank"))
+			txt_rank = (TextMesh)Camera.main.transform.FindChild("txt_rank").gameObject.GetComponent(typeof(TextMesh));
 		
-		if (lang ==  "portugeuse" && (Transform)Camera.main.transform.FindChild("instTxt1")) {
-			var instTxt1 = (TextMesh)((Transform)Camera.main.transform.FindChild("instTxt1")).gameObject.GetComponent(typeof(TextMesh));
+		if (lang ==  "portugeuse" && Camera.main.transform.FindChild("instTxt1")) {
+			var instTxt1 = (TextMesh)Camera.main.transform.FindChild("instTxt1").gameObject.GetComponent(typeof(TextMesh));
 			instTxt1.text = "M - Mute";
-			var instTxt2 = (TextMesh)((Transform)instTxt1.transform.FindChild("instTxt2")).gameObject.GetComponent(typeof(TextMesh));
+			var instTxt2 = (TextMesh)instTxt1.transform.FindChild("instTxt2").gameObject.GetComponent(typeof(TextMesh));
 			instTxt2.text = "P - Pausa";
-			var instTxt3 = (TextMesh)((Transform)instTxt1.transform.FindChild("instTxt3")).gameObject.GetComponent(typeof(TextMesh));
+			var instTxt3 = (TextMesh)instTxt1.transform.FindChild("instTxt3").gameObject.GetComponent(typeof(TextMesh));
 			instTxt3.text = "ESC - Sair";
 		}
-		if (Boo.Lang.Runtime.RuntimeServices.ToBool(multiplayerMode) && (Transform) Camera.main.transform.FindChild("StatsRedTeam")) {
+		if (Boo.Lang.Runtime.RuntimeServices.ToBool(multiplayerMode) && Camera.main.transform.FindChild("StatsRedTeam")) {
 			
-			showChildren(((Transform) Camera.main.transform.FindChild("StatsRedTeam")).gameObject, false);
-			showChildren(((Transform) Camera.main.transform.FindChild("StatsBlueTeam")).gameObject, false);
+			showChildren(Camera.main.transform.FindChild("StatsRedTeam").gameObject, false);
+			showChildren(Camera.main.transform.FindChild("StatsBlueTeam").gameObject, false);
 		}
 		
 		water = GameObject.Find("water");
@@ -345,7 +345,7 @@ public class Game : MonoBehaviour {
 	public virtual void exitCar() {
 		// Exiting with no vehicle only logs a message, so the on-foot state is not touched twice.
 		if (!drivingCar) {
-			MonoBehaviour.print("WARNING: trying to exit a null drivingCar!");
+			print("WARNING: trying to exit a null drivingCar!");
 			return;
 		}
 		
@@ -383,7 +383,7 @@ public class Game : MonoBehaviour {
 	public virtual Car getCarNamed(String nameID)
 	{
 		if (car == null) {
-			MonoBehaviour.print("getCarNamed"+nameID+"  WARNING: g.car is VOID!");
+			print("getCarNamed"+nameID+"  WARNING: g.car is VOID!");
 			return null;
 		}
 		// The player's own car is checked before enemies, so an enemy sharing the player's name is
@@ -400,7 +400,7 @@ public class Game : MonoBehaviour {
 			}
 		}
 		
-		MonoBehaviour.print("WARNING:  could not find car named:"+nameID);
+		print("WARNING:  could not find car named:"+nameID);
 		return null;
 	}
 	public virtual Car getCarByID(object playerID)
@@ -436,8 +436,8 @@ public class Game : MonoBehaviour {
 		
 		print("Game.Start trackNum="+trackNum+" unlockLevel="+unlockLevel+"  paths:"+paths);
 		
-		if ((Transform)cam.transform.FindChild("LensFlare"))
-			((LensFlare)((Transform)cam.transform.FindChild("LensFlare")).GetComponent("LensFlare")).active = false;
+		if (cam.transform.FindChild("LensFlare"))
+			((LensFlare)cam.transform.FindChild("LensFlare").GetComponent("LensFlare")).active = false;
 		
 		
 		// Markers are placed only on tracks from index 2 up and only when the path has points.
@@ -450,12 +450,10 @@ public class Game : MonoBehaviour {
 			for( n = 0; n < paths.points.length-3; n+=3){
 				point = paths.points[n] as Point;
 				
-				GameObject marker1 = null;
-				marker1 = (GameObject)Instantiate(trkMarker, point.position, point.rotation);
+				GameObject marker1 = (GameObject)Instantiate(trkMarker, point.position, point.rotation);
 				marker1.transform.position += marker1.transform.right*40;
 				
-				GameObject marker2 = null;
-				marker2 = (GameObject)Instantiate(trkMarker, point.position, point.rotation);
+				GameObject marker2 = (GameObject)Instantiate(trkMarker, point.position, point.rotation);
 				marker2.transform.position -= marker2.transform.right*40;
 
 			}
@@ -468,22 +466,18 @@ public class Game : MonoBehaviour {
 					point = paths.points[n] as Point;
 
 
-					GameObject xtraObj = null;
-					xtraObj = (GameObject)Instantiate(trkObstacle, point.position, Quaternion.identity);
+					GameObject xtraObj = (GameObject)Instantiate(trkObstacle, point.position, Quaternion.identity);
 					xtraObj.transform.position += xtraObj.transform.right*(UnityEngine.Random.value*2-2);
 
-					var h = xtraObj.transform.position.y + 1;
 					var xtraPos = xtraObj.transform.position;
-					xtraPos.y = h;
+					xtraPos.y += 1;
 					xtraObj.transform.position = xtraPos;
 					
-					var y = UnityEngine.Random.Range(0,360);
 					var xtraRot = xtraObj.transform.rotation;
-					var xtraEuler = xtraRot.eulerAngles; xtraEuler.y = y; xtraRot.eulerAngles = xtraEuler;
+					var xtraEuler = xtraRot.eulerAngles; xtraEuler.y = UnityEngine.Random.Range(0,360); xtraRot.eulerAngles = xtraEuler;
 					xtraObj.transform.rotation = xtraRot;
-					var z = 90;
 					xtraRot = xtraObj.transform.rotation;
-					xtraEuler = xtraRot.eulerAngles; xtraEuler.z = z; xtraRot.eulerAngles = xtraEuler;
+					xtraEuler = xtraRot.eulerAngles; xtraEuler.z = 90; xtraRot.eulerAngles = xtraEuler;
 					xtraObj.transform.rotation = xtraRot;
 				}
 			}
@@ -502,11 +496,9 @@ public class Game : MonoBehaviour {
 			finishBox.transform.position = finishPos;
 
 			//add extra props and decorations on finish line:
-			GameObject banner = null;
-			banner = (GameObject)Instantiate(this.banner, finishBox.transform.position, finishBox.transform.rotation);
-			var bannerPosY = banner.transform.position.y-15;
+			GameObject banner = (GameObject)Instantiate(this.banner, finishBox.transform.position, finishBox.transform.rotation);
 			var bannerPos = banner.transform.position;
-			bannerPos.y=bannerPosY;
+			bannerPos.y -= 15;
 			banner.transform.position = bannerPos;
 
 		}
@@ -535,7 +527,7 @@ public class Game : MonoBehaviour {
 			car = (Car)Instantiate(dbCar, GameObject.Find("dbcarpos").transform.position, GameObject.Find("dbcarpos").transform.rotation);
 			car.isPlayer=true;
 			car.initPos();
-			cam.target = ((Car)car).rigidbody;
+			cam.target = car.rigidbody;
 			StartBattle();
 		}
 		
@@ -543,7 +535,7 @@ public class Game : MonoBehaviour {
 			car = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
 			car.isPlayer=true;
 			car.initPos();
-			cam.target = ((Car)car).rigidbody;
+			cam.target = car.rigidbody;
 
 			var carBy = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
 			carBy.isPlayer=true;
@@ -588,17 +580,17 @@ public class Game : MonoBehaviour {
 		// The speedometer visibility above is set even when the call aborts for being already in
 		// battle.
 		if( mode == "battle"){
-			MonoBehaviour.print("WARNING: startBattle() called while battle is current mode!  ABORTing");
+			print("WARNING: startBattle() called while battle is current mode!  ABORTing");
 			return;
 		}
 		
-			MonoBehaviour.print("Game: StartBattle()");
+			print("Game: StartBattle()");
 			
-			if ((Transform)cam.transform.FindChild("logo_quadaria"))
-				((Transform)cam.transform.FindChild("logo_quadaria")).gameObject.active =false;
+			if (cam.transform.FindChild("logo_quadaria"))
+				cam.transform.FindChild("logo_quadaria").gameObject.active =false;
 			
-			if ((Transform)cam.transform.FindChild("LensFlare"))
-				((LensFlare)((Transform)cam.transform.FindChild("LensFlare")).GetComponent("LensFlare")).active = true;
+			if (cam.transform.FindChild("LensFlare"))
+				((LensFlare)cam.transform.FindChild("LensFlare").GetComponent("LensFlare")).active = true;
 			
 			StartCoroutine(setMode("battle"));
 		
@@ -607,7 +599,7 @@ public class Game : MonoBehaviour {
 	public virtual void  resetBattle (){
 		
 		if(mode == "resetBattle"){
-			MonoBehaviour.print("WARNING:resetRound() called while round is already current mode!  ABORTing");
+			print("WARNING:resetRound() called while round is already current mode!  ABORTing");
 			return;
 		}
 		
@@ -620,7 +612,7 @@ public class Game : MonoBehaviour {
 		car.stopFreezeMode();
 		showChildren(txt_staticInfo.gameObject, false);
 		
-		MonoBehaviour.print("NEXT ROUND!!! beginNextBattle() ");
+		print("NEXT ROUND!!! beginNextBattle() ");
 		resetRound();
 		// Stats and clock are reset only after resetRound has started the new battle mode.
 		car.gameObject.SendMessage("resetBattleStats");	
@@ -628,12 +620,12 @@ public class Game : MonoBehaviour {
 	}
 	
 	public virtual void  resetRound (){
-		MonoBehaviour.print("resetRound");
+		print("resetRound");
 
 		// This refuses to restart while a battle is already running. Calling it from battle mode
 		// is therefore a no-op, and the flags are not reset.
 		if(mode == "battle"){
-			MonoBehaviour.print("WARNING:resetRound() called while round is already current mode!  ABORTing");
+			print("WARNING:resetRound() called while round is already current mode!  ABORTing");
 			return;
 		}
 		
@@ -648,7 +640,7 @@ public class Game : MonoBehaviour {
 	public virtual IEnumerator  startRace (){
 
 		if(mode ==  "race"){
-			MonoBehaviour.print("WARNING:StartRace() called while race is already current mode!  ABORTing");
+			print("WARNING:StartRace() called while race is already current mode!  ABORTing");
 			yield break;
 		}
 		StartCoroutine(setMode("race"));
@@ -696,7 +688,7 @@ public class Game : MonoBehaviour {
 					clockTxt.text=clockVal;
 				}
 				
-				if ( (bool)txt_rank )
+				if ( txt_rank )
 					updateRankTxt();
 
 				// The clock and rank refresh every 0.05 s of scaled time. With the pause timescale
@@ -828,9 +820,9 @@ public class Game : MonoBehaviour {
 		switch(mode) {
 				
 			case "pan":{
-					if((Transform)Camera.main.transform.Find("MGlogo")){    	  
+					if(Camera.main.transform.Find("MGlogo")){    	  
 						if( !object.Equals(sponsor, "agame.com") )
-							((Transform)cam.transform.Find("MGlogo")).gameObject.active = false;
+							cam.transform.Find("MGlogo").gameObject.active = false;
 					}
 					
 					src_music.audio.clip = snd_ambient;
@@ -853,18 +845,18 @@ public class Game : MonoBehaviour {
 				{
 					gameActive=true;
 					
-					if((Transform)cam.transform.Find("MGlogo"))
-						((Transform)cam.transform.Find("MGlogo")).gameObject.active=false;
+					if(cam.transform.Find("MGlogo"))
+						cam.transform.Find("MGlogo").gameObject.active=false;
 					
 					showChildren(screen_title, false);
 					showChildren(screen_bg, false);
 					
-					if((Transform) Camera.main.transform.FindChild("StatsRedTeam")){
-						showChildren(((Transform) Camera.main.transform.FindChild("StatsRedTeam")).gameObject, true);
-						showChildren(((Transform) Camera.main.transform.FindChild("StatsBlueTeam")).gameObject, true);
+					if(Camera.main.transform.FindChild("StatsRedTeam")){
+						showChildren(Camera.main.transform.FindChild("StatsRedTeam").gameObject, true);
+						showChildren(Camera.main.transform.FindChild("StatsBlueTeam").gameObject, true);
 					}
 					
-					if((bool)src_music)
+					if(src_music)
 						src_music.audio.Play();
 
 					car.timeOfLastActivity = Time.time;
@@ -879,18 +871,18 @@ public class Game : MonoBehaviour {
 					showChildren(clockTxt.gameObject, true);
 					showChildren(txt_rank.gameObject, true);
 
-					if((Transform)cam.transform.Find("MGlogo"))
-						((Transform)cam.transform.Find("MGlogo")).gameObject.active=false;
+					if(cam.transform.Find("MGlogo"))
+						cam.transform.Find("MGlogo").gameObject.active=false;
 							
 					showChildren(screen_title, false);
 					showChildren(screen_bg, false);
 					
-					if((Transform) Camera.main.transform.FindChild("StatsRedTeam")){
-						showChildren(((Transform) Camera.main.transform.FindChild("StatsRedTeam")).gameObject, false);
-						showChildren(((Transform) Camera.main.transform.FindChild("StatsBlueTeam")).gameObject, false);
+					if(Camera.main.transform.FindChild("StatsRedTeam")){
+						showChildren(Camera.main.transform.FindChild("StatsRedTeam").gameObject, false);
+						showChildren(Camera.main.transform.FindChild("StatsBlueTeam").gameObject, false);
 					}
 					
-					if ((bool)snd_music){
+					if (snd_music){
 						src_music.audio.clip = snd_music;
 						src_music.audio.volume = musicVol;
 						src_music.loop = true;
@@ -905,8 +897,8 @@ public class Game : MonoBehaviour {
 				
 			case "flagCaptured": 
 				{
- 					if((Transform) Camera.main.transform.FindChild("MGlogo"))
-						((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=true;
+ 					if(Camera.main.transform.FindChild("MGlogo"))
+						Camera.main.transform.FindChild("MGlogo").gameObject.active=true;
 					
 					
 					print("flagCaptured thread:start FREEZE");
@@ -917,8 +909,8 @@ public class Game : MonoBehaviour {
 					print("flagCaptured thread:stop FREEZE");
 					
 					
-					if((Transform) Camera.main.transform.FindChild("MGlogo"))
-						((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=false;
+					if(Camera.main.transform.FindChild("MGlogo"))
+						Camera.main.transform.FindChild("MGlogo").gameObject.active=false;
 
 					if(mode != "flagCaptured"){
 						print("After the flagCaptured freezeMode, we are now in:"+mode+" mode, so we abort calling nextRound()");
@@ -936,13 +928,13 @@ public class Game : MonoBehaviour {
 				
 					dropAllFlags();
 				
-				if ((Transform) Camera.main.transform.FindChild("MGlogo"))
-					((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=true;
+				if (Camera.main.transform.FindChild("MGlogo"))
+					Camera.main.transform.FindChild("MGlogo").gameObject.active=true;
 				
 				showChildren(screen_bg, true);
 				
-				showChildren(((Transform) Camera.main.transform.FindChild("StatsRedTeam")).gameObject, true);
-				showChildren(((Transform) Camera.main.transform.FindChild("StatsBlueTeam")).gameObject, true);
+				showChildren(Camera.main.transform.FindChild("StatsRedTeam").gameObject, true);
+				showChildren(Camera.main.transform.FindChild("StatsBlueTeam").gameObject, true);
 				
 				
 				var teamText = "";
@@ -979,8 +971,8 @@ public class Game : MonoBehaviour {
 				
 				car.startFreezeMode();
 				
-				if((Transform) Camera.main.transform.FindChild("MGlogo"))
-					((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=true;
+				if(Camera.main.transform.FindChild("MGlogo"))
+					Camera.main.transform.FindChild("MGlogo").gameObject.active=true;
 
 				if(!string.IsNullOrEmpty(winningTeam) )
 					((FinishBox) GameObject.Find("BaseTeam-"+winningTeam).transform.FindChild("Fireworks").GetComponent(typeof(FinishBox))).activate();
@@ -998,8 +990,8 @@ public class Game : MonoBehaviour {
 					((FinishBox) GameObject.Find("BaseTeam-"+winningTeam).transform.FindChild("Fireworks").GetComponent(typeof(FinishBox))).reset();
 				
 				
-				if((Transform) Camera.main.transform.FindChild("MGlogo"))
-					((Transform) Camera.main.transform.FindChild("MGlogo")).gameObject.active=false;
+				if(Camera.main.transform.FindChild("MGlogo"))
+					Camera.main.transform.FindChild("MGlogo").gameObject.active=false;
 
 				car.stopFreezeMode();
 				// beginNextBattle calls resetRound, which starts "battle". That works here because
@@ -1028,7 +1020,7 @@ public class Game : MonoBehaviour {
 
 	public virtual void setPause(bool @bool) {
 		paused = @bool;
-		TextMesh txt_pause = (TextMesh)((Transform)Camera.main.transform.FindChild("txt_paused")).GetComponent(typeof(TextMesh));
+		TextMesh txt_pause = (TextMesh)Camera.main.transform.FindChild("txt_paused").GetComponent(typeof(TextMesh));
 		txt_pause.gameObject.active = @bool;
 
 		if (paused) {
@@ -1058,7 +1050,7 @@ public class Game : MonoBehaviour {
 			
 			
 			if(Input.GetKeyDown(KeyCode.P)){
-				TextMesh txt_pause = (TextMesh)((Transform)Camera.main.transform.FindChild("txt_paused")).GetComponent(typeof(TextMesh));
+				TextMesh txt_pause = (TextMesh)Camera.main.transform.FindChild("txt_paused").GetComponent(typeof(TextMesh));
 				if( !paused ) {
 					// Pausing is only allowed during play modes. Unpausing is allowed from any
 					// mode.
@@ -1092,16 +1084,14 @@ public class Game : MonoBehaviour {
 					// The finish panels slide up a fixed step each frame until they reach their
 					// rest heights, so the speed depends on the frame rate.
 					if( screen_finish.transform.localPosition.y < 0.26) {
-					var yy = screen_finish.transform.localPosition.y+0.04f;
 					var vec = screen_finish.transform.localPosition;
-						vec.y=yy;
+						vec.y += 0.04f;
 						screen_finish.transform.localPosition = vec;
 						
 						if(screen_finish_completed)
 						if( screen_finish_completed.transform.localPosition.y > -1) {   
-							yy = screen_finish_completed.transform.localPosition.y+0.20f;	
 							vec = screen_finish_completed.transform.localPosition;
-							vec.y=yy;
+							vec.y += 0.20f;
 							screen_finish_completed.transform.localPosition = vec;
 							
 						}

@@ -28,7 +28,7 @@ public class LOD : MonoBehaviour
 	
 	public virtual IEnumerator  Start ()
 	{
-		g = ((Game)(global::UnityEngine.Object.FindObjectOfType(typeof(Game))));
+		g = (Game)FindObjectOfType(typeof(Game));
 		tf = transform;
 		camTf = Camera.main.transform;
 		updateHideModels();
@@ -44,12 +44,7 @@ public class LOD : MonoBehaviour
 				IEnumerator models = UnityRuntimeServices.GetEnumerator(hideModels);
 				while (models.MoveNext())
 				{
-					object item = models.Current;
-					if (!(item is Transform))
-					{
-						item = RuntimeServices.Coerce(item, typeof(Transform));
-					}
-					Transform m = ((Transform)(item));
+					Transform m = (Transform)models.Current;
 					// A destroyed model aborts the pass. The list is rebuilt and forceUpdate makes
 					// the next tick, 0.2 seconds later, redo the pass.
 					if (!m)
@@ -61,23 +56,19 @@ public class LOD : MonoBehaviour
 					if (Vector3.Distance(m.position, camTf.position) <= this.minDist + m.renderer.bounds.extents.magnitude*LOD.threshold)
 					{
 						// A body found asleep is put back to sleep after its renderer is enabled.
-						if ((bool)m.gameObject.rigidbody && m.gameObject.rigidbody.IsSleeping())
+						if (m.gameObject.rigidbody && m.gameObject.rigidbody.IsSleeping())
 						{
 							m.renderer.enabled = true;
-							UnityRuntimeServices.Update(models, m);
 							m.gameObject.rigidbody.Sleep();
-							UnityRuntimeServices.Update(models, m);
 						}
 						else
 						{
 							m.renderer.enabled = true;
-							UnityRuntimeServices.Update(models, m);
 						}
 					}
 					else
 					{
 						m.renderer.enabled = false;
-						UnityRuntimeServices.Update(models, m);
 					}
 				}
 				// Camera movement is measured from the last completed pass, not from the last
@@ -95,42 +86,42 @@ public class LOD : MonoBehaviour
 	public virtual void  updateHideModels ()
 	{
 		hideModels = new UnityScript.Lang.Array();
-		if ((bool)tf.renderer)
+		if (tf.renderer)
 		{
 			hideModels.push(tf);
 		}
 		for (int i = 0; i < tf.childCount; i++)
 		{
 			Transform c = tf.GetChild(i);
-			if ((bool)c.renderer && c.renderer.enabled)
+			if (c.renderer && c.renderer.enabled)
 			{
 				hideModels.push(c);
 			}
 			for (int j = 0; j < c.childCount; j++)
 			{
 				Transform c2 = c.GetChild(j);
-				if ((bool)c2.renderer && c2.renderer.enabled)
+				if (c2.renderer && c2.renderer.enabled)
 				{
 					hideModels.push(c2);
 				}
 				for (int k = 0; k < c2.childCount; k++)
 				{
 					Transform c3 = c2.GetChild(k);
-					if ((bool)c3.renderer && c3.renderer.enabled)
+					if (c3.renderer && c3.renderer.enabled)
 					{
 						hideModels.push(c3);
 					}
 					for (int l = 0; l < c3.childCount; l++)
 					{
 						Transform c4 = c3.GetChild(l);
-						if ((bool)c4.renderer && c4.renderer.enabled)
+						if (c4.renderer && c4.renderer.enabled)
 						{
 							hideModels.push(c4);
 						}
 						for (int m = 0; m < c4.childCount; m++)
 						{
 							Transform c5 = c4.GetChild(m);
-							if ((bool)c5.renderer && c5.renderer.enabled)
+							if (c5.renderer && c5.renderer.enabled)
 							{
 								hideModels.push(c5);
 							}

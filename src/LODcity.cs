@@ -29,7 +29,7 @@ public class LODcity : MonoBehaviour
 									Transform m = (Transform)modelIter.Current;							
 									// A destroyed child fails this test, so the list is rebuilt
 									// and the whole pass reruns on the next tick.
-									if (!(((bool)m))) {
+									if (!m) {
 											updateHideModels();
 											forceUpdate = true;
 											break;
@@ -39,11 +39,9 @@ public class LODcity : MonoBehaviour
 									// Bigger objects hide farther away: bounds extents of
 									// magnitude 10 hide beyond 400 + 80 = 480 units.
 									if (Vector3.Distance(m.position, camTf.position) > minDist+m.renderer.bounds.extents.magnitude * 8) {
-											((m.renderer)).enabled = false;
-											UnityRuntimeServices.Update(modelIter, m);
+											m.renderer.enabled = false;
 									}	else {
-											((m.renderer)).enabled = true;
-											UnityRuntimeServices.Update(modelIter, m);
+											m.renderer.enabled = true;
 									}
 							}
 							

@@ -49,7 +49,7 @@ public class MouseLook : MonoBehaviour
 	public virtual void  Start ()
 	{
 		// Make the rigid body not change rotation
-		if ((bool)rigidbody)
+		if (rigidbody)
 		{
 			rigidbody.freezeRotation = true;
 		}

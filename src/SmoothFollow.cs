@@ -39,9 +39,8 @@ public virtual void LateUpdate()
     // This puts the camera distance units behind the target along the damped yaw only. The
     // target's pitch and roll are ignored.
     transform.position = transform.position - currentRotation * Vector3.forward * distance;
-    float newHeight = currentHeight;
     Vector3 position = transform.position;
-    position.y = newHeight;
+    position.y = currentHeight;
     transform.position = position;
     transform.LookAt(target);
 }

@@ -27,7 +27,7 @@ public class Stoplight : MonoBehaviour
 	public virtual void  Awake ()
 	{
 		// Start relies on this lookup; with no Game in the scene, g stays null and Start throws.
-		this.g = ((Game)(global::UnityEngine.Object.FindObjectOfType(typeof(Game))));
+		this.g = (Game)FindObjectOfType(typeof(Game));
 	}
 	
 	public virtual IEnumerator  Start ()
@@ -125,7 +125,7 @@ public class Stoplight : MonoBehaviour
 				{
 					this.snd.audio.PlayOneShot(this.snd_Go);
 					this.snd.audio.PlayOneShot(this.snd_Gunshot);
-					Game game = ((Game)(global::UnityEngine.Object.FindObjectOfType(typeof(Game))));
+					Game game = (Game)FindObjectOfType(typeof(Game));
 					game.StartCoroutine(game.startRace());
 				}
 			}
@@ -196,12 +196,12 @@ public class Stoplight : MonoBehaviour
 	
 	public virtual void  die ()
 	{
-		if ((bool)this.FlagGirl)
+		if (this.FlagGirl)
 		{
 			// The flag girl outlives the light by one second.
-			global::UnityEngine.Object.Destroy(this.FlagGirl.gameObject, 1f);
+			Destroy(this.FlagGirl.gameObject, 1f);
 		}
-		global::UnityEngine.Object.Destroy(this.gameObject);
+		Destroy(this.gameObject);
 	}
 	
 	public virtual void  FixedUpdate ()
@@ -215,18 +215,16 @@ public class Stoplight : MonoBehaviour
 		// from y 0.
 		if (cCount >= 3)
 		{
-			float z = this.transform.localPosition.z - 0.1f;
 			Vector3 pos = this.transform.localPosition;
-			pos.z = z;
+			pos.z -= 0.1f;
 			this.transform.localPosition = pos;
 		}
 		else
 		{
 			if (this.transform.localPosition.y > -0.8f)
 			{
-				float y = this.transform.localPosition.y - 0.1f;
 				Vector3 pos = this.transform.localPosition;
-				pos.y = y;
+				pos.y -= 0.1f;
 				this.transform.localPosition = pos;
 			}
 		}

@@ -23,7 +23,7 @@ public class StreamBundle : MonoBehaviour
 
 	public virtual void Awake ()
 	{
-			g = ((Game)(FindObjectOfType(typeof(Game))));
+			g = (Game)FindObjectOfType(typeof(Game));
 			isReady = false;
 			isActive = true;
 	}

@@ -58,8 +58,7 @@ public virtual void OnGUI()
         GUI.skin = customSkin;
         GUIStyle style = GUI.skin.GetStyle("huge");
         float top = Screen.height * 0.7f;
-        Rect rect = new Rect(0f, 0f, 0f, 0f);
-        rect = new Rect(4f, top + 4, Screen.width, Screen.height);
+        Rect rect = new Rect(4f, top + 4, Screen.width, Screen.height);
         // The style belongs to the skin, so this colour change stays on it.
         style.normal.textColor = new Color(0.15f, 0.1f, 0.1f);
         GUI.Label(rect, msg, style);

@@ -72,16 +72,14 @@ public virtual IEnumerator OnMouseUp()
     audio.PlayOneShot(snd_MouseUp);
     renderer.material.color = new Color(br, br, br);
     while (true) {
-        float parentX = transform.parent.transform.localPosition.x + 0.4f;
         Vector3 parentPosition = transform.parent.transform.localPosition;
-        parentPosition.x = parentX;
+        parentPosition.x += 0.4f;
         transform.parent.transform.localPosition = parentPosition;
         // Once the image reaches x 0 it stops, and the loop waits for Preload.readyToRun while
         // showing the progress text.
         if (!(loadingImg.transform.localPosition.x >= 0)) {
-            float loadingX = loadingImg.transform.localPosition.x + 0.2f;
             Vector3 loadingPosition = loadingImg.transform.localPosition;
-            loadingPosition.x = loadingX;
+            loadingPosition.x += 0.2f;
             loadingImg.transform.localPosition = loadingPosition;
         } else {
             ((Preload)Camera.main.GetComponent(typeof(Preload))).progText.gameObject.active = true;

@@ -24,7 +24,7 @@ public class splash_btn_Continue : MonoBehaviour
 
     public void Awake()
     {
-        loadingImg = ((Transform)((Camera)Camera.main).transform.FindChild("LoadingImg")).gameObject;
+        loadingImg = Camera.main.transform.FindChild("LoadingImg").gameObject;
     }
 
     public void Start()
@@ -52,7 +52,7 @@ public class splash_btn_Continue : MonoBehaviour
         }
         else
         {
-            renderer.material.color = (Color)Color.grey;
+            renderer.material.color = Color.grey;
         }
 
 
@@ -105,9 +105,9 @@ public class splash_btn_Continue : MonoBehaviour
         {
             yield break;
         }
-        print(RuntimeServices.op_Addition("ContinueBtn.OnMouseUp:  trackNum=", trackNum));
+        print("ContinueBtn.OnMouseUp:  trackNum=" + trackNum);
 
-        print(RuntimeServices.op_Addition("ContinueBtn.OnMouseUp:  unlockLevel=", unlockLevel));
+        print("ContinueBtn.OnMouseUp:  unlockLevel=" + unlockLevel);
 
 
         audio.PlayOneShot(snd_MouseUp);
@@ -116,32 +116,30 @@ public class splash_btn_Continue : MonoBehaviour
         {
             // The menu moves 0.4 per step here, twice the loading image's 0.2, so it clears the
             // screen first.
-            float parentX = ((Transform)transform.parent).transform.localPosition.x + 0.4f;
-            Vector3 parentPos = ((Transform)transform.parent).transform.localPosition;
-            parentPos.x = parentX;
-            ((Transform)transform.parent).transform.localPosition = parentPos;
+            Vector3 parentPos = transform.parent.transform.localPosition;
+            parentPos.x += 0.4f;
+            transform.parent.transform.localPosition = parentPos;
             // The image stops once its x reaches 0; from then on the loop just polls Preload and
             // keeps the progress text shown.
             if (!(loadingImg.transform.localPosition.x >= 0))
             {
-                float imgX = loadingImg.transform.localPosition.x + 0.2f;
                 Vector3 imgPos = loadingImg.transform.localPosition;
-                imgPos.x = imgX;
+                imgPos.x += 0.2f;
                 loadingImg.transform.localPosition = imgPos;
             }
             else
             {
-                ((Preload)((Component)Camera.main).GetComponent(typeof(Preload))).progText.gameObject.active = true;
-                if (((Preload)((Component)Camera.main).GetComponent(typeof(Preload))).readyToRun)
+                ((Preload)Camera.main.GetComponent(typeof(Preload))).progText.gameObject.active = true;
+                if (((Preload)Camera.main.GetComponent(typeof(Preload))).readyToRun)
                 {
                     break;
                 }
             }
             yield return new WaitForSeconds(0.04f);
         }
-        print(RuntimeServices.op_Addition("trackNum=", trackNum));
-        print(RuntimeServices.op_Addition("Preload.offsetLevelNum=", Game.offsetLevelNum));
-        print(RuntimeServices.op_Addition("LOADING:", (object)(trackNum + Game.offsetLevelNum)));
+        print("trackNum=" + trackNum);
+        print("Preload.offsetLevelNum=" + Game.offsetLevelNum);
+        print("LOADING:" + (trackNum + Game.offsetLevelNum));
 
         // A nonzero gotoSceneNum set in the inspector overrides the saved track.
         if (gotoSceneNum != 0)

@@ -30,12 +30,7 @@ public class splash_btn_FullVersion : MonoBehaviour
         // scene 0 and removed on any track scene.
         if (RuntimeServices.ToBool(Game.sponsor))
         {
-            object sponsor = Game.sponsor;
-            if (!(sponsor is String))
-            {
-                sponsor = RuntimeServices.Coerce(sponsor, typeof(String));
-            }
-            parentSiteURL = (String)sponsor;
+            parentSiteURL = Game.sponsor.ToString();
             if (Application.loadedLevel == 0)
             {
                 gameObject.collider.enabled = false;
@@ -50,10 +45,10 @@ public class splash_btn_FullVersion : MonoBehaviour
     public void Start()
     {
         renderer.material.mainTexture = btnTexture;
-        g = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
+        g = (Game)FindObjectOfType(typeof(Game));
         // Without a hover texture, hovering is shown by brightening the tint from br to 0.9
         // instead.
-        if (!(bool)btnTextureOV)
+        if (!btnTextureOV)
         {
             renderer.material.color = new Color(br, br, br);
         }
@@ -61,7 +56,7 @@ public class splash_btn_FullVersion : MonoBehaviour
 
     public void OnMouseEnter()
     {
-        if ((Game)g != null && g.mode == "race")
+        if (g != null && g.mode == "race")
         {
             return;
         }
@@ -69,7 +64,7 @@ public class splash_btn_FullVersion : MonoBehaviour
         {
             audio.PlayOneShot(soundhover);
         }
-        if ((bool)btnTextureOV)
+        if (btnTextureOV)
         {
             renderer.material.mainTexture = btnTextureOV;
         }
@@ -87,7 +82,7 @@ public class splash_btn_FullVersion : MonoBehaviour
 
     public void OnMouseUp()
     {
-        if ((Game)g != null && g.mode == "race")
+        if (g != null && g.mode == "race")
         {
             return;
         }
@@ -97,15 +92,15 @@ public class splash_btn_FullVersion : MonoBehaviour
         // through script, in a new tab for one sponsor and in the same top window for all others.
         if (Game.outgoingLinksVers == "openURL")
         {
-            Application.OpenURL(RuntimeServices.op_Addition("http://", parentSiteURL));
+            Application.OpenURL("http://" + parentSiteURL);
         }
         else if (RuntimeServices.EqualityOperator(Game.sponsor, "agame.com"))
         {
-            Application.ExternalEval(RuntimeServices.op_Addition(RuntimeServices.op_Addition("window.open('http://", parentSiteURL), "', '_blank');"));
+            Application.ExternalEval("window.open('http://" + parentSiteURL + "', '_blank');");
         }
         else
         {
-            Application.ExternalEval(RuntimeServices.op_Addition(RuntimeServices.op_Addition("window.open('http://", parentSiteURL), "', '_top');"));
+            Application.ExternalEval("window.open('http://" + parentSiteURL + "', '_top');");
         }
     }
 

@@ -15,7 +15,7 @@ public class splash_btn_NewGame : MonoBehaviour
 
     public void Awake()
     {
-        loadingImg = ((Transform)((Camera)Camera.main).transform.FindChild("LoadingImg")).gameObject;
+        loadingImg = Camera.main.transform.FindChild("LoadingImg").gameObject;
     }
 
     public void Start()
@@ -46,21 +46,19 @@ public class splash_btn_NewGame : MonoBehaviour
         {
             // The menu moves 0.2 per step, the same as the loading image, unlike the Continue
             // button's 0.4.
-            float parentX = ((Transform)transform.parent).transform.localPosition.x + 0.2f;
-            Vector3 parentPos = ((Transform)transform.parent).transform.localPosition;
-            parentPos.x = parentX;
-            ((Transform)transform.parent).transform.localPosition = parentPos;
+            Vector3 parentPos = transform.parent.transform.localPosition;
+            parentPos.x += 0.2f;
+            transform.parent.transform.localPosition = parentPos;
             if (!(loadingImg.transform.localPosition.x >= 0))
             {
-                float imgX = loadingImg.transform.localPosition.x + 0.2f;
                 Vector3 imgPos = loadingImg.transform.localPosition;
-                imgPos.x = imgX;
+                imgPos.x += 0.2f;
                 loadingImg.transform.localPosition = imgPos;
             }
             else
             {
-                ((Preload)((Component)Camera.main).GetComponent(typeof(Preload))).progText.gameObject.active = true;
-                if (((Preload)((Component)Camera.main).GetComponent(typeof(Preload))).readyToRun)
+                ((Preload)Camera.main.GetComponent(typeof(Preload))).progText.gameObject.active = true;
+                if (((Preload)Camera.main.GetComponent(typeof(Preload))).readyToRun)
                 {
                     break;
                 }

@@ -27,9 +27,9 @@ public class splash_btn_back : MonoBehaviour
     public void Start()
     {
         renderer.material.mainTexture = btnTexture;
-        g = (Game)UnityEngine.Object.FindObjectOfType(typeof(Game));
+        g = (Game)FindObjectOfType(typeof(Game));
         // Without a hover texture, the tint goes from 0.8 grey to full white on hover.
-        if (!(bool)btnTextureOV)
+        if (!btnTextureOV)
         {
             renderer.material.color = new Color(br, br, br);
         }
@@ -41,13 +41,13 @@ public class splash_btn_back : MonoBehaviour
         {
             audio.PlayOneShot(soundhover);
         }
-        if ((bool)btnTextureOV)
+        if (btnTextureOV)
         {
             renderer.material.mainTexture = btnTextureOV;
         }
         else
         {
-            renderer.material.color = new Color((float)1, (float)1, (float)1);
+            renderer.material.color = new Color(1f, 1f, 1f);
         }
     }
 

@@ -47,7 +47,7 @@ public class splash_btn_mute : MonoBehaviour
         if (soundhover != null) {
             audio.PlayOneShot(soundhover);
         }
-        renderer.material.color = new Color((float)1, (float)1, (float)1);
+        renderer.material.color = new Color(1f, 1f, 1f);
     }
 
     public void OnMouseExit()
@@ -64,7 +64,7 @@ public class splash_btn_mute : MonoBehaviour
         {
             muteLevel = 1;
             AudioListener.pause = false;
-            AudioListener.volume = (float)1;
+            AudioListener.volume = 1f;
             renderer.material.mainTexture = btnTexture;
         }
         else
@@ -73,7 +73,7 @@ public class splash_btn_mute : MonoBehaviour
             // The click beep is played before the pause, so whether it is heard depends on
             // AudioListener.pause.
             AudioListener.pause = true;
-            AudioListener.volume = (float)0;
+            AudioListener.volume = 0f;
             renderer.material.mainTexture = btnTexture2;
         }
     }
@@ -90,14 +90,14 @@ public class splash_btn_mute : MonoBehaviour
             {
                 muteLevel = 1;
                 AudioListener.pause = false;
-                AudioListener.volume = (float)1;
+                AudioListener.volume = 1f;
                 renderer.material.mainTexture = btnTexture;
             }
             else
             {
                 muteLevel = 0;
                 AudioListener.pause = true;
-                AudioListener.volume = (float)0;
+                AudioListener.volume = 0f;
                 renderer.material.mainTexture = btnTexture2;
             }
         }

@@ -1,5 +1,5 @@
 // Stand-in for the UnityScript and Boo runtimes (Boo.Lang, Boo.Lang.Runtime, UnityScript.Lang) that
-// UnityScript compiled to C# calls: dynamic truth, equality and "+", the dynamic Array, and helpers.
+// UnityScript compiled to C# calls: dynamic truth and equality, the dynamic Array, and helpers.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -27,20 +27,6 @@ namespace Boo.Lang.Runtime {
 			return a.Equals(b);
 		}
 		static bool IsNumber(object o) { return o is int || o is float || o is double || o is long || o is short || o is byte; }
-		/// <summary>"+": a string on either side concatenates, numbers add.</summary>
-		public static object op_Addition(object a, object b) {
-			if (a is string || b is string || a == null || b == null) return Convert.ToString(a, CultureInfo.InvariantCulture) + Convert.ToString(b, CultureInfo.InvariantCulture);
-			if (a is int && b is int) return (int)a + (int)b;
-			return Convert.ToDouble(a) + Convert.ToDouble(b);
-		}
-		public static string op_Addition(string a, object b) { return a + Convert.ToString(b, CultureInfo.InvariantCulture); }
-		public static string op_Addition(object a, string b) { return Convert.ToString(a, CultureInfo.InvariantCulture) + b; }
-		public static string op_Addition(string a, string b) { return a + b; }
-		public static object Coerce(object value, Type toType) {
-			if (value == null || toType.IsInstanceOfType(value)) return value;
-			if (toType == typeof(string)) return value.ToString();
-			return Convert.ChangeType(value, toType, CultureInfo.InvariantCulture);
-		}
 	}
 }
 
@@ -70,8 +56,6 @@ namespace UnityScript.Lang {
 			if (o == null) return new object[0].GetEnumerator();
 			return ((IEnumerable)o).GetEnumerator();
 		}
-		/// <summary>Writes back a loop item that the loop body replaced (only needed for value types; a no-op here).</summary>
-		public static void Update(IEnumerator e, object newValue) {}
 	}
 
 	public static class UnityBuiltins {
