@@ -426,11 +426,11 @@ public class Car : MonoBehaviour {
 			showChildren(TurboDust, false);
 		}
 		if (Application.loadedLevelName == "Halloween") {
-			((Light)tf.FindChild("HeadlightL").light).enabled = true;
-			((Light)tf.FindChild("HeadlightR").light).enabled = true;
+			tf.FindChild("HeadlightL").light.enabled = true;
+			tf.FindChild("HeadlightR").light.enabled = true;
 		} else if (tf.FindChild("HeadlightL")) {
-			((Light)tf.FindChild("HeadlightL").light).enabled = false;
-			((Light)tf.FindChild("HeadlightR").light).enabled = false;
+			tf.FindChild("HeadlightL").light.enabled = false;
+			tf.FindChild("HeadlightR").light.enabled = false;
 		}
 		switch (type) {
 		case "car":
@@ -473,7 +473,7 @@ public class Car : MonoBehaviour {
 			skidmarks = null;
 			// Boat thrust grows with unlock level: at level 0 it is 0.9×, and it rises 0.05 per
 			// level.
-			throttleCoef *= 0.9f + (float)g.unlockLevel * 0.05f;
+			throttleCoef *= 0.9f + g.unlockLevel * 0.05f;
 			GameObject[] waterObjects = GameObject.FindGameObjectsWithTag("water");
 			for (int i = 0; i < waterObjects.Length; i++) {
 				Physics.IgnoreCollision(transform.FindChild("proxy").collider, waterObjects[i].collider);
@@ -507,8 +507,8 @@ public class Car : MonoBehaviour {
 		enemyID = num;
 		// AI speed rises 0.15 per ID and 0.1 per unlock level, capped at 2. Example: ID 3 at level
 		// 2 gives 0.35 + 0.45 + 0.2 = 1.0.
-		enemySpeedCoef += (float)enemyID * 0.15f;
-		enemySpeedCoef += (float)g.unlockLevel * 0.1f;
+		enemySpeedCoef += enemyID * 0.15f;
+		enemySpeedCoef += g.unlockLevel * 0.1f;
 		if (enemySpeedCoef >= 2f) {
 			enemySpeedCoef = 2f;
 		}
@@ -610,7 +610,7 @@ public class Car : MonoBehaviour {
 			dbMode = true;
 			transform.transform.position = GameObject.Find("dbcarpos").transform.position;
 			transform.transform.rotation = GameObject.Find("dbcarpos").transform.rotation;
-		} else if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena")) {
+		} else if (object.Equals(g.multiplayerMode, "arena")) {
 			if (!GameObject.Find("spawnPos_" + teamName)) {
 				print("initPos:WARNING:  no spawnPos_" + teamName + " found!  (ABORT)");
 				return;
@@ -639,12 +639,12 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void SetupWheelFrictionCurve() {
-		this.wfc = default(WheelFrictionCurve);
-		this.wfc.extremumSlip = (float)extremumSlip;
-		this.wfc.extremumValue = (float)extremumValue;
-		this.wfc.asymptoteSlip = (float)asymptoteSlip;
-		this.wfc.asymptoteValue = (float)asymptoteValue;
-		this.wfc.stiffness = stiffness;
+		wfc = default(WheelFrictionCurve);
+		wfc.extremumSlip = extremumSlip;
+		wfc.extremumValue = extremumValue;
+		wfc.asymptoteSlip = asymptoteSlip;
+		wfc.asymptoteValue = asymptoteValue;
+		wfc.stiffness = stiffness;
 	}
 
 	public virtual Wheel SetupWheel(Transform wheelTransform, bool isFrontWheel) {
@@ -655,7 +655,7 @@ public class Car : MonoBehaviour {
 		gameObject.transform.rotation = wheelTransform.rotation;
 		WheelCollider wheelCollider = gameObject.AddComponent(typeof(WheelCollider)) as WheelCollider;
 		wheelCollider.suspensionDistance = suspensionRange;
-		((Collider)wheelCollider).attachedRigidbody.collisionDetectionMode = CollisionDetectionMode.Continuous;
+		wheelCollider.attachedRigidbody.collisionDetectionMode = CollisionDetectionMode.Continuous;
 		JointSpring suspensionSpring = wheelCollider.suspensionSpring;
 		if (isFrontWheel) {
 			suspensionSpring.spring = suspensionSpringFront;
@@ -668,7 +668,7 @@ public class Car : MonoBehaviour {
 		wheel.collider = wheelCollider;
 		wheelCollider.sidewaysFriction = wfc;
 		wheel.wheelGraphic = wheelTransform;
-		if (Extensions.get_length(wheelTransform.GetComponentsInChildren(typeof(Transform))) > 1) {
+		if (wheelTransform.GetComponentsInChildren(typeof(Transform)).Length > 1) {
 			wheel.tireGraphic = wheelTransform.GetComponentsInChildren(typeof(Transform))[1].transform;
 		}
 		if (type != "car" && wheel.tireGraphic) {
@@ -812,7 +812,7 @@ public class Car : MonoBehaviour {
 		Instantiate(fx_explode, tf.position, Quaternion.identity);
 		// Wheels is built as GameObject[] in Start, so the cast is valid after Start. No tires fly
 		// off when the car is underwater.
-		if (!RuntimeServices.EqualityOperator(Wheels, null) && Wheels.Length != 0 && carTypeNum > 0 && isUnderWater == 0) {
+		if (Wheels != null && Wheels.Length != 0 && carTypeNum > 0 && isUnderWater == 0) {
 			GameObject[] wheelObjects = (GameObject[])Wheels;
 			for (int i = 0; i < wheelObjects.Length; i++) {
 				Rigidbody tire = (Rigidbody)Instantiate(BlastTire, wheelObjects[i].transform.position + new Vector3(0f, 1f, 0f), Quaternion.identity);
@@ -822,7 +822,7 @@ public class Car : MonoBehaviour {
 			}
 		}
 		setVisible(false);
-		if (RuntimeServices.EqualityOperator(g.multiplayerMode, "arena") && flagAttached) {
+		if (object.Equals(g.multiplayerMode, "arena") && flagAttached) {
 			flagAttached.drop();
 			flagAttached = null;
 		}
@@ -839,7 +839,7 @@ public class Car : MonoBehaviour {
 			if (TurboDust != null && !@bool) {
 				showChildren(TurboDust, false);
 			}
-			if (!RuntimeServices.EqualityOperator(wheels, null) && wheels.Length != 0) {
+			if (wheels != null && wheels.Length != 0) {
 				for (int i = 0; i < wheels.Length; i++) {
 					wheels[i].tireGraphic.gameObject.active = @bool;
 				}
@@ -905,7 +905,7 @@ public class Car : MonoBehaviour {
 			rb.angularVelocity = Vector3.zero;
 		}
 		cStuckframes = 0;
-		if (!RuntimeServices.EqualityOperator(g.multiplayerMode, "arena") && !dbMode && Game.paths != null && Game.paths.points.length != 0) {
+		if (!object.Equals(g.multiplayerMode, "arena") && !dbMode && Game.paths != null && Game.paths.points.length != 0) {
 			// The car is moved back 5 points, then further back point by point until more than 10
 			// points in a row are above water. Index 1 is the lowest it goes.
 			pCurPathNum -= 5;
@@ -956,7 +956,7 @@ public class Car : MonoBehaviour {
 			// The subtraction casts to int each frame, so a counter above 0 can only fall by whole
 			// steps. A deltaTime under 1 truncates back to the same value, so this drop depends on
 			// the frame time.
-			cHideMe = (int)((float)cHideMe - Time.deltaTime);
+			cHideMe = (int)(cHideMe - Time.deltaTime);
 			if (cHideMe <= 0) {
 				cHideMe = 0;
 			}
@@ -966,7 +966,7 @@ public class Car : MonoBehaviour {
 				// The respawn counter uses the same int truncation as cHideMe. revive has to run
 				// before gotoCheckpoint, because gotoCheckpoint clears the counter and moves the
 				// car.
-				cGotoCheckpoint = (int)((float)cGotoCheckpoint - Time.deltaTime);
+				cGotoCheckpoint = (int)(cGotoCheckpoint - Time.deltaTime);
 				if (cGotoCheckpoint <= 0) {
 					cGotoCheckpoint = 0;
 					revive();
@@ -974,8 +974,8 @@ public class Car : MonoBehaviour {
 				}
 			}
 		} else {
-			addHealth((float)healthRegenRate * Time.deltaTime);
-			if (!RuntimeServices.EqualityOperator(g.multiplayerMode, "arena") && !dbMode) {
+			addHealth(healthRegenRate * Time.deltaTime);
+			if (!object.Equals(g.multiplayerMode, "arena") && !dbMode) {
 				updatePathPos();
 			}
 			float goalAngle = 0f;
@@ -1021,7 +1021,7 @@ public class Car : MonoBehaviour {
 				// goalAngle is the bearing to the goal point in the car's own frame, divided by π,
 				// so it ranges from -1 to 1. Example: a point 90° to the right gives 0.5, and
 				// steer is then 2.
-				goalAngle = Mathf.Atan2(localGoal.x, localGoal.z) / (float)Math.PI;
+				goalAngle = Mathf.Atan2(localGoal.x, localGoal.z) / Mathf.PI;
 				steer = goalAngle * enemySteerCoef;
 				throttleCoef = enemySpeedCoef - Mathf.Abs(goalAngle * enemySlowTurnsCoef);
 				int pathsAhead;
@@ -1030,10 +1030,10 @@ public class Car : MonoBehaviour {
 					// reduces throttle by 1% per point ahead and raises it when the car is behind.
 					pathsAhead = pCurPathNum + 1 - g.car.pCurPathNum;
 					if (g.car.cFreezeMode == 0) {
-						throttleCoef *= 1f - (float)pathsAhead * 0.01f;
+						throttleCoef *= 1f - pathsAhead * 0.01f;
 						// An AI car that falls more than 10 - unlockLevel points behind is moved
 						// forward onto its goal point, as long as that goal is still ahead of it.
-						if ((float)pathsAhead < (float)(-(10 - g.unlockLevel)) && pCurPathNum + 1 < pGoalPathNum) {
+						if (pathsAhead < -(10 - g.unlockLevel) && pCurPathNum + 1 < pGoalPathNum) {
 							pCurPathNum++;
 							tf.position = (Game.paths.points[pGoalPathNum] as Point).position;
 							updatePathPos();
@@ -1054,7 +1054,7 @@ public class Car : MonoBehaviour {
 					throttleCoef = 1.2f;
 				}
 				if (type == "boat") {
-					throttleCoef *= 2f + (float)g.unlockLevel * 0.04f;
+					throttleCoef *= 2f + g.unlockLevel * 0.04f;
 				}
 				throttle = 1f;
 			}
@@ -1126,14 +1126,14 @@ public class Car : MonoBehaviour {
 						Vector3 meterPos = turboMeter.transform.localPosition;
 						// The meter moves along z from turboMeterZ when empty to 0 when full.
 						// Version 2 uses 5 and moves it a further 2.25 back.
-						meterPos.z = (float)turboMeterZ - turboJuice / 100f * (float)turboMeterZ;
+						meterPos.z = turboMeterZ - turboJuice / 100f * turboMeterZ;
 						turboMeter.transform.localPosition = meterPos;
 						meterPos = turboMeter.transform.localPosition;
 						meterPos.z = turboMeter.transform.localPosition.z - 2.25f;
 						turboMeter.transform.localPosition = meterPos;
 					} else {
 						Vector3 meterPos = turboMeter.transform.localPosition;
-						meterPos.z = (float)turboMeterZ - turboJuice / 100f * (float)turboMeterZ;
+						meterPos.z = turboMeterZ - turboJuice / 100f * turboMeterZ;
 						turboMeter.transform.localPosition = meterPos;
 					}
 				}
@@ -1370,7 +1370,7 @@ public class Car : MonoBehaviour {
 				Vector3 target = Camera.main.ScreenPointToRay(mousePosition).GetPoint(1000f) + new Vector3(0f, 80f, 0f);
 				Quaternion q = Quaternion.LookRotation(target - tf.position);
 				Vector3 euler = q.eulerAngles;
-				euler.z = (0f - (mousePosition.x - (float)(Screen.width / 2))) * 0.2f;
+				euler.z = (0f - (mousePosition.x - Screen.width / 2)) * 0.2f;
 				q.eulerAngles = euler;
 				tf.rotation = Quaternion.Slerp(tf.rotation, q, turnSpeed * Time.deltaTime);
 				break;
@@ -1531,7 +1531,7 @@ public class Car : MonoBehaviour {
 						float skidTimeStep = ((!(skidmarkTime[(int)wheelCount] > 0f)) ? Time.deltaTime : skidmarkTime[(int)wheelCount]);
 						skidmarkTime[(int)wheelCount] = 0f;
 						float handbrakeSkid = ((handbrake && wheel.driveWheel) ? (wheel.wheelVelo.magnitude * 0.3f) : 0f);
-						float slip = Mathf.Abs(wheel.groundSpeed.x) - (float)skidThresh;
+						float slip = Mathf.Abs(wheel.groundSpeed.x) - skidThresh;
 						Vector3 worldVelocity = tf.TransformDirection(skidSmoke.localVelocity) + skidSmoke.worldVelocity;
 						// Smoke emits only on frames where the frame counter divides 1 +
 						// floor(speed/10). Faster wheels therefore puff less often; at 25 m/s that
@@ -1539,7 +1539,7 @@ public class Car : MonoBehaviour {
 						if (throttle != 0f && g.cframe % (1 + Mathf.FloorToInt(wheel.wheelVelo.magnitude * 0.1f)) == 0) {
 							skidSmoke.Emit(hit.point + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f)), worldVelocity + wheel.wheelVelo * 0.05f, UnityEngine.Random.Range(skidSmoke.minSize, skidSmoke.maxSize) * Mathf.Clamp(slip * 0.1f, 0.5f, 1f), UnityEngine.Random.Range(skidSmoke.minEnergy, skidSmoke.maxEnergy), Color.white);
 						}
-						if (slip > 0f || handbrakeSkid > (float)(skidThresh / 3)) {
+						if (slip > 0f || handbrakeSkid > skidThresh / 3) {
 							if (wheel.lastSkidmark != -1) {
 								float emission = UnityEngine.Random.Range(skidSmoke.minEmission, skidSmoke.maxEmission);
 								float lastEmitCount = wheel.lastEmitTime * emission;
@@ -1556,7 +1556,7 @@ public class Car : MonoBehaviour {
 							} else {
 								skidSmoke.Emit(hit.point + new Vector3(UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f), UnityEngine.Random.Range(-0.1f, 0.1f)), worldVelocity + wheel.wheelVelo * 0.05f, UnityEngine.Random.Range(skidSmoke.minSize, skidSmoke.maxSize) * Mathf.Clamp(slip * 0.1f, 0.5f, 1f), UnityEngine.Random.Range(skidSmoke.minEnergy, skidSmoke.maxEnergy), Color.white);
 							}
-							if (!(slip <= (float)skidmarksThresh)) {
+							if (!(slip <= skidmarksThresh)) {
 								if (isPlayer) {
 									sound.Skid(Mathf.Clamp01(slip * 0.05f));
 								}
@@ -1589,11 +1589,11 @@ public class Car : MonoBehaviour {
 			}
 			if (wheel.steerWheel) {
 				Vector3 localEulerAngles = wheel.wheelGraphic.parent.localEulerAngles;
-				localEulerAngles.y = steer * (float)maximumTurn;
+				localEulerAngles.y = steer * maximumTurn;
 				wheel.wheelGraphic.parent.localEulerAngles = localEulerAngles;
-				wheel.tireGraphic.Rotate(Vector3.right * (wheel.groundSpeed.z / wheelRadius) * Time.deltaTime * 57.29578f);
+				wheel.tireGraphic.Rotate(Vector3.right * (wheel.groundSpeed.z / wheelRadius) * Time.deltaTime * Mathf.Rad2Deg);
 			} else if (!handbrake && wheel.driveWheel) {
-				wheel.tireGraphic.Rotate(Vector3.right * (wheel.groundSpeed.z / wheelRadius) * Time.deltaTime * 57.29578f);
+				wheel.tireGraphic.Rotate(Vector3.right * (wheel.groundSpeed.z / wheelRadius) * Time.deltaTime * Mathf.Rad2Deg);
 			}
 		}
 	}
@@ -1655,8 +1655,8 @@ public class Car : MonoBehaviour {
 		sprayPos.x = (0f - wakeSprayL.particleEmitter.maxSize) * 0.3f;
 		wakeSprayL.transform.localPosition = sprayPos;
 		if (isOnWater != 0) {
-			float slip = Mathf.Abs(sprayX) - (float)skidThresh;
-			if (!(slip <= (float)skidmarksThresh)) {
+			float slip = Mathf.Abs(sprayX) - skidThresh;
+			if (!(slip <= skidmarksThresh)) {
 				sound.Skid(Mathf.Clamp01(Mathf.Abs(sprayX) * 0.02f));
 			}
 		} else {
@@ -1742,7 +1742,7 @@ public class Car : MonoBehaviour {
 		}
 		// The turn radius is 3 / cos(steer × 30°). Example: at full steer it is 3 / sin(60°) ≈
 		// 3.46, and at zero steer it is 3.
-		float turnRadius = 3f / Mathf.Sin((90f - steer * 30f) * ((float)Math.PI / 180f));
+		float turnRadius = 3f / Mathf.Sin((90f - steer * 30f) * Mathf.Deg2Rad);
 		float speedTurn = EvaluateSpeedToTurn(rb.velocity.magnitude);
 		// The turn rate is forward speed plus 2 divided by the radius, clamped to ± speedTurn/10.
 		// The +2 lets the car turn even when it is standing still.
@@ -1755,13 +1755,13 @@ public class Car : MonoBehaviour {
 			turnRate = 100f * handlingCoef;
 			// Tank turning slows as fewer wheels are grounded. With 4 wheels the rate is 100 × (1
 			// - 3 × 0.05) = 85 × handlingCoef.
-			turnRate *= 1f - (7f - (float)wheelsOnGround) * 0.05f;
+			turnRate *= 1f - (7f - wheelsOnGround) * 0.05f;
 			tf.RotateAround(tf.position + tf.right * steer, tf.up, turnRate * Time.deltaTime * steer);
 		} else {
 			if (wheelsOnGround == 0) {
 				turnRate *= 0.4f;
 			}
-			tf.RotateAround(tf.position + tf.right * turnRadius * steer, tf.up, turnRate * 57.29578f * Time.deltaTime * steer);
+			tf.RotateAround(tf.position + tf.right * turnRadius * steer, tf.up, turnRate * Mathf.Rad2Deg * Time.deltaTime * steer);
 		}
 	}
 
@@ -1774,7 +1774,7 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual bool HaveTheSameSign(float first, float second) {
-		return (Mathf.Sign(first) == Mathf.Sign(second)) ? true : false;
+		return Mathf.Sign(first) == Mathf.Sign(second);
 	}
 
 	public virtual float EvaluateSpeedToTurn(float speed) {
@@ -1785,7 +1785,7 @@ public class Car : MonoBehaviour {
 			turn = minimumTurn;
 		} else {
 			float t = 1f - speed / (topSpeed / 2f);
-			turn = (float)minimumTurn + t * (float)(maximumTurn - minimumTurn);
+			turn = minimumTurn + t * (maximumTurn - minimumTurn);
 		}
 		return turn;
 	}
@@ -1803,7 +1803,7 @@ public class Car : MonoBehaviour {
 		// The array index is currentGear minus the previous gear's speed, cast to int, so it is
 		// not simply the current gear's slot; it stays in range only while that difference lands
 		// between 0 and numberOfGears - 1.
-		return (localVel.z - prevGearSpeed) / gearSpeeds[(int)((float)currentGear - prevGearSpeed)] * (1f - (float)currentGear * 0.1f) + (float)currentGear * 0.1f;
+		return (localVel.z - prevGearSpeed) / gearSpeeds[(int)(currentGear - prevGearSpeed)] * (1f - currentGear * 0.1f) + currentGear * 0.1f;
 	}
 
 	public virtual void startFreezeMode() {
@@ -1918,7 +1918,7 @@ public class Car : MonoBehaviour {
 	}
 
 	public virtual void updatePathPos() {
-		if (RuntimeServices.EqualityOperator(Game.paths, null)) {
+		if (Game.paths == null) {
 			return;
 		}
 		UnityScript.Lang.Array points = Game.paths.points;
@@ -1951,7 +1951,7 @@ public class Car : MonoBehaviour {
 			if (pathNum + 1 < Game.paths.points.length) {
 				float distCur = Vector3.Distance(tf.position, (Game.paths.points[pathNum] as Point).position);
 				float distNext = Vector3.Distance(tf.position, (Game.paths.points[pathNum + 1] as Point).position);
-				if (!(distCur <= (float)maxDistToTrack)) {
+				if (!(distCur <= maxDistToTrack)) {
 					resetToTrack();
 					return pathNum;
 				}

@@ -41,7 +41,7 @@ public class LOD : MonoBehaviour
 			if (Vector3.Distance(lastCamPos, camTf.position) > increment || forceUpdate)
 			{
 				forceUpdate=false;
-				IEnumerator models = UnityRuntimeServices.GetEnumerator(hideModels);
+				IEnumerator models = hideModels.GetEnumerator();
 				while (models.MoveNext())
 				{
 					Transform m = (Transform)models.Current;

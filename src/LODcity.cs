@@ -24,7 +24,7 @@ public class LODcity : MonoBehaviour
  			while (true) {
 					if (Vector3.Distance(lastCamPos,camTf.position) > 70  ||  forceUpdate == true) { 
 							forceUpdate = false;					
-							IEnumerator modelIter = UnityRuntimeServices.GetEnumerator(hideModels);
+							IEnumerator modelIter = hideModels.GetEnumerator();
 							while (modelIter.MoveNext()) {
 									Transform m = (Transform)modelIter.Current;							
 									// A destroyed child fails this test, so the list is rebuilt

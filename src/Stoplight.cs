@@ -34,7 +34,7 @@ public class Stoplight : MonoBehaviour
 	{
 		// The key-driven countdown runs only in single-player race mode. Otherwise it starts only
 		// through startCountdown.
-		if (!RuntimeServices.EqualityOperator(this.g.singleplayerMode, "race"))
+		if (!object.Equals(this.g.singleplayerMode, "race"))
 		{
 			yield break;
 		}

@@ -94,7 +94,7 @@ public class splash_btn_FullVersion : MonoBehaviour
         {
             Application.OpenURL("http://" + parentSiteURL);
         }
-        else if (RuntimeServices.EqualityOperator(Game.sponsor, "agame.com"))
+        else if (object.Equals(Game.sponsor, "agame.com"))
         {
             Application.ExternalEval("window.open('http://" + parentSiteURL + "', '_blank');");
         }

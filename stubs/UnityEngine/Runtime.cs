@@ -1,5 +1,5 @@
 // Stand-in for the UnityScript and Boo runtimes (Boo.Lang, Boo.Lang.Runtime, UnityScript.Lang) that
-// UnityScript compiled to C# calls: dynamic truth and equality, the dynamic Array, and helpers.
+// UnityScript compiled to C# calls: dynamic truth, the dynamic Array and parseInt.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -20,13 +20,6 @@ namespace Boo.Lang.Runtime {
 			if (o is IConvertible && !(o is char)) { try { return Convert.ToDouble(o, CultureInfo.InvariantCulture) != 0; } catch (FormatException) { return true; } }
 			return true;
 		}
-		public static bool EqualityOperator(object a, object b) {
-			if (a is UnityEngine.Object || b is UnityEngine.Object) return (a as UnityEngine.Object) == (b as UnityEngine.Object);
-			if (a == null || b == null) return a == null && b == null;
-			if (IsNumber(a) && IsNumber(b)) return Convert.ToDouble(a) == Convert.ToDouble(b);
-			return a.Equals(b);
-		}
-		static bool IsNumber(object o) { return o is int || o is float || o is double || o is long || o is short || o is byte; }
 	}
 }
 
@@ -44,18 +37,6 @@ namespace UnityScript.Lang {
 		public System.Array ToBuiltin(Type type) { return items.ToArray(type); }
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 		public override string ToString() { return string.Join(",", items.ToArray()); }
-	}
-
-	public static class Extensions {
-		public static int get_length(System.Array a) { return a.Length; }
-		public static int get_length(string s) { return s.Length; }
-	}
-
-	public static class UnityRuntimeServices {
-		public static IEnumerator GetEnumerator(object o) {
-			if (o == null) return new object[0].GetEnumerator();
-			return ((IEnumerable)o).GetEnumerator();
-		}
 	}
 
 	public static class UnityBuiltins {
