@@ -535,37 +535,37 @@ public class Car : MonoBehaviour {
 		startFreezeMode();
 	}
 
-	public virtual void showChildren(GameObject obj, bool @bool) {
+	public virtual void showChildren(GameObject obj, bool show) {
 		for (int i = 0; i < obj.transform.GetChildCount(); i++) {
 			Transform child = obj.transform.GetChild(i);
 			if (child.renderer) {
-				child.renderer.enabled = @bool;
+				child.renderer.enabled = show;
 			}
 			for (int j = 0; j < child.transform.GetChildCount(); j++) {
 				Transform child2 = child.transform.GetChild(j);
 				if (child2.renderer) {
-					child2.renderer.enabled = @bool;
+					child2.renderer.enabled = show;
 				}
 			}
 		}
 	}
 
-	public virtual void showChildren(Transform obj, bool @bool) {
+	public virtual void showChildren(Transform obj, bool show) {
 		if (obj == null) {
 			return;
 		}
 		if (obj.renderer) {
-			obj.renderer.enabled = @bool;
+			obj.renderer.enabled = show;
 		}
 		for (int i = 0; i < obj.transform.GetChildCount(); i++) {
 			Transform child = obj.transform.GetChild(i);
 			if (child.renderer) {
-				child.renderer.enabled = @bool;
+				child.renderer.enabled = show;
 			}
 			for (int j = 0; j < child.transform.GetChildCount(); j++) {
 				Transform child2 = child.transform.GetChild(j);
 				if (child2.renderer) {
-					child2.renderer.enabled = @bool;
+					child2.renderer.enabled = show;
 				}
 			}
 		}
@@ -828,20 +828,20 @@ public class Car : MonoBehaviour {
 		}
 	}
 
-	public virtual void setVisible(bool @bool) {
+	public virtual void setVisible(bool visible) {
 		if (healthBar != null) {
-			showChildren(healthBar, @bool);
+			showChildren(healthBar, visible);
 		}
 		if (carTypeNum > 0) {
 			if (gun != null) {
-				gun.gameObject.active = @bool;
+				gun.gameObject.active = visible;
 			}
-			if (TurboDust != null && !@bool) {
+			if (TurboDust != null && !visible) {
 				showChildren(TurboDust, false);
 			}
 			if (wheels != null && wheels.Length != 0) {
 				for (int i = 0; i < wheels.Length; i++) {
-					wheels[i].tireGraphic.gameObject.active = @bool;
+					wheels[i].tireGraphic.gameObject.active = visible;
 				}
 			}
 		}

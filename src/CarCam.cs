@@ -250,7 +250,7 @@ public partial class CarCam : MonoBehaviour
 				if (g.car.turboActive)
 				{
 					// The turbo widening limit grows with speed. With FOV 60 and a speed of 40 the
-					// limit is 66. Line 232 can also add 0.2 in the same step, so the field of
+					// limit is 66. The step back toward FOV above can also add 0.2 in the same step, so the field of
 					// view can rise by up to 0.4 per step.
 					if (Camera.main.fieldOfView < FOV + (g.car.rb.velocity.magnitude*(0.15f)))
 					{

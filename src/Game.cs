@@ -741,23 +741,23 @@ public class Game : MonoBehaviour {
 	}
 
 
-	public virtual void showChildren(GameObject obj, bool @bool) {
+	public virtual void showChildren(GameObject obj, bool show) {
 		// A null object is ignored, so callers can pass screens that were not found in the scene.
 		if (obj == null) return;
        
-		if (obj.renderer) obj.renderer.enabled = @bool;
+		if (obj.renderer) obj.renderer.enabled = show;
        
-		if (obj.collider) obj.collider.enabled = @bool;
+		if (obj.collider) obj.collider.enabled = show;
        
 		// Only two levels below obj are changed, and every child and grandchild must have a
 		// renderer.
 		for ( int i = 0; i < obj.transform.GetChildCount(); i++) {
 			Transform t = obj.transform.GetChild (i);
-			t.renderer.enabled = @bool;
+			t.renderer.enabled = show;
           
 			for ( int r = 0; r < t.transform.GetChildCount(); r++) {
                Transform tt = t.transform.GetChild (r);
-               tt.renderer.enabled = @bool;
+               tt.renderer.enabled = show;
 			}
           
         }
@@ -1018,10 +1018,10 @@ public class Game : MonoBehaviour {
 		}
 	}
 
-	public virtual void setPause(bool @bool) {
-		paused = @bool;
+	public virtual void setPause(bool pause) {
+		paused = pause;
 		TextMesh txt_pause = (TextMesh)Camera.main.transform.FindChild("txt_paused").GetComponent(typeof(TextMesh));
-		txt_pause.gameObject.active = @bool;
+		txt_pause.gameObject.active = pause;
 
 		if (paused) {
 			// Pause uses a tiny timescale rather than zero. WaitForSeconds and Time.time keep

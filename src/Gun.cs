@@ -44,8 +44,8 @@ public partial class Gun : MonoBehaviour {
             firePoint = gunTip.transform.FindChild("FirePoint");
             gunTipZ = gunTip.transform.localPosition.z;
         }
-        car = transform.parent.GetComponent<Car>() as Car;
-        g = Object.FindObjectOfType<Game>() as Game;
+        car = transform.parent.GetComponent<Car>();
+        g = FindObjectOfType<Game>();
         if (g != null) mouseAimEnabled = g.mouseAimEnabled;
         reset();
         setType(type);
@@ -278,7 +278,6 @@ public partial class Gun : MonoBehaviour {
         var targetRot = Quaternion.LookRotation(aimPos - transform.position);
         Rigidbody rig = null;
         Vector3 v;
-        v = Vector3.zero;
         if (firePoint) v = firePoint.position;
         else v = transform.position + ray.direction * car.rb.velocity.magnitude * 0.1f + new Vector3(0, 0.5f, 0);
         var gunP = "Fire_Rocket";

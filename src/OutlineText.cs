@@ -68,22 +68,21 @@ public class OutlineText : MonoBehaviour
 	/// </summary>
 	virtual public void labelOutline (int rectID_, GUIContent contents_)
 	{
-			OutlineText self = this;
-			if (!(rectList.ContainsKey(rectID_))) return;
+			if (!rectList.ContainsKey(rectID_)) return;
 			Rect rect = (Rect)rectList [rectID_];
 			// A negative width means no usable rect yet.
 			if (!(rect.width >= 0)) return;
 			Color savedColor = GUI.color;
 			GUI.color = Color.red;
 			rect.x = rect.x - 1;
-			self.drawLayoutText (rect, contents_);
+			drawLayoutText (rect, contents_);
 			rect.x = rect.x + 2;
-			self.drawLayoutText (rect, contents_);
+			drawLayoutText (rect, contents_);
 			rect.x = rect.x - 1;
 			rect.y = rect.y - 1;
-			self.drawLayoutText (rect, contents_);
+			drawLayoutText (rect, contents_);
 			rect.y = rect.y + 2;
-			self.drawLayoutText (rect, contents_);
+			drawLayoutText (rect, contents_);
 			GUI.color = savedColor;
 	}
 	

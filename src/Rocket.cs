@@ -106,7 +106,7 @@ public class Rocket : MonoBehaviour {
                                                   Quaternion.identity );
 
         // audio
-        snd = (AudioSource) gameObject.AddComponent<AudioSource>();
+        snd = gameObject.AddComponent<AudioSource>();
         snd.PlayOneShot ( snd_Launch );
 
         prevPos = tf.position;
@@ -185,7 +185,7 @@ public class Rocket : MonoBehaviour {
                     // last lock distance; prevDist starts at 999999 so the first match always
                     // wins.
                     if(dist < explodeDistThresh && dist <= prevDist){
-                        closestEnemy = enemy as Car;
+                        closestEnemy = enemy;
                         prevDist = dist;
                         break;
                     }

@@ -27,24 +27,24 @@ public class Stoplight : MonoBehaviour
 	public virtual void  Awake ()
 	{
 		// Start relies on this lookup; with no Game in the scene, g stays null and Start throws.
-		this.g = (Game)FindObjectOfType(typeof(Game));
+		g = (Game)FindObjectOfType(typeof(Game));
 	}
 	
 	public virtual IEnumerator  Start ()
 	{
 		// The key-driven countdown runs only in single-player race mode. Otherwise it starts only
 		// through startCountdown.
-		if (!object.Equals(this.g.singleplayerMode, "race"))
+		if (!object.Equals(g.singleplayerMode, "race"))
 		{
 			yield break;
 		}
-		if (this.g.inAuthoring)
+		if (g.inAuthoring)
 		{
 			// Authoring shortens each light step from 2 to 0.5 seconds.
-			this.countTime = 0.5f;
+			countTime = 0.5f;
 		}
-		Light[] lights = new Light[]{this.redLight, this.yellowLight, this.greenLight};
-		this.snd = ((AudioSource)(this.gameObject.AddComponent(typeof(AudioSource))));
+		Light[] lights = new Light[]{redLight, yellowLight, greenLight};
+		snd = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
 		// Waits for a key press and then its release, so one press advances only one screen.
 		while (!Input.anyKey)
 		{
@@ -54,9 +54,9 @@ public class Stoplight : MonoBehaviour
 		{
 			yield return new WaitForSeconds(0.01f);
 		}
-		this.StartCoroutine_Auto(this.g.setMode("countdown"));
-		this.g.showChildren(this.g.screen_inst, true);
-		this.g.showChildren(this.g.screen_title.gameObject, false);
+		StartCoroutine_Auto(g.setMode("countdown"));
+		g.showChildren(g.screen_inst, true);
+		g.showChildren(g.screen_title.gameObject, false);
 		while (!Input.anyKey)
 		{
 			yield return new WaitForSeconds(0.01f);
@@ -65,12 +65,12 @@ public class Stoplight : MonoBehaviour
 		{
 			yield return new WaitForSeconds(0.01f);
 		}
-		this.g.showChildren(this.g.screen_Continue, false);
-		this.g.showChildren(this.g.screen_inst, false);
-		this.g.showChildren(this.g.txt_staticInfo.gameObject, false);
-		this.g.showChildren(this.g.screen_title.gameObject, false);
+		g.showChildren(g.screen_Continue, false);
+		g.showChildren(g.screen_inst, false);
+		g.showChildren(g.txt_staticInfo.gameObject, false);
+		g.showChildren(g.screen_title.gameObject, false);
 		Camera cam = Camera.main;
-		Car car = this.g.car;
+		Car car = g.car;
 		// Puts the camera behind the car: 20 back and 6 up for boats, 3 back and 4 up otherwise.
 		// Height comes from the car's y, not from the offset point.
 		if (car.type == "boat")
@@ -90,65 +90,65 @@ public class Stoplight : MonoBehaviour
 			cam.transform.position = camPos;
 		}
 		// Pauses 3 seconds with the flag girl and 2 without. Authoring skips the pause.
-		if (this.FlagGirl != null)
+		if (FlagGirl != null)
 		{
-			this.FlagGirlBody.active = true;
-			this.FlagStick.active = true;
-			this.FlagGirl.animation.Play();
-			if (!this.g.inAuthoring)
+			FlagGirlBody.active = true;
+			FlagStick.active = true;
+			FlagGirl.animation.Play();
+			if (!g.inAuthoring)
 			{
 				yield return new WaitForSeconds(3);
 			}
 		}
-		else if (!this.g.inAuthoring)
+		else if (!g.inAuthoring)
 		{
 			yield return new WaitForSeconds(2);
 		}
 		// Lets FixedUpdate start moving the light.
-		this.isActive = true;
+		isActive = true;
 		// cCount runs 1 to 4: red with ignition and count, then yellow with count, then green with
 		// Go, gunshot and race mode. Step 4 only waits. The whole run takes 4 × countTime, 8
 		// seconds at the default.
-		while (this.cCount++ < 4)
+		while (cCount++ < 4)
 		{
-			if (this.cCount == 1)
+			if (cCount == 1)
 			{
-				this.snd.audio.PlayOneShot(this.snd_ignition);
+				snd.audio.PlayOneShot(snd_ignition);
 			}
-			if (this.cCount < 3)
+			if (cCount < 3)
 			{
-				this.snd.audio.PlayOneShot(this.snd_Count);
+				snd.audio.PlayOneShot(snd_Count);
 			}
 			else
 			{
-				if (this.cCount == 3)
+				if (cCount == 3)
 				{
-					this.snd.audio.PlayOneShot(this.snd_Go);
-					this.snd.audio.PlayOneShot(this.snd_Gunshot);
+					snd.audio.PlayOneShot(snd_Go);
+					snd.audio.PlayOneShot(snd_Gunshot);
 					Game game = (Game)FindObjectOfType(typeof(Game));
 					game.StartCoroutine(game.startRace());
 				}
 			}
-			if (this.cCount < 4)
+			if (cCount < 4)
 			{
 				// cCount is 1-based, so light cCount-1 turns on and the previous one turns off.
 				lights[cCount-1].gameObject.active = true;
-				if (this.cCount > 1)
+				if (cCount > 1)
 				{
 					lights[cCount-2].gameObject.active = false;
 				}
 			}
-			yield return new WaitForSeconds(this.countTime);
+			yield return new WaitForSeconds(countTime);
 		}
-		this.die();
+		die();
 	}
 	
 	public virtual void  startFlagGirl ()
 	{
 		isFlagGirlActive = true;
-		if (this.FlagGirl != null)
+		if (FlagGirl != null)
 		{
-			this.FlagGirl.animation.Play();
+			FlagGirl.animation.Play();
 		}
 	}
 	
@@ -160,53 +160,53 @@ public class Stoplight : MonoBehaviour
 	{
 		print("stoplight:startCountdown!");
 		isActive = true;
-		Light[] lights = new Light[]{this.redLight, this.yellowLight, this.greenLight};
-		this.snd = ((AudioSource)(this.gameObject.AddComponent(typeof(AudioSource))));
-		while (this.cCount++ < 4)
+		Light[] lights = new Light[]{redLight, yellowLight, greenLight};
+		snd = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
+		while (cCount++ < 4)
 		{
 			print("cCount:"+cCount);
-			if (this.cCount == 1)
+			if (cCount == 1)
 			{
-				this.snd.audio.PlayOneShot(this.snd_ignition);
+				snd.audio.PlayOneShot(snd_ignition);
 			}
-			if (this.cCount < 3)
+			if (cCount < 3)
 			{
-				this.snd.audio.PlayOneShot(this.snd_Count);
+				snd.audio.PlayOneShot(snd_Count);
 			}
 			else
 			{
-				if (this.cCount == 3)
+				if (cCount == 3)
 				{
-					this.snd.audio.PlayOneShot(this.snd_Go);
-					this.snd.audio.PlayOneShot(this.snd_Gunshot);
+					snd.audio.PlayOneShot(snd_Go);
+					snd.audio.PlayOneShot(snd_Gunshot);
 				}
 			}
-			if (this.cCount < 4)
+			if (cCount < 4)
 			{
 				lights[cCount-1].gameObject.active = true;
-				if (this.cCount > 1)
+				if (cCount > 1)
 				{
 					lights[cCount-2].gameObject.active = false;
 				}
 			}
-			yield return new WaitForSeconds(this.countTime);
+			yield return new WaitForSeconds(countTime);
 		}
-		this.die();
+		die();
 	}
 	
 	public virtual void  die ()
 	{
-		if (this.FlagGirl)
+		if (FlagGirl)
 		{
 			// The flag girl outlives the light by one second.
-			Destroy(this.FlagGirl.gameObject, 1f);
+			Destroy(FlagGirl.gameObject, 1f);
 		}
-		Destroy(this.gameObject);
+		Destroy(gameObject);
 	}
 	
 	public virtual void  FixedUpdate ()
 	{
-		if (!this.isActive)
+		if (!isActive)
 		{
 			return;
 		}
@@ -215,17 +215,17 @@ public class Stoplight : MonoBehaviour
 		// from y 0.
 		if (cCount >= 3)
 		{
-			Vector3 pos = this.transform.localPosition;
+			Vector3 pos = transform.localPosition;
 			pos.z -= 0.1f;
-			this.transform.localPosition = pos;
+			transform.localPosition = pos;
 		}
 		else
 		{
-			if (this.transform.localPosition.y > -0.8f)
+			if (transform.localPosition.y > -0.8f)
 			{
-				Vector3 pos = this.transform.localPosition;
+				Vector3 pos = transform.localPosition;
 				pos.y -= 0.1f;
-				this.transform.localPosition = pos;
+				transform.localPosition = pos;
 			}
 		}
 	}

@@ -13,7 +13,7 @@ public class StreamAdditiveScene : MonoBehaviour
 	
 	public virtual IEnumerator StartDownload ()
 	{
-			download = new WWW (("http://bundles.example/games/Bundles/a" + Application.loadedLevelName));
+			download = new WWW ("http://bundles.example/games/Bundles/a" + Application.loadedLevelName);
 			yield return download;
 			assetBundle = download.assetBundle;
 			Application.LoadLevelAdditive ("aCity");
@@ -31,11 +31,11 @@ public class StreamAdditiveScene : MonoBehaviour
 			}	else {
 					if (download.error == null) {
 							// Progress 0.456 is shown as 45%.
-							int dow = UnityBuiltins.parseInt (download.progress * 100);
-							GUILayout.Label ((dow + "%"));
+							int percent = UnityBuiltins.parseInt (download.progress * 100);
+							GUILayout.Label (percent + "%");
 							// The bundle is unloaded with its loaded objects. Setting download to
 							// null makes the next OnGUI download again.
-							if (((download.isDone)) && GUILayout.Button ("Unload Resource")) {
+							if (download.isDone && GUILayout.Button ("Unload Resource")) {
 									download.Dispose ();
 									download = null;
 									assetBundle.Unload (true);

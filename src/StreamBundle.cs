@@ -40,12 +40,12 @@ public class StreamBundle : MonoBehaviour
 			loadingDescription = "Scene";
 			isActive = true;
 			isReady = false;
-			string fileUrlStr = (Application.loadedLevelName + versionNum + ".unity3d");
+			string fileUrlStr = Application.loadedLevelName + versionNum + ".unity3d";
 			// The cache version is fixed at 1, so changing versionNum changes the file name that
 			// is requested.
 			download = WWW.LoadFromCacheOrDownload (fileUrlStr, 1);
 			yield return download;
-			if (!(download == null)) {
+			if (download != null) {
 					// A bundle already held is kept, and the new download's bundle is not taken.
 					if (assetBundle == null) {
 							assetBundle = download.assetBundle;
@@ -53,7 +53,7 @@ public class StreamBundle : MonoBehaviour
 						Debug.Log ("Asset Bundle already loaded!  (aborting)");
 					if (assetBundle != null) {
 							object asset = assetBundle.mainAsset;
-							if (!(asset == null)) {
+							if (asset != null) {
 									// Removes the scene object named after the level before adding
 									// the downloaded copy. The copy is tagged "city" so LODcity
 									// finds its children.
@@ -62,7 +62,7 @@ public class StreamBundle : MonoBehaviour
 									instanced.tag = "city";
 									// Adds "LOD" only outside the "City" level, and only if it is
 									// not already there.
-									if ((((instanced.GetComponent ("LOD") == null))) && Application.loadedLevelName != "City")
+									if (instanced.GetComponent ("LOD") == null && Application.loadedLevelName != "City")
 										instanced.AddComponent ("LOD");
 											
 									// Music loads after the scene and reuses download, so the
@@ -84,26 +84,26 @@ public class StreamBundle : MonoBehaviour
 			isActive = true;
 			isReady = false;
 			// Each call adds another AudioSource.
-			src_audio = ((AudioSource)(gameObject.AddComponent(typeof(AudioSource))));
-			string url = ("music_" + Application.loadedLevelName + ".unity3d");
+			src_audio = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
+			string url = "music_" + Application.loadedLevelName + ".unity3d";
 			download = new WWW (url);
 			yield return download;
-			if (!(download == null)) {
+			if (download != null) {
 					if (bundleMusic == null) {
 							bundleMusic = download.assetBundle;
 					}	else
 						Debug.Log ("Asset Bundle already loaded!  (aborting)");
 					if (bundleMusic != null) {
-							string assetName = ("music_" + Application.loadedLevelName);
+							string assetName = "music_" + Application.loadedLevelName;
 							object asset = bundleMusic.Load (assetName);
-							if (!(asset == null)) {
-									src_audio.clip = ((AudioClip)asset);
+							if (asset != null) {
+									src_audio.clip = (AudioClip)asset;
 									src_audio.volume = 0.4f;
 									src_audio.loop = true;
-									print ((src_audio.isPlaying + ":" + src_audio.clip));							
+									print (src_audio.isPlaying + ":" + src_audio.clip);							
 									// Starts playback only if the source is not already playing
 									// and the clip data is ready.
-									if (((!(src_audio.isPlaying))) && src_audio.clip.isReadyToPlay) src_audio.Play ();
+									if (!src_audio.isPlaying && src_audio.clip.isReadyToPlay) src_audio.Play ();
 							}	else {
 									Debug.Log("Couldnt load resource");
 							}
@@ -117,7 +117,7 @@ public class StreamBundle : MonoBehaviour
 	public virtual void OnGUI ()
 	{
 			// After kill nothing is drawn or started.
-			if (!(isActive)) return;
+			if (!isActive) return;
 			GUI.skin = customSkin;
 			int progress = 0;
 			// StartCoroutine runs up to the first yield, so download is already set below.
@@ -137,7 +137,7 @@ public class StreamBundle : MonoBehaviour
 			if (download.isDone) {
 					isReady = true;
 			}	else {
-					GUI.Label (new Rect (Screen.width / 2 - 64, Screen.height - 100, 256, 40), ("Loading " + loadingDescription + ": " + progress + "%"));
+					GUI.Label (new Rect (Screen.width / 2 - 64, Screen.height - 100, 256, 40), "Loading " + loadingDescription + ": " + progress + "%");
 			}
 			
 	}
@@ -154,16 +154,16 @@ public class StreamBundle : MonoBehaviour
 	public virtual void kill ()
 	{
 			isActive = false;
-			if (!(instanced == null)) Destroy (instanced);
-			if (!(download == null)) {
+			if (instanced != null) Destroy (instanced);
+			if (download != null) {
 					download.Dispose ();
 					download = null;
 			}
-			if ((!((assetBundle == null)))) {
+			if (assetBundle != null) {
 					assetBundle.Unload (true);
 					assetBundle = null;
 			}
-			if ((!((bundleMusic == null)))) {
+			if (bundleMusic != null) {
 					bundleMusic.Unload (true);
 					bundleMusic = null;
 			}
