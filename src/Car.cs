@@ -574,14 +574,12 @@ public class Car : MonoBehaviour {
 	public virtual void SetupWheelColliders() {
 		SetupWheelFrictionCurve();
 		int wheelIndex = 0;
-		Transform[] front = frontWheels;
-		for (int i = 0; i < front.Length; i++) {
-			wheels[wheelIndex] = SetupWheel(front[i], true);
+		for (int i = 0; i < frontWheels.Length; i++) {
+			wheels[wheelIndex] = SetupWheel(frontWheels[i], true);
 			wheelIndex++;
 		}
-		Transform[] rear = rearWheels;
-		for (int j = 0; j < rear.Length; j++) {
-			wheels[wheelIndex] = SetupWheel(rear[j], false);
+		for (int j = 0; j < rearWheels.Length; j++) {
+			wheels[wheelIndex] = SetupWheel(rearWheels[j], false);
 			wheelIndex++;
 		}
 	}
@@ -593,9 +591,8 @@ public class Car : MonoBehaviour {
 		} else {
 			enemyTeamName = "blue";
 		}
-		MeshRenderer[] renderers = colorRenderers;
-		for (int i = 0; i < renderers.Length; i++) {
-			renderers[i].material = (Material)Resources.Load("car" + carTypeNum + newTeamName);
+		for (int i = 0; i < colorRenderers.Length; i++) {
+			colorRenderers[i].material = (Material)Resources.Load("car" + carTypeNum + newTeamName);
 		}
 		((Nametag)tf.Find("Nametag").GetComponent(typeof(Nametag))).assignTeam(teamName);
 		initPos();

@@ -537,15 +537,15 @@ public class Game : MonoBehaviour {
 			car.initPos();
 			cam.target = car.rigidbody;
 
-			var carBy = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
-			carBy.isPlayer=true;
-			carBy.initPos();
-			carBy.transform.position += this.transform.right*8;
+			var carRight = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			carRight.isPlayer=true;
+			carRight.initPos();
+			carRight.transform.position += this.transform.right*8;
 
-			var carY = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
-			carY.isPlayer=true;
-			carY.initPos();
-			carY.transform.position += -this.transform.right*8;
+			var carLeft = (Car)Instantiate(dbCar, new Vector3(0f, 0f, 0f), Quaternion.identity);
+			carLeft.isPlayer=true;
+			carLeft.initPos();
+			carLeft.transform.position += -this.transform.right*8;
 			StartCoroutine(startRace());
 		}else if ( object.Equals(singleplayerMode, "race") ) {
 			StartCoroutine(setMode("pan"));

@@ -229,8 +229,8 @@ public partial class Gun : MonoBehaviour {
                 if (turret) { var ff = gunTip.transform.localPosition; ff.z = 0; gunTip.transform.localPosition = ff; }
             }
             rig = Instantiate(((GameObject)Resources.Load(missileP)).rigidbody, v, targetRot) as Rigidbody;
-            var isFire = Instantiate(Resources.Load(gunP), transform.position + ray.direction * 4, targetRot) as GameObject;
-            isFire.transform.parent = transform;
+            var fireEffect = Instantiate(Resources.Load(gunP), transform.position + ray.direction * 4, targetRot) as GameObject;
+            fireEffect.transform.parent = transform;
             rig.velocity = (aimPos - rig.transform.position).normalized * firePower;
             rig.useGravity = gravity;
             StartCoroutine((rig.GetComponent(typeof(Rocket)) as Rocket).fire(car));
@@ -290,8 +290,8 @@ public partial class Gun : MonoBehaviour {
             gravity = true;
         }
         rig = Instantiate(((GameObject)Resources.Load(missileP)).rigidbody, v, targetRot) as Rigidbody;
-        var isFire = Instantiate(Resources.Load(gunP), transform.position + ray.direction * 4, targetRot) as GameObject;
-        isFire.transform.parent = transform;
+        var fireEffect = Instantiate(Resources.Load(gunP), transform.position + ray.direction * 4, targetRot) as GameObject;
+        fireEffect.transform.parent = transform;
         rig.velocity = (aimPos - rig.transform.position).normalized * firePower;
         rig.useGravity = gravity;
         (rig.GetComponent(typeof(Rocket)) as Rocket).fireShow(car, target);

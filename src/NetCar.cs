@@ -164,15 +164,15 @@ public class NetCar : Photon.MonoBehaviour {
 			}
 		}
 	}
-	float tlfw=0;
+	float timeOfLastFlagWon=0;
 	void flagWon() { // client sends RPC to instigate this
-		float tdiff = Time.time-tlfw; // kill flagWon spam (some init bugs?): only 15 secs apart or ignore
+		float tdiff = Time.time-timeOfLastFlagWon; // kill flagWon spam (some init bugs?): only 15 secs apart or ignore
 		if (tdiff < 15) {
 			gameManager.resetMyProps();
 			StartCoroutine(gameManager.LeaveRoom());
 			return;
 		}
-		tlfw=Time.time;
+		timeOfLastFlagWon=Time.time;
 
 		if (g.mode != "battle") return; // only relevant in battle mode
 		
@@ -189,13 +189,13 @@ public class NetCar : Photon.MonoBehaviour {
 		gameManager.setMyCustomProp("flagsWon", ""+g.car.flagsWon);
 	}
 	[RPC] void RPCflagWon(string winningCarName, string msg) {
-		if(tlfw != 0) {
-			float tdiff = Time.time-tlfw; // kill flagWon spam (some init bugs?): only 15 secs apart or ignore
+		if(timeOfLastFlagWon != 0) {
+			float tdiff = Time.time-timeOfLastFlagWon; // kill flagWon spam (some init bugs?): only 15 secs apart or ignore
 			if (tdiff < 15) {
 				return; 
 			} 
 		}
-		tlfw=Time.time;
+		timeOfLastFlagWon=Time.time;
 		
 		Car winningCar = g.getCarNamed(winningCarName);
 		if (!winningCar) return;
