@@ -1189,7 +1189,7 @@ public class Car : MonoBehaviour {
 						Instantiate(fx_splash, tf.position, Quaternion.identity);
 					}
 					if ((type == "car" || type == "jet") && !isNetEnemy) {
-						addHealth(0f - waterDmg * Time.deltaTime);
+						addHealth(-waterDmg * Time.deltaTime);
 						if (!(health > 0f)) {
 							selfDestruct("Drowned!");
 						}
@@ -1290,11 +1290,11 @@ public class Car : MonoBehaviour {
 					velocity.y = rb.velocity.y * 0.97f;
 					rb.velocity = velocity;
 					rb.AddRelativeTorque(new Vector3(tf.forward.y * rb.mass * 80f * (waterDepth + 1f), 0f, 0f));
-					rb.AddRelativeTorque(new Vector3(0f, 0f, (0f - tf.right.y) * rb.mass * 80f * (waterDepth + 1f)));
+					rb.AddRelativeTorque(new Vector3(0f, 0f, -tf.right.y * rb.mass * 80f * (waterDepth + 1f)));
 					if (!(relativeVelocity.z <= 0f) && !(rb.angularVelocity.x <= -0.2f)) {
-						rb.AddRelativeTorque(new Vector3((0f - relativeVelocity.z) * rb.mass * 0.1f, 0f, 0f));
+						rb.AddRelativeTorque(new Vector3(-relativeVelocity.z * rb.mass * 0.1f, 0f, 0f));
 					}
-					rb.AddRelativeTorque(new Vector3(0f, 0f, (0f - relativeVelocity.z) * rb.angularVelocity.y * rb.mass * 0.1f));
+					rb.AddRelativeTorque(new Vector3(0f, 0f, -relativeVelocity.z * rb.angularVelocity.y * rb.mass * 0.1f));
 					rb.angularVelocity = rb.angularVelocity * damping;
 				}
 			} else {
@@ -1302,7 +1302,7 @@ public class Car : MonoBehaviour {
 				rb.velocity = rb.velocity * 0.996f;
 				rb.AddForce(Vector3.down * rb.mass * 2f);
 				rb.AddRelativeTorque(new Vector3(tf.forward.y * rb.mass * 120f, 0f, 0f));
-				rb.AddRelativeTorque(new Vector3(0f, 0f, (0f - tf.right.y) * rb.mass * 40f));
+				rb.AddRelativeTorque(new Vector3(0f, 0f, -tf.right.y * rb.mass * 40f));
 				rb.angularVelocity = rb.angularVelocity * damping;
 			}
 		}
@@ -1367,7 +1367,7 @@ public class Car : MonoBehaviour {
 				Vector3 target = Camera.main.ScreenPointToRay(mousePosition).GetPoint(1000f) + new Vector3(0f, 80f, 0f);
 				Quaternion q = Quaternion.LookRotation(target - tf.position);
 				Vector3 euler = q.eulerAngles;
-				euler.z = (0f - (mousePosition.x - Screen.width / 2)) * 0.2f;
+				euler.z = -(mousePosition.x - Screen.width / 2) * 0.2f;
 				q.eulerAngles = euler;
 				tf.rotation = Quaternion.Slerp(tf.rotation, q, turnSpeed * Time.deltaTime);
 				break;
@@ -1616,7 +1616,7 @@ public class Car : MonoBehaviour {
 		emitVel.x = Mathf.Clamp(sprayX, 0f, 100f);
 		wakeSprayR.particleEmitter.localVelocity = emitVel;
 		Vector3 emitWorldVel = wakeSprayR.particleEmitter.worldVelocity;
-		emitWorldVel.y = (0f - Mathf.Abs(localVel.x)) * 0.2f;
+		emitWorldVel.y = -Mathf.Abs(localVel.x) * 0.2f;
 		wakeSprayR.particleEmitter.worldVelocity = emitWorldVel;
 		emitVel = wakeSprayR.particleEmitter.localVelocity;
 		emitVel.z = localVel.z * 0.5f;
@@ -1631,12 +1631,12 @@ public class Car : MonoBehaviour {
 		Vector3 sprayPos = wakeSprayR.transform.localPosition;
 		sprayPos.x = wakeSprayR.particleEmitter.maxSize * 0.3f;
 		wakeSprayR.transform.localPosition = sprayPos;
-		sprayX = (0f - Mathf.Abs(localVel.z)) * 0.1f + localVel.x * 1.2f;
+		sprayX = -Mathf.Abs(localVel.z) * 0.1f + localVel.x * 1.2f;
 		emitVel = wakeSprayL.particleEmitter.localVelocity;
 		emitVel.x = Mathf.Clamp(sprayX, -100f, 0f);
 		wakeSprayL.particleEmitter.localVelocity = emitVel;
 		emitWorldVel = wakeSprayL.particleEmitter.worldVelocity;
-		emitWorldVel.y = (0f - Mathf.Abs(localVel.x)) * 0.2f;
+		emitWorldVel.y = -Mathf.Abs(localVel.x) * 0.2f;
 		wakeSprayL.particleEmitter.worldVelocity = emitWorldVel;
 		emitVel = wakeSprayL.particleEmitter.localVelocity;
 		emitVel.z = localVel.z * 0.5f;
@@ -1649,7 +1649,7 @@ public class Car : MonoBehaviour {
 			wakeSprayL.particleEmitter.maxSize = wakeSprayL.particleEmitter.minSize * 2f;
 		}
 		sprayPos = wakeSprayL.transform.localPosition;
-		sprayPos.x = (0f - wakeSprayL.particleEmitter.maxSize) * 0.3f;
+		sprayPos.x = -wakeSprayL.particleEmitter.maxSize * 0.3f;
 		wakeSprayL.transform.localPosition = sprayPos;
 		if (isOnWater != 0) {
 			float slip = Mathf.Abs(sprayX) - skidThresh;
@@ -1721,10 +1721,10 @@ public class Car : MonoBehaviour {
 			steer = Input.GetAxis("Horizontal");
 		}
 		if (type == "tank" && !(throttle >= 0f)) {
-			steer = 0f - steer;
+			steer = -steer;
 		}
 		float forwardTilt = tf.forward.y;
-		float sideTilt = 0f - tf.right.y;
+		float sideTilt = -tf.right.y;
 		float uprightCoef = 1.2f;
 		// The upright spring is cut to 20% when no wheels or all four wheels touch the ground. It
 		// works at full strength only while the car is partly grounded and tipping.
@@ -1735,7 +1735,7 @@ public class Car : MonoBehaviour {
 		// Steering is flipped when throttle and motion point opposite ways, so reversing turns the
 		// same way as the screen direction. Tanks get their own flip above instead.
 		if (type != "tank" && ((!(relativeVelocity.z >= 0f) && throttle > 0f) || (!(relativeVelocity.z <= 0f) && !(throttle >= 0f)))) {
-			steer = 0f - steer;
+			steer = -steer;
 		}
 		// The turn radius is 3 / cos(steer × 30°). Example: at full steer it is 3 / sin(60°) ≈
 		// 3.46, and at zero steer it is 3.
@@ -1743,7 +1743,7 @@ public class Car : MonoBehaviour {
 		float speedTurn = EvaluateSpeedToTurn(rb.velocity.magnitude);
 		// The turn rate is forward speed plus 2 divided by the radius, clamped to ± speedTurn/10.
 		// The +2 lets the car turn even when it is standing still.
-		float turnRate = Mathf.Clamp((relativeVelocity.z + 2f) / turnRadius, (0f - speedTurn) / 10f, speedTurn / 10f);
+		float turnRate = Mathf.Clamp((relativeVelocity.z + 2f) / turnRadius, -speedTurn / 10f, speedTurn / 10f);
 		turnRate *= handlingCoef;
 		if (wheelsOnGround == 0) {
 			turnRate = Mathf.Abs(turnRate);

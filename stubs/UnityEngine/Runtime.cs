@@ -1,13 +1,8 @@
-// Stand-in for the UnityScript and Boo runtimes (Boo.Lang, Boo.Lang.Runtime, UnityScript.Lang) that
+// Stand-in for the UnityScript and Boo runtimes (Boo.Lang.Runtime, UnityScript.Lang) that
 // UnityScript compiled to C# calls: dynamic truth, the dynamic Array and parseInt.
 using System;
 using System.Collections;
 using System.Globalization;
-
-namespace Boo.Lang {
-	// The scripts import this namespace; nothing in it is called.
-	internal class Namespace {}
-}
 
 namespace Boo.Lang.Runtime {
 	public static class RuntimeServices {
